@@ -1,0 +1,17 @@
+namespace FarmManagement.Business.Helpers;
+
+public class SectorDataExportFormatter
+{
+	public static string Format(string id, int weeknumber, string sectorName, string locationName, string locationId, DateTime? Date, double waste, double kg)
+	{
+		var CreatedFormattedText = Date.HasValue ? Date.Value.ToString("dd-MM-yyyy") : "";
+		return $"\"{id}\", \"{weeknumber}\",\"{sectorName}\", \"{locationName}\", \"{locationId}\",\"{CreatedFormattedText}\", \"{waste}\", \"{kg}\"";
+	}
+
+	private const string CsvHeader = "SectorId, SectorName, Location, LocationId, Date, Kg";
+
+	public static string Header()
+	{
+		return CsvHeader;
+	}
+}

@@ -1,0 +1,10 @@
+namespace FarmManagement.Business
+{
+    public enum InitializationResponse
+    {
+        Ok,
+        Unauthorized,
+        Error,
+        SetupRequired
+    }
+}

@@ -1,0 +1,6 @@
+namespace FarmManagement.Core;
+
+public interface IAwaitablePopupPage
+{
+    Task<T> ShowAsync<T>();
+}

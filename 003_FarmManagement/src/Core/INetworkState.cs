@@ -1,0 +1,6 @@
+namespace FarmManagement.Core;
+
+public interface INetworkState
+{
+    Task<bool> HasInternet();
+}

@@ -1,0 +1,6 @@
+namespace FarmManagement.Core;
+
+public interface IPageChangeNotificationHandler
+{
+    void WorkChanges(IEnumerable<string> ids);
+}

@@ -1,0 +1,6 @@
+namespace FarmManagement.Core;
+
+public interface IServerTimeService
+{
+    Task<DateTime?> GetServerTime();
+}

@@ -1,0 +1,6 @@
+namespace FarmManagement;
+
+public interface IApplicationControl
+{
+    void Exit();
+}

@@ -1,0 +1,7 @@
+namespace FarmManagement;
+
+public interface IUpdateHandler
+{
+    Task<bool> CheckForUpdate();
+    Task<bool> Update();
+}

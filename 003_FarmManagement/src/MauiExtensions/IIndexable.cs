@@ -1,0 +1,8 @@
+using System;
+
+namespace FarmManagement.MauiExtensions;
+
+public interface IIndexable
+{
+    int Index { get; set; }
+}

@@ -1,0 +1,27 @@
+using System;
+using FarmManagement.Firebase.Database;
+using Firebase.Database;
+using Firebase.Database.Query;
+using FarmManagement.Firebase.DbModels;
+using FarmManagement.Firebase.DbModels.Fruit;
+using FarmManagement.Models;
+using FarmManagement.Models.Core;
+using FarmManagement.Service.Interfaces.CloudDb;
+using System.Threading.Tasks;
+using FarmManagement.Firebase.DbModels.Builder;
+
+namespace FarmManagement.Firebase.Services
+{
+    public class SectorStatisticService : BasicDataservice<SectorStatisticsDbModel, SectorStatistics>, ISectorStatisticService
+    {
+        public SectorStatisticService(FirebaseDatabaseConnection firebaseDatabaseClient, ApplicationViewState applicationViewState, FirebaseViewModelBuilder viewModelBuilder) : base(firebaseDatabaseClient, viewModelBuilder)
+        {
+        }
+
+        protected async override Task<ChildQuery> OpenDb(SectorStatistics item = null)
+        {
+            var path = await this.firebaseDatabaseClient.OpenDb("sectorStatistics");
+            return path;
+        }
+    }
+}

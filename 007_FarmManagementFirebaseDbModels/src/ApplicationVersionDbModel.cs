@@ -1,0 +1,6 @@
+namespace FarmManagement.Firebase.DbModels;
+
+public class ApplicationVersionDbModel
+{
+    public string Version { get; set; }
+}

@@ -1,0 +1,26 @@
+namespace FarmManagement.Firebase.DbModels;
+
+public class ErrorLog : FirebaseModel
+{
+    public string VersionId { get; set; }
+
+    public string Message { get; set; } = "Error";
+
+    public string StackTrace { get; set; }
+
+    public string InnerMessage { get; set; }
+
+    public string InnerStackTrace { get; set; }
+
+    public string Time { get; set; }
+
+    public string User { get; set; }
+
+    public bool? IsFieldManager { get; set; }
+
+    public bool? IsAdmin { get; set; }
+
+    public bool? IsPickerTeamLeader { get; set; }
+
+    public bool? IsHr { get; set; }
+}

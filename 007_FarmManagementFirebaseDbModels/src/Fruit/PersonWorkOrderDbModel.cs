@@ -1,0 +1,24 @@
+using System;
+
+namespace FarmManagement.Firebase.DbModels.Fruit;
+
+public class PersonWorkOrderDbModel : FirebaseModel
+{
+    public string PersonId { get; set; }
+
+    public string WorkOrderId { get; set; }
+
+    public DateTime Date { get; set; }
+
+    public TimeSpan Start { get; set; }
+
+    public TimeSpan End { get; set; } = TimeSpan.Zero;
+
+    public bool IsTeam { get; set; }
+
+    public double Kg { get; set; }
+
+    public double HoursWorked { get; set; }
+
+    public double Score { get; set; }
+}

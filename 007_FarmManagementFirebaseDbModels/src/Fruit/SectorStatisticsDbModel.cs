@@ -1,0 +1,42 @@
+using System;
+using FarmManagement.Models;
+
+namespace FarmManagement.Firebase.DbModels.Fruit;
+
+public class SectorStatisticsDbModel : FirebaseModel
+{
+    public string Id { get; set; }
+
+    public string Day { get; set; }
+
+    public double HourlyAverage { get; set; }
+
+    public string SectorId { get; set; }
+
+    internal static SectorStatisticsDbModel FromModel(SectorStatistics order)
+    {
+        var model = new SectorStatisticsDbModel
+        {
+            Day = order.Day.ToString("yyyy-MM-dd"),
+            SectorId = order.SectorId,
+            HourlyAverage = order.HourlyAverage,
+        };
+        model.LoadFromModel(order);
+        return model;
+    }
+
+    internal static SectorStatistics ToModel(SectorStatisticsDbModel dbModel)
+    {
+        if (dbModel == null)
+            return null;
+
+        var model = new SectorStatistics
+        {
+            Day = DateTime.Parse(dbModel.Day),
+            SectorId = dbModel.SectorId,
+            HourlyAverage = dbModel.HourlyAverage,
+        };
+        dbModel.SetToModel(model);
+        return model;
+    }
+}

@@ -1,0 +1,16 @@
+namespace FarmManagement.Firebase.DbModels.Plants;
+
+public class PlantSource : FirebaseModel
+{
+    public string Name { get; set; }
+
+    public int MBNumber { get; set; }
+
+    public string OriginRelationId { get; set; }
+
+    public string CropId { get; set; }
+
+    public string CropVarietyId { get; set; }
+
+    public string ParentId { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace FarmManagement.FruitApp.ViewModels
+{
+    /// <summary>
+    /// Currently has no members.
+    /// </summary>
+    class QuestionaireEditViewModel
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using FarmManagement.Business;
+using FarmManagement.Core;
+using FarmManagement.Core.DotNetExtensions;
+namespace FarmManagement.MauiShared
+{
+    public class NetworkState : INetworkState
+    {
+        const string apkUrl = "https://connectivity-check.example/";
+
+        public async Task<bool> HasInternet()
+        {
+            return await NetworkState.CheckForInternetConnection();
+        }
+        private static async Task<bool> CheckForInternetConnection(int timeoutMs = 1000)
+        {
+            try
+            {
+                var url = apkUrl;
+
+                var http = new HttpClient() { BaseAddress = new Uri(url), Timeout = TimeSpan.FromMilliseconds(timeoutMs) };
+
+                var getTask = http.GetAsync("/");
+
+                await getTask.RunFor(TimeSpan.FromMilliseconds(timeoutMs));
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+    }
+
+    public enum ColorTheme
+    {
+        blue, green
+    }
+}

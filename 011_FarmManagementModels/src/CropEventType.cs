@@ -1,0 +1,8 @@
+namespace FarmManagement.Models
+{
+    public enum CropEventType
+    {
+        None = 0,
+        Pesticide = 1
+    }
+}

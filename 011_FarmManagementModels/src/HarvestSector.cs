@@ -1,0 +1,13 @@
+namespace FarmManagement.Models
+{
+    public class HarvestSector : CanBeSyncronized
+    {
+        public string Name { get; set; }
+        public string LocationId { get; set; }
+        public string CropId { get; set; }
+        public string CropVarietyId { get; set; }
+        public string CropCycleId { get; set; }
+        public double SortOrder { get; set; }
+        public HarvestSectorType SectorType { get; set; }
+    }
+}

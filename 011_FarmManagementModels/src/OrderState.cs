@@ -1,0 +1,8 @@
+namespace FarmManagement.Models
+{
+    public enum OrderState
+    {
+        Open = 0,
+        Archived = 1
+    }
+}

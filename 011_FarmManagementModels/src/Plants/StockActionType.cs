@@ -1,0 +1,10 @@
+namespace FarmManagement.Models.Plants
+{
+    public enum StockActionType
+    {
+        Add = 0,
+        Use = 1,
+        Destroy = 2,
+        Ship = 3
+    }
+}

@@ -1,0 +1,6 @@
+namespace FarmManagement.Models.Tasks
+{
+    public class RemoveWeeds : FarmTaskAction
+    {
+    }
+}

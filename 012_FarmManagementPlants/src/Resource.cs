@@ -1,0 +1,7 @@
+using _Microsoft.Android.Resource.Designer;
+
+namespace FarmManagement.Plants;
+
+public class Resource : ResourceConstant
+{
+}

@@ -1,0 +1,50 @@
+using FarmManagement.MauiShared.Extensions;
+using FarmManagement.Models.Plants;
+
+namespace FarmManagement.Plants.Views.Pages.Popups;
+
+public partial class EditPalletPopup : AwaitablePopupPage
+{
+    private EditPalletPopupViewModel model;
+    public EditPalletPopup(EditPalletPopupViewModel model)
+	{
+		InitializeComponent();
+        BindingContext = model;
+        this.model = model;
+    }
+
+    protected override async void AfterShowAsync()
+    {
+    }
+
+    public async Task Initialize(OrderPallet pallet)
+    {
+        await model.Initialize(pallet);
+    }
+
+    private async void Save_new_clicked(object sender, EventArgs e)
+    {
+        await model.Save();
+        Close(model.Result);
+    }
+
+    private void add_plants_clicked(object sender, EventArgs e)
+    {
+        model.AddingPlants.Value = true;
+    }
+
+    private void button_calculate_clicked(object sender, EventArgs e)
+    {
+        model.TrayCalculatorOpen.Value = true;
+    }
+
+    private void button_applyCalculation_clicked(object sender, EventArgs e)
+    {
+        model.CalulcateAmountFromTray();
+    }
+
+    private void apply_plants_clicked(object sender, EventArgs e)
+    {
+        model.ApplyEditToPallet();
+    }
+}

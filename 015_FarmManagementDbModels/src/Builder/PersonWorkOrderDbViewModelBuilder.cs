@@ -1,0 +1,48 @@
+using FarmManagement.Core.ViewBuilder;
+using FarmManagement.Models;
+
+namespace FarmManagement.DbModels.Builder;
+
+public class PersonWorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
+    IViewModelBuilder<PersonWorkOrder, Models.PersonWorkOrder>
+{
+    public async Task<Models.PersonWorkOrder> BuildModel(PersonWorkOrder dbModel)
+    {
+        var e = new Models.PersonWorkOrder
+        {
+            Date = dbModel.Date,
+            End = dbModel.End,
+            HoursWorked = dbModel.HoursWorked,
+            IsTeam = dbModel.IsTeam,
+            Kg = dbModel.Kg,
+            PersonId = dbModel.PersonId,
+            Score = dbModel.Score,
+            Start = dbModel.Start,
+            WorkOrderId = dbModel.WorkOrderId
+        };
+
+        SetSyncProperties(e, dbModel);
+
+        return e;
+    }
+
+    public async Task<PersonWorkOrder> BuildViewModel(Models.PersonWorkOrder model)
+    {
+        var e = new PersonWorkOrder
+        {
+            Date = model.Date,
+            End = model.End,
+            HoursWorked = model.HoursWorked,
+            IsTeam = model.IsTeam,
+            Kg = model.Kg,
+            PersonId = model.PersonId,
+            Score = model.Score,
+            Start = model.Start,
+            WorkOrderId = model.WorkOrderId
+        };
+
+        SetDbProperties(e, model);
+
+        return e;
+    }
+}

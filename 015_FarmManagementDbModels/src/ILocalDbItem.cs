@@ -1,0 +1,6 @@
+namespace FarmManagement.DbModels;
+
+public interface ILocalDbItem
+{
+    string DatabaseId { get; set; }
+}
