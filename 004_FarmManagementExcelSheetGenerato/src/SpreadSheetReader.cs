@@ -40,7 +40,7 @@ namespace FarmManagement.ExcelSheetGenerator
             }
         }
 
-        public List<(int columnIndex, string? value)>? ReadRow()
+        public List<(int, string)>? ReadRow()
         {
             if (spreadsheetDocument == null)
             {

@@ -88,7 +88,7 @@ namespace FarmManagement.FruitApp.ViewModels
                 LocationId = sector?.LocationId,
                 Crop = fruit,
                 CropVariety = sectorFruitVariety,
-                SortOrder = { Value = sector?.SortOrder ?? 0 },
+                SortOrder = { Value = (int)(sector?.SortOrder ?? 0) },
                 Sector = {Value=sector }
             };
         }

@@ -22,5 +22,5 @@ public class WorkOrder : SyncLocalDbItem
     public string CropCycleId { get; set; } = "";
     public string BoxId { get; set; } = "";
 
-    public FarmManagement.Models.RegistrationType RegistrationType { get; set; } = RegistrationType.Laboration;
+    public FarmManagement.Models.RegistrationType RegistrationType { get; set; } = RegistrationType.Amount;
 }

@@ -37,7 +37,7 @@ public class WorkOrderDbModel : FirebaseModel
 
     public string CropCycleId { get; set; }
 
-    public RegistrationType RegistrationType { get; set; } = RegistrationType.Traceable;
+    public RegistrationType RegistrationType { get; set; } = RegistrationType.Amount;
 
     public string BoxId { get; set; }
 
