@@ -11,7 +11,6 @@ using FarmManagement.Business.Model;
 using FarmManagement.Business.Synchronisation;
 using FarmManagement.Core;
 using FarmManagement.Models;
-using FarmManagement.Models.CropManagement;
 using System;
 using System.Linq;
 using System.Threading;

@@ -1,7 +1,6 @@
 using BusinessSettingsDataModel = FarmManagement.DbModels.BusinessSettings;
 using FarmManagement.Service.Interfaces.LocalDb;
 using FarmManagement.Models;
-using FarmManagement.LocalDb.Extensions;
 
 namespace FarmManagement.LocalDb.Services
 {

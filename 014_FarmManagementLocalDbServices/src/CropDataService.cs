@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CropTypeDataModel = FarmManagement.DbModels.CropType;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 using System.Text.Json;

@@ -1,5 +1,4 @@
 using ErrorLogDataModel = FarmManagement.DbModels.ErrorLog;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 

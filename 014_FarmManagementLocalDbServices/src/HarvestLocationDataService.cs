@@ -1,5 +1,4 @@
 using HarvestLocationDataModel = FarmManagement.DbModels.HarvestLocation;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 

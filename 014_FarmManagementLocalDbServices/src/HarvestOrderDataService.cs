@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using SQLite;
 using HarvestOrderDataModel = FarmManagement.DbModels.HarvestOrder;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 

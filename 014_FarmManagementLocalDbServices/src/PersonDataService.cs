@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PersonDataModel = FarmManagement.DbModels.Person;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 using SQLite;

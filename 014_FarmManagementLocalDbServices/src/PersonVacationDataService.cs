@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PersonVacationDataModel = FarmManagement.DbModels.PersonVacation;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.LocalDb;
 using System.Threading.Tasks;

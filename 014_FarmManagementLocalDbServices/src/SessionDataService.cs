@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using UserSessionDataModel = FarmManagement.DbModels.UserSession;
-using FarmManagement.LocalDb.Extensions;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.Authentication;
 using FarmManagement.Service.Interfaces.LocalDb;

@@ -9,7 +9,6 @@
 using FarmManagement.DbModels.Builder;
 using FarmManagement.Core.DotNetExtensions;
 using FarmManagement.Service.Interfaces.LocalDb;
-using FarmManagement.SqlLite.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

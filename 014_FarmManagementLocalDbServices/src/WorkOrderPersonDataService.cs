@@ -6,7 +6,6 @@
  */
 using FarmManagement.Models;
 using FarmManagement.Core.DotNetExtensions;
-using FarmManagement.LocalDb.ModelConverter;
 using FarmManagement.Service.Interfaces.LocalDb;
 using LibG = FarmManagement.DbModels;
 using System.Linq.Expressions;

@@ -5,7 +5,6 @@
  * is a LINQ sum over the matching records, so no match gives 0.
  */
 using FarmManagement.Core.DotNetExtensions;
-using FarmManagement.LocalDb.ModelConverter;
 using FarmManagement.Service.Interfaces.LocalDb;
 using LibG = FarmManagement.DbModels;
 using System.Linq.Expressions;

@@ -53,7 +53,7 @@ namespace FarmManagement.Business.Auth
                     AuthId = authId,
                     PersonId = person.Id,
                     Email = person.Email,
-                }, isEditing: false);
+                }, sync: false);
 
                 await authenticationHandler.ResetPassword(person.Email);
 
@@ -213,12 +213,12 @@ namespace FarmManagement.Business.Auth
                 LastName = response.LastName
             };
 
-            await personDataHandler.Save(currentPerson, isEditing: false);
+            await personDataHandler.Save(currentPerson, sync: false);
 
             account.Email = response.Email;
             account.PersonId = currentPerson.Id;
 
-            await accountDataHandler.Save(account, isEditing: false);
+            await accountDataHandler.Save(account, sync: false);
 
             return currentPerson;
         }
@@ -243,7 +243,7 @@ namespace FarmManagement.Business.Auth
 
         internal async Task SaveSession()
         {
-            await sessionDataService.Save(applicationViewState.Session, isEditing: false);
+            await sessionDataService.Save(applicationViewState.Session, sync: false);
         }
 
         public async Task ResetPassword(string userName)
@@ -263,7 +263,7 @@ namespace FarmManagement.Business.Auth
 
                 this.applicationViewState.Session.SychronizedTime = DateTime.MinValue;
 
-                await sessionDataService.Save(applicationViewState.Session, isEditing: false);
+                await sessionDataService.Save(applicationViewState.Session, sync: false);
             }
         }
 

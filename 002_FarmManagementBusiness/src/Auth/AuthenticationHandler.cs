@@ -1,3 +1,4 @@
+using FarmManagement.Core;
 using FarmManagement.Models;
 using FarmManagement.Models.Authentication;
 using FarmManagement.Models.Core;
@@ -69,7 +70,7 @@ namespace FarmManagement.Business.Auth
 
                 if (saveSession)
                 {
-                    await this.sessionDataService.Save(applicationViewState.Session, isEditing: false);
+                    await this.sessionDataService.Save(applicationViewState.Session, sync: false);
                 }
 
                 return true;
@@ -109,7 +110,7 @@ namespace FarmManagement.Business.Auth
 
                 if (saveSession)
                 {
-                    await sessionDataService.Save(applicationViewState.Session, isEditing: false);
+                    await sessionDataService.Save(applicationViewState.Session, sync: false);
                 }
             }
 
@@ -142,7 +143,7 @@ namespace FarmManagement.Business.Auth
                     this.applicationViewState.Session.RefreshToken = response.RefreshToken;
                     this.applicationViewState.Session.AuthId = response.AuthId;
 
-                    await sessionDataService.Save(applicationViewState.Session, isEditing: false);
+                    await sessionDataService.Save(applicationViewState.Session, sync: false);
                 }
 
                 return response;
@@ -165,7 +166,7 @@ namespace FarmManagement.Business.Auth
                 this.applicationViewState.CurrentUser = null;
                 this.applicationViewState.CurrentUserProfile = null;
 
-                await this.sessionDataService.Save(applicationViewState.Session, isEditing: false);
+                await this.sessionDataService.Save(applicationViewState.Session, sync: false);
             }
 
             return true;

@@ -29,7 +29,7 @@ namespace FarmManagement.Business.Auth
                 this.viewState.Session.TenantApiUrl = response.TenantApiUrl;
                 this.viewState.Session.TenantApiKey = response.TenantApiKey;
 
-                await sessionDataService.Save(viewState.Session, isEditing: false);
+                await sessionDataService.Save(viewState.Session, sync: false);
 
                 return true;
             }

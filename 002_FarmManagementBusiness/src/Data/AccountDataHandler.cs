@@ -1,7 +1,6 @@
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Helpers;
 using FarmManagement.Business.Model;
-using FarmManagement.Business.Model.Account;
 using FarmManagement.Core;
 using FarmManagement.Core.Language;
 using FarmManagement.Models;

@@ -39,7 +39,7 @@ public partial class HarvestOrderHandler
             var all = await harvestOrderDataService.Get(false);
             return new BusinessLayerResponse<IEnumerable<HarvestOrder>>
             {
-                Response =  all.Where(o => o.State == OrderState.Active),
+                Response =  all.Where(o => o.State == OrderState.Open),
             };
         }
         catch (Exception e)
@@ -57,7 +57,7 @@ public partial class HarvestOrderHandler
             var all = await harvestOrderDataService.Get(day, includeDeleted);
             return new BusinessLayerResponse<IEnumerable<HarvestOrder>>
             {
-                Response =  all.Where(o => o.State == OrderState.Active),
+                Response =  all.Where(o => o.State == OrderState.Open),
             };
         }
         catch (Exception e)

@@ -1,8 +1,4 @@
-using FarmManagement.Business.Exceptions;
-using FarmManagement.Business.Interfaces.Core.Sync;
-using FarmManagement.Business.Interfaces.Data;
 using FarmManagement.Core;
-using FarmManagement.Core.Extensions;
 using FarmManagement.Models.Core;
 using FarmManagement.Service.Interfaces.Authentication;
 using FarmManagement.Service.Interfaces.CloudDb;

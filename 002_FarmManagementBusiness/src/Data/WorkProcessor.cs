@@ -9,7 +9,6 @@ using FarmManagement.Core;
 using FarmManagement.Core.Language;
 using FarmManagement.Models;
 using FarmManagement.Models.Core;
-using FarmManagement.Models.DataExchange;
 using FarmManagement.Service.Interfaces.Authentication;
 using FarmManagement.Service.Interfaces.CloudDb;
 
@@ -223,7 +222,7 @@ namespace FarmManagement.Business.Data
                 var updateKg = registrations.Where(r => r != null && r.Amount > 0);
                 foreach (var updateKgItem in updateKg)
                 {
-                    if(updateKgItem.RegistrationType == RegistrationType.Kg)
+                    if(updateKgItem.RegistrationType == RegistrationType.Kilogram)
                     {
                         updateKgItem.EstimatedKg = updateKgItem.Amount;
                     }

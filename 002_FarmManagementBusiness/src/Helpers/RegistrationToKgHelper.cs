@@ -8,7 +8,7 @@ public static class RegistrationToKgHelper
 	{
 		double totalAmount = reg.Amount;
 
-		if (reg.RegistrationType == RegistrationType.Box)
+		if (reg.RegistrationType == RegistrationType.Amount)
 		{
 			if (box == null)
 			{

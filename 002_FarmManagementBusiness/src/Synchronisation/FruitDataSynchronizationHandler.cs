@@ -1,5 +1,4 @@
 using FarmManagement.Business.Data;
-using FarmManagement.Business.Data.Service;
 using FarmManagement.Business.Model;
 using FarmManagement.Core;
 using FarmManagement.Core.Exceptions;

@@ -63,7 +63,7 @@ public abstract class BasicDataservice<DbT, ModelT> where DbT : FirebaseModel wh
         {
             try
             {
-                MapperConfiguration cfg = new MapperConfiguration(cfg => { cfg.CreateMap<ModelT, DbT>(); });
+                MapperConfiguration cfg = new MapperConfiguration(cfg => { cfg.CreateMap<ModelT, DbT>(); }, null);
                 IMapper mapper = cfg.CreateMapper();
                 dbModel = mapper.Map<DbT>(model);
             }

@@ -1,4 +1,5 @@
 using System;
+using FarmManagement.Firebase.Database;
 using Firebase.Database;
 using Firebase.Database.Query;
 using FarmManagement.Firebase.DbModels;

@@ -24,7 +24,6 @@ public class FirebaseViewModelBuilder : ViewModelFactory
         AddBuilder(new Builders.OrderPalletDbModelBuilder());
         AddBuilder(new Builders.PlantshippingActionDbModelBuilder());
         AddBuilder(new Builders.PlantOrderDbModelBuilder(this));
-        AddBuilder(new Builders.PlantOrderCropDbModelBuilder());
         AddBuilder(new Builders.StockActionDbModelBuilder());
         AddBuilder(new Builders.PlantSourceDbModelBuilder());
         AddBuilder(new Builders.RelationDbModelBuilder());

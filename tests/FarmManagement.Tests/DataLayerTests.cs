@@ -1,0 +1,106 @@
+using System.Reflection;
+using FarmManagement.Business.Data;
+using FarmManagement.Business.Helpers;
+using FarmManagement.Business.Interfaces;
+using FarmManagement.Core;
+using FarmManagement.Models;
+using FarmManagement.Service.Interfaces.Authentication;
+using FarmManagement.Service.Interfaces.CloudDb;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace FarmManagement.Tests;
+
+/// <summary>The business handlers on the local SQLite services, registered as 016 does minus Firebase.</summary>
+public class DataLayerTests
+{
+    /// <summary>Stands in for each online service: these tests stay offline, so any call is a fault.</summary>
+    public class Offline : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? method, object?[]? args) => throw new InvalidOperationException(method?.Name);
+    }
+
+    private class TempFolder : IAppPreferences
+    {
+        private readonly string folder = Directory.CreateTempSubdirectory("localdb").FullName;
+        public string DataDirectory() => folder;
+    }
+
+    private readonly IServiceProvider services;
+
+    public DataLayerTests()
+    {
+        var collection = new ServiceCollection();
+        LocalDb.Dependencies.RegisterServices(collection);
+        Business.Dependencies.RegisterServices(collection);
+        Core.Dependencies.RegisterServices(collection);
+        Models.Dependencies.RegisterServices(collection);
+        collection.AddSingleton<IAppPreferences>(new TempFolder());
+        var online = typeof(IBasicOnlineService<>).Assembly.GetTypes()
+            .Where(t => t.IsInterface && !t.IsGenericType && t.Namespace!.Contains("CloudDb"))
+            .Append(typeof(IAuthenticationService)).Append(typeof(INetworkState));
+        foreach (var type in online)
+            collection.AddScoped(type, _ => DispatchProxy.Create(type, typeof(Offline)));
+        services = collection.BuildServiceProvider().CreateScope().ServiceProvider;
+    }
+
+    private T Get<T>() where T : notnull => services.GetRequiredService<T>();
+
+    [Fact]
+    public async Task WorkOrderSavedIsReadBackByItsDate()
+    {
+        var day = new DateTime(2025, 6, 3);
+        await Get<WorkOrderHandler>().Save(new WorkOrder { Date = day, SectorId = "s1", Started = TimeSpan.FromHours(8) });
+        await Get<WorkOrderHandler>().Save(new WorkOrder { Date = day.AddDays(1), SectorId = "s2" });
+
+        var found = Assert.Single((await Get<WorkOrderHandler>().GetWithDate(day.AddHours(14))).Response);
+        Assert.Equal("s1", found.SectorId);
+        Assert.Equal(TimeSpan.FromHours(8), found.Started);
+    }
+
+    [Fact]
+    public async Task RegistrationsInBoxesAndKilogramsGiveKilograms()
+    {
+        var box = new BoxType { Name = "crate", Amount = 500 };
+        await Get<BoxHandler>().Save(box);
+        var registrations = Get<WorkOrderRegistrationHandler>();
+        await registrations.Save(new Registration { PersonWorkOrderId = "pw1", RegistrationType = RegistrationType.Amount, Amount = 10, BoxId = box.Id });
+        await registrations.Save(new Registration { PersonWorkOrderId = "pw1", RegistrationType = RegistrationType.Kilogram, Amount = 3 });
+
+        Assert.Equal(8, (await registrations.GetKgByPersonWorkOrder("pw1")).Response);
+    }
+
+    [Fact]
+    public async Task StatisticsGiveKilogramsHoursAndKgPerHourForTwoWorkersWithABreak()
+    {
+        var order = new WorkOrder { Date = DateTime.Today, Started = TimeSpan.FromHours(8), Stopped = TimeSpan.FromHours(12) };
+        order.Breaks.Add(new WorkOrderBreak { Start = TimeSpan.FromHours(10), End = TimeSpan.FromHours(10.5) });
+        await Get<WorkOrderHandler>().Save(order);
+        foreach (var (person, start, kg) in new[] { ("p1", 8.0, 7.0), ("p2", 9.0, 6.0) })
+        {
+            var work = new PersonWorkOrder { PersonId = person, WorkOrderId = order.Id, Date = order.Date, Start = TimeSpan.FromHours(start), End = TimeSpan.FromHours(12) };
+            await Get<WorkOrderPersonHandler>().Save(work);
+            await Get<WorkOrderRegistrationHandler>().Save(new Registration { PersonWorkOrderId = work.Id, WorkOrderId = order.Id, PersonId = person, RegistrationType = RegistrationType.Kilogram, Amount = kg });
+        }
+
+        await Get<WorkOrderStatisticsBuilder>().BuildStatistics(order.Id);
+
+        var statistics = (await Get<WorkOrderHandler>().Get(order.Id)).Response.Statistics;
+        Assert.Equal(13, statistics.TotalKg);
+        Assert.Equal(6, statistics.HoursWorked);
+        Assert.Equal(13 / 6.0, statistics.KgPerHour, 6);
+        var scores = (await Get<WorkOrderPersonHandler>().GetByWorkOrder(order.Id)).Response.OrderBy(w => w.PersonId).Select(w => Math.Round(w.Score, 2));
+        Assert.Equal(new[] { 83.33, 100 }, scores);
+    }
+
+    [Fact]
+    public async Task UnsynchronisedItemIsListedUntilSavedWithSync()
+    {
+        var handler = Get<BoxHandler>();
+        var box = new BoxType { Name = "tray", Amount = 250 };
+        await handler.Save(box);
+        Assert.Contains(await handler.GetUnSynchronized(), b => b.Id == box.Id);
+
+        await handler.Save(box, sync: true);
+        Assert.DoesNotContain(await handler.GetUnSynchronized(), b => b.Id == box.Id);
+    }
+}
