@@ -63,7 +63,7 @@ public abstract class BasicDataservice<DbT, ModelT> where DbT : FirebaseModel wh
         {
             try
             {
-                MapperConfiguration cfg = new MapperConfiguration(cfg => { cfg.CreateMap<ModelT, DbT>(); }, null);
+                MapperConfiguration cfg = new MapperConfiguration(cfg => { cfg.CreateMap<ModelT, DbT>(); });
                 IMapper mapper = cfg.CreateMapper();
                 dbModel = mapper.Map<DbT>(model);
             }

@@ -1,5 +1,4 @@
 using System;
-using FarmManagement.Firebase.Database;
 using Firebase.Database;
 using Firebase.Database.Query;
 using FarmManagement.Firebase.DbModels;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using FarmManagement.Business.Interfaces;
 using FarmManagement.Core;
-using FarmManagement.Firebase.Database;
 using Firebase.Database;
 using Firebase.Database.Query;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
-using FarmManagement.Firebase.Database;
 using FarmManagement.Firebase.DbModels.Builder;
 using FarmManagement.Firebase.DbModels.Fruit;
 using FarmManagement.Models;
@@ -50,7 +49,7 @@ namespace FarmManagement.Firebase.Services
         public async Task<IEnumerable<Registration>> GetChanged(string workOrderId)
         {
             var path = await this.GetDbPath(workOrderId);
-            return await this.DoGetChanges(path);
+            return await this.DoGetChanges(path, null);
         }
 
         public async Task<IEnumerable<Registration>> GetRaw() 

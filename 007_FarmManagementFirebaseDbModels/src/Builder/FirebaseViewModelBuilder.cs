@@ -24,6 +24,7 @@ public class FirebaseViewModelBuilder : ViewModelFactory
         AddBuilder(new Builders.OrderPalletDbModelBuilder());
         AddBuilder(new Builders.PlantshippingActionDbModelBuilder());
         AddBuilder(new Builders.PlantOrderDbModelBuilder(this));
+        AddBuilder(new Builders.PlantOrderCropDbModelBuilder());
         AddBuilder(new Builders.StockActionDbModelBuilder());
         AddBuilder(new Builders.PlantSourceDbModelBuilder());
         AddBuilder(new Builders.RelationDbModelBuilder());

@@ -12,7 +12,7 @@ using Models = FarmManagement.Models.Plants;
 
 namespace FarmManagement.Firebase.Services.Plants
 {
-    public class OrderPalletOnlineService : BasicDataservice<OrderPallet, Models.OrderPallet>, IOrderPalletOnlineService
+    public class OrderPalletOnlineService : BasicDataservice<OrderPallet, Models.Plants.OrderPallet>, IOrderPalletOnlineService
     {
         public OrderPalletOnlineService(FirebaseDatabaseConnection firebaseDatabaseClient,
             FirebaseViewModelBuilder firebaseViewModelBuilder)

@@ -12,7 +12,7 @@ using Models = FarmManagement.Models.Plants;
 
 namespace FarmManagement.Firebase.Services.Plants
 {
-    public class PlantOrderOnlineService : BasicDataservice<PlantOrder, Models.PlantOrder>, IPlantOrderOnlineService
+    public class PlantOrderOnlineService : BasicDataservice<PlantOrder, Models.Plants.PlantOrder>, IPlantOrderOnlineService
     {
         public PlantOrderOnlineService(FirebaseDatabaseConnection firebaseDatabaseClient,
             FirebaseViewModelBuilder firebaseViewModelBuilder)

@@ -12,7 +12,7 @@ using Models = FarmManagement.Models.Plants;
 
 namespace FarmManagement.Firebase.Services.Plants
 {
-    public class PlantShippingActionOnlineService : BasicDataservice<PlantShippingAction, Models.PlantShippingAction>, IPlantShippingActionOnlineService
+    public class PlantShippingActionOnlineService : BasicDataservice<PlantShippingAction, Models.Plants.PlantShippingAction>, IPlantShippingActionOnlineService
     {
         public PlantShippingActionOnlineService(FirebaseDatabaseConnection firebaseDatabaseClient,
             FirebaseViewModelBuilder firebaseViewModelBuilder)

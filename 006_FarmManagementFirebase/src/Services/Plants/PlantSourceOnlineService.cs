@@ -12,7 +12,7 @@ using Models = FarmManagement.Models.Plants;
 
 namespace FarmManagement.Firebase.Services.Plants
 {
-    public class PlantSourceOnlineService : BasicDataservice<PlantSource, Models.PlantSource>, IPlantSourceOnlineService
+    public class PlantSourceOnlineService : BasicDataservice<PlantSource, Models.Plants.PlantSource>, IPlantSourceOnlineService
     {
         public PlantSourceOnlineService(FirebaseDatabaseConnection firebaseDatabaseClient,
             FirebaseViewModelBuilder firebaseViewModelBuilder)

@@ -12,7 +12,7 @@ using Models = FarmManagement.Models.Plants;
 
 namespace FarmManagement.Firebase.Services.Plants
 {
-    public class RelationOnlineService : BasicDataservice<Relation, Models.Relation>, IRelationOnlineService
+    public class RelationOnlineService : BasicDataservice<Relation, Models.Plants.Relation>, IRelationOnlineService
     {
         public RelationOnlineService(FirebaseDatabaseConnection firebaseDatabaseClient,
             FirebaseViewModelBuilder firebaseViewModelBuilder)

@@ -66,7 +66,7 @@ namespace FarmManagement.Firebase.DbModels.Builder.Builders
             {
                 foreach (var item in d.Crops)
                 {
-                    var mappedCrop = await firebaseViewModelBuilder.BuildModel<Firebase.DbModels.Plants.PlantOrderCrop, PlantOrderCropModel>(item);
+                    var mappedCrop = await firebaseViewModelBuilder.BuildViewModel<Firebase.DbModels.Plants.PlantOrderCrop, PlantOrderCropModel>(item);
                     if (mappedCrop != null)
                     {
                         crops.Add(mappedCrop);
