@@ -71,6 +71,19 @@ public class CloudTests : IDisposable
     }
 
     [Fact]
+    public async Task PlantOrderWithCropLinesRoundTrips()
+    {
+        await LoginAdmin();
+        var service = new FarmManagement.Firebase.Services.Plants.PlantOrderOnlineService(Connection(), new FirebaseViewModelBuilder());
+        var crop = new Models.Plants.PlantOrderCrop { Crop = new() { CropId = "crop-1", CropVarietyId = "v-2" }, Amount = 40, Price = 1.5 };
+
+        await service.Save(new Models.Plants.PlantOrder { RelationId = "relation-1", Crops = [crop] });
+
+        var order = Assert.Single(await service.GetChanges(DateTime.Today.AddDays(-1)));
+        Assert.Equal(("crop-1", "v-2", 40), (order.Crops[0].Crop.CropId, order.Crops[0].Crop.CropVarietyId, order.Crops[0].Amount));
+    }
+
+    [Fact]
     public async Task RequestWithTokenNotIssuedBySignInIsUnauthorized()
     {
         await LoginAdmin();
