@@ -15,7 +15,7 @@ namespace FarmManagement.MauiShared
         {
             try
             {
-                var url = apkUrl;
+                var url = Environment.GetEnvironmentVariable("FARMMANAGEMENT_CONNECTIVITY_URL") ?? apkUrl;
 
                 var http = new HttpClient() { BaseAddress = new Uri(url), Timeout = TimeSpan.FromMilliseconds(timeoutMs) };
 
