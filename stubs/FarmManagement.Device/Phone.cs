@@ -94,7 +94,7 @@ public sealed class Phone
             case "show": Show(); return null;
             case "resume": Ui.Invoke(() => { ((IWindow)Window).Resumed(); return 0; }); return null;
             case "stop": Ui.Invoke(() => { ((IWindow)Window).Stopped(); return 0; }); return null;
-            case "online" or "offline": Network.SetOnline(command == "online"); return command;
+            case "online" or "offline": Network.SetOnline(command == "online"); return $"the phone is {command}";
             case "crash": Ui.Dispatch(() => throw new InvalidOperationException("crash typed on the device")); return null;
             case "wait": return Wait(rest);
             default:
