@@ -1,49 +1,16 @@
-using System.Reflection;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Helpers;
-using FarmManagement.Business.Interfaces;
-using FarmManagement.Core;
 using FarmManagement.Models;
-using FarmManagement.Service.Interfaces.Authentication;
-using FarmManagement.Service.Interfaces.CloudDb;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace FarmManagement.Tests;
 
-/// <summary>The business handlers on the local SQLite services, registered as 016 does minus Firebase.</summary>
-public class DataLayerTests
+/// <summary>The business handlers on the local SQLite services, registered as 016 and the app do.</summary>
+public class DataLayerTests : IDisposable
 {
-    /// <summary>Stands in for each online service: these tests stay offline, so any call is a fault.</summary>
-    public class Offline : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? method, object?[]? args) => throw new InvalidOperationException(method?.Name);
-    }
+    private readonly Device device = new();
+    public void Dispose() => device.Dispose();
 
-    private class TempFolder : IAppPreferences
-    {
-        private readonly string folder = Directory.CreateTempSubdirectory("localdb").FullName;
-        public string DataDirectory() => folder;
-    }
-
-    private readonly IServiceProvider services;
-
-    public DataLayerTests()
-    {
-        var collection = new ServiceCollection();
-        LocalDb.Dependencies.RegisterServices(collection);
-        Business.Dependencies.RegisterServices(collection);
-        Core.Dependencies.RegisterServices(collection);
-        Models.Dependencies.RegisterServices(collection);
-        collection.AddSingleton<IAppPreferences>(new TempFolder());
-        var online = typeof(IBasicOnlineService<>).Assembly.GetTypes()
-            .Where(t => t.IsInterface && !t.IsGenericType && t.Namespace!.Contains("CloudDb"))
-            .Append(typeof(IAuthenticationService)).Append(typeof(INetworkState));
-        foreach (var type in online)
-            collection.AddScoped(type, _ => DispatchProxy.Create(type, typeof(Offline)));
-        services = collection.BuildServiceProvider().CreateScope().ServiceProvider;
-    }
-
-    private T Get<T>() where T : notnull => services.GetRequiredService<T>();
+    private T Get<T>() where T : notnull => device.Get<T>();
 
     [Fact]
     public async Task WorkOrderSavedIsReadBackByItsDate()

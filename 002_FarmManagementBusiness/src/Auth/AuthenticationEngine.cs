@@ -194,6 +194,10 @@ namespace FarmManagement.Business.Auth
                     {
                         currentPerson = await CreateNewPersonForAuthResponse(account, response);
                     }
+                    else
+                    {
+                        currentPerson = currentPersonBLResponse.Response;
+                    }
                 }
                 else
                 {

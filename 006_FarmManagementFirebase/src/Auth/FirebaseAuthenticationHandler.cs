@@ -56,7 +56,7 @@ namespace FarmManagement.Firebase.Auth
             try
             {
                 DateTime checkDateTime = new DateTime(applicationViewState.Session.ExpireTicks);
-                if (force || applicationViewState.Session.ExpireTicks == 0 || checkDateTime < DateTime.UtcNow.AddMinutes(-1))
+                if (force || applicationViewState.Session.ExpireTicks == 0 || checkDateTime < DateTime.UtcNow.AddMinutes(1))
                 {
                     string refreshToken = authenticationStore.GetRefreshToken();
                     if (refreshToken != null)
