@@ -9,7 +9,7 @@ namespace FarmManagement.MauiExtensions
         {
             await Application.Current.MainPage.DisplayAlert("Alert", message, "ok");
         }
-        public void Message(string message, MessageDuration duration = MessageDuration.short_duration) 
+        public void Message(string message, MessageDuration duration = MessageDuration.Short) 
         {
             MainThread.BeginInvokeOnMainThread(() =>
             {

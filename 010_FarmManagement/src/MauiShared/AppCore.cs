@@ -100,7 +100,7 @@ namespace FarmManagement.MauiShared
 
             switch (response)
             {
-                case InitializationResponse.missing_configuration:
+                case InitializationResponse.SetupRequired:
                     var setup = Get<SetupPage>();
 
                     setup.OnSetupSuccess += (e, a) =>
@@ -111,7 +111,7 @@ namespace FarmManagement.MauiShared
                     await Instance.SwitchPage(setup);
 
                     break;
-                case InitializationResponse.offline_credentials_missing:
+                case InitializationResponse.Unauthorized:
 
                     var login = Get<LoginPage>();
 
@@ -123,7 +123,7 @@ namespace FarmManagement.MauiShared
                     await Instance.SwitchPage(login);
 
                     break;
-                case InitializationResponse.ok:
+                case InitializationResponse.Ok:
 
                     var main = await Instance.GetMainPage();
 

@@ -4,7 +4,7 @@ namespace FarmManagement.MauiShared
 {
     public static class MauiApplicationExtensions
     {
-        public static void UseTheme(this Application @this, ColorTheme theme)
+        public static void UseTheme(this Application @this, ColorTheme theme = ColorTheme.blue)
         {
             @this.Resources.Clear();
 

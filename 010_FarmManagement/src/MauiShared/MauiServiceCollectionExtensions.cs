@@ -12,13 +12,13 @@ namespace FarmManagement.MauiShared
 {
     public static class MauiServiceCollectionExtensions
     {
-        public static IServiceCollection RegisterPage<P, M>(this IServiceCollection @this, string routePath = null)
+        public static IServiceCollection RegisterPage<P, M>(this IServiceCollection @this, string routeName = null)
             where P: class
             where M : class
         {
-            if (!string.IsNullOrEmpty(routePath))
+            if (!string.IsNullOrEmpty(routeName))
             {
-                Microsoft.Maui.Controls.Routing.RegisterRoute(routePath, typeof(P));
+                Microsoft.Maui.Controls.Routing.RegisterRoute(routeName, typeof(P));
             }
 
             @this.AddScoped<P>();

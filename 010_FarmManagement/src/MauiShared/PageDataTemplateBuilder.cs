@@ -11,7 +11,7 @@ namespace FarmManagement.MauiShared
         /// <param name="tab">Related to the page</param>
         /// <param name="condition">condition</param>
         /// <returns></returns>
-        public static DataTemplate WithCondition<T>(ShellContent tab, bool condition) where T : Page
+        public static DataTemplate WithCondition<T>(this ShellContent tab, bool condition) where T : Page
         {
             if (tab != null)
             {
@@ -50,7 +50,7 @@ namespace FarmManagement.MauiShared
         /// <param name="tab">Related to the page</param>
         /// <param name="condition">condition</param>
         /// <returns></returns>
-        public static DataTemplate WithCondition<T>(ShellSection tab, bool condition) where T : Page
+        public static DataTemplate WithCondition<T>(this ShellSection tab, bool condition) where T : Page
         {
             if (tab != null)
             {
