@@ -11,7 +11,7 @@ public partial class App : Application, IFarmManagementApp
     {
         InitializeComponent();
         AppCore.Init(this, provider);
-        MauiApplicationExtensions.UseTheme(this, ColorTheme.ForestGreenTheme);
+        MauiApplicationExtensions.UseTheme(this, ColorTheme.green);
         FruitApp.ViewModels.ViewColors.resolver = AppCore.Get<FarmManagement.Core.IResourceColors>();
         Core.VersionNumberHelper.VersionAssembly = Assembly.GetExecutingAssembly();
     }

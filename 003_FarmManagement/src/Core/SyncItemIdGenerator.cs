@@ -22,7 +22,7 @@ public static class SyncItemIdGenerator
     /// <summary>
     /// Assigns an ID only when Id is null or empty, so existing IDs are kept.
     /// </summary>
-    public static void EnsureId(Models.CanBeSyncronized item)
+    public static void EnsureId(this Models.CanBeSyncronized item)
     {
         if (string.IsNullOrEmpty(item.Id))
         {

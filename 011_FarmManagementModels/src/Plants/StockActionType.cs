@@ -5,6 +5,7 @@ namespace FarmManagement.Models.Plants
         Add = 0,
         Use = 1,
         Destroy = 2,
-        Ship = 3
+        Ship = 3,
+        ChangeToAnotherStockType = 4
     }
 }

@@ -5,16 +5,12 @@ using System.Threading.Tasks;
 using FarmManagement.AppViewModels;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
-using FarmManagement.Core.Data.Abstract.Configuration;
 using FarmManagement.Core.DotNetExtensions;
-using FarmManagement.Core.Services;
 using FarmManagement.Models;
 using FarmManagement.Models.Core;
 using FarmManagement.Models.Plants;
-using FarmManagement.Services;
 using FarmManagement.PlantsApp.ViewModels;
 using Microsoft.Maui.Controls;
-using Box = FarmManagement.Models.Box;
 #nullable enable
 namespace FarmManagement.Plants.Views.Pages;
 
@@ -73,7 +69,7 @@ public class PlantPlantingViewModel : BasicViewModel
                     var sectors = await harvestSectorHandler.Get(false);
                     if (sectors.Response != null)
                     {
-                        var plantingSectors = sectors.Response.Where(s => s.SectorType == HarvestSectorType.PlantingSector).ToList();
+                        var plantingSectors = sectors.Response.Where(s => s.SectorType == HarvestSectorType.Plants).ToList();
                         Sectors.AddRange(plantingSectors);
                     }
                 }
@@ -85,7 +81,7 @@ public class PlantPlantingViewModel : BasicViewModel
                     Sources.AddRange(data.Response);
                 }
 
-                var response = await stockActionHandler.GetForActiveDate(StockType.Plants);
+                var response = await stockActionHandler.GetForActiveDate(StockType.Plant);
                 TodayData.Clear();
                 foreach (var action in response.Response)
                 {
@@ -149,9 +145,9 @@ public class PlantPlantingViewModel : BasicViewModel
             Date = editTarget.Date,
             PlantSourceId = SelectedSource.Value?.Id,
             ReferenceId = SelectedTarget.Value?.Id,
-            StockType = StockType.Plants,
+            StockType = StockType.Plant,
             ByPersonId = editTarget.ByPersonId,
-            ReferenceType = StockActionReferenceType.HarvestSector,
+            ReferenceType = StockActionReferenceType.Sector,
         };
 
         int amount = 0;

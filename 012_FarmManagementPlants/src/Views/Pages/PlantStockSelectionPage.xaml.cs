@@ -27,6 +27,17 @@ public partial class PlantStockSelectionPage : ContentPage, INavigatedComponent,
         datePicker.Initialize();      
     }
 
+    public static void Go()
+    {
+        Shell.Current.GoToAsync("//" + Path);
+    }
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        Shell.Current.FlyoutIsPresented = false;
+        await ((PlantStockSelectionPageViewModel)BindingContext).Initialize();
+    }
+
     private void DatePicker_DaySelected(object? sender, DateTime e)
     {        
         plantPlantingViewModel.Initialize();

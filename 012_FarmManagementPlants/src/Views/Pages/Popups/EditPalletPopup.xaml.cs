@@ -17,7 +17,7 @@ public partial class EditPalletPopup : AwaitablePopupPage
     {
     }
 
-    public async Task Initialize(OrderPallet pallet)
+    public async Task Initialize(OrderPallet pallet = null)
     {
         await model.Initialize(pallet);
     }
@@ -46,5 +46,15 @@ public partial class EditPalletPopup : AwaitablePopupPage
     private void apply_plants_clicked(object sender, EventArgs e)
     {
         model.ApplyEditToPallet();
+    }
+
+    private async void Calculate_clicked(object sender, EventArgs e)
+    {
+        model.CalulcateAmountFromTray();
+    }
+
+    private async void Apply_edit_clicked(object sender, EventArgs e)
+    {
+        await model.ApplyEditToPallet();
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FarmManagement.Business.Business;
 using FarmManagement.Business.Data.Plants;
 using FarmManagement.Business.Model;
 using FarmManagement.Core.DotNetExtensions;
@@ -80,7 +79,7 @@ public class EditPalletPopupViewModel : BasicViewModel
                 IEnumerable<string> sourceIdsByCrop = src.Response.Where(s => s.CropVarietyId == varietyId).Select(s => s.Id).Distinct();
                 foreach (string sourceId in sourceIdsByCrop)
                 {
-                    foreach (StockAction action in (await stockActionHandler.GetBySourceId(sourceId, FarmManagement.Models.Plants.StockType.Seedlings)).Response)
+                    foreach (StockAction action in (await stockActionHandler.GetBySourceId(sourceId, FarmManagement.Models.Plants.StockType.Sprout)).Response)
                     {
                         PlantStockViewModel stockViewModel = await viewModelBuilder.BuildViewModel<PlantStockViewModel, StockAction>(action);
                         AvailableStock.Add(stockViewModel);
@@ -189,11 +188,11 @@ public class EditPalletPopupViewModel : BasicViewModel
                 Amount = amount,
                 Action = StockActionType.ChangeToAnotherStockType,
                 ReferenceId = Result.Id,
-                ReferenceType = FarmManagement.Models.Plants.StockActionReferenceType.Order_pallet,
+                ReferenceType = FarmManagement.Models.Plants.StockActionReferenceType.Pallet,
                 PlantSourceId = SelectedStock.Value.PlantSourceId,
                 Date = DateTime.Now,
                 ByPersonId = applicationViewState.CurrentUser.PersonId,
-                StockType = FarmManagement.Models.Plants.StockType.Seedlings
+                StockType = FarmManagement.Models.Plants.StockType.Sprout
             };
 
             PalletStock.Add(action);

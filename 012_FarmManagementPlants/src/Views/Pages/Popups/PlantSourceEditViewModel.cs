@@ -1,6 +1,7 @@
 using FarmManagement.AppViewModels;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
+using FarmManagement.Business.Model;
 using FarmManagement.Core.DotNetExtensions;
 using FarmManagement.Core.ViewBuilder;
 using FarmManagement.Models;
@@ -90,7 +91,7 @@ public class PlantSourceEditViewModel : BasicViewModel
     {
         if (!allSources.Any())
         {
-            DataResponse<IEnumerable<PlantSource?>>? allSOurcesResponse = await plantSourceHandler.Get();
+            BusinessLayerResponse<IEnumerable<PlantSource?>>? allSOurcesResponse = await plantSourceHandler.Get();
             IEnumerable<PlantSource> allSourcesIt = allSOurcesResponse.Response;
 
             if (allSourcesIt != null)
@@ -105,7 +106,7 @@ public class PlantSourceEditViewModel : BasicViewModel
         }
 
         editItem = plantSource;
-        DataResponse<IEnumerable<Relation?>>? relations = await relationHandler.Get();
+        BusinessLayerResponse<IEnumerable<Relation?>>? relations = await relationHandler.Get();
         IEnumerable<Relation> relationsIt = relations.Response;
         if (relationsIt != null)
         {
@@ -115,7 +116,7 @@ public class PlantSourceEditViewModel : BasicViewModel
             SelectedRelation.Value = relationsIt.FirstOrDefault(r => r.Id == plantSource.OriginRelationId);
         }
 
-        DataResponse<IEnumerable<CropType?>>? crops = await cropHandler.Get();
+        BusinessLayerResponse<IEnumerable<CropType?>>? crops = await cropHandler.Get();
         IEnumerable<CropType> cropsIt = crops.Response;
 
         if (cropsIt != null)

@@ -50,10 +50,10 @@ public partial class PlantAmountCalculator : ContentView
     {
         if (!Trays.Any())
         {
-            var response = await boxHandler.Get(forceNewData: false);
+            var response = await boxHandler.Get(includeDeleted: false);
             if (response.Response != null)
             {
-                Trays.AddRange(response.Response.Where(b => b.UsedFor == BoxUsageType.Plant));
+                Trays.AddRange(response.Response.Where(b => b.UsedFor == BoxUsageType.Plants));
                 Trays.Add(new BoxType() { Amount = 103, Name = "Plant tray" });
 
                 if (!Trays.Any())

@@ -12,27 +12,6 @@ using FarmManagement.PlantsApp.ViewModels.Builders;
 
 namespace FarmManagement.Plants.Views.Pages;
 
-public partial class PlantStockSelectionPage : ContentPage
-{
-    public PlantStockSelectionPage(PlantStockSelectionPageViewModel vm)
-    {
-        InitializeComponent();
-
-        BindingContext = vm;
-    }
-    public static void Go()
-    {
-        Shell.Current.GoToAsync("//plants-stock");
-    }
-    protected override async void OnAppearing()
-    {
-        base.OnAppearing();
-        await Shell.Current.CloseMenu();
-        await ((PlantStockSelectionPageViewModel)BindingContext).Initialize();
-    }
-
-}
-
 public class PlantStockSelectionPageViewModel : BasicViewModel
 {
     private bool loadRequestedWhileBusy;
@@ -82,8 +61,8 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
         if (SelectedSource.Value == null)
             return;
 
-        var yieldsData = await stockActionHandler.GetBySourceId(SelectedSource.Value.Id, StockType.Yield);
-        var storesData = await stockActionHandler.GetBySourceId(SelectedSource.Value.Id, StockType.Store);
+        var yieldsData = await stockActionHandler.GetBySourceId(SelectedSource.Value.Id, StockType.Plant);
+        var storesData = await stockActionHandler.GetBySourceId(SelectedSource.Value.Id, StockType.Sprout);
         
         if (yieldsData.Response.Any())
         {            
@@ -129,7 +108,7 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
                     Sources.AddRange(data.Response);
                 }
 
-                var stockData = await stockActionHandler.GetForActiveDate(StockType.Store);
+                var stockData = await stockActionHandler.GetForActiveDate(StockType.Sprout);
                 
                 TodayData.Clear();
                 foreach (var item in stockData.Response)
@@ -173,7 +152,7 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
             Date = editItem.Date,
             PlantSourceId = SelectedSource.Value?.Id,
             ByPersonId = editItem.ByPersonId,
-            StockType = StockType.Store
+            StockType = StockType.Sprout
         };
 
         int.TryParse(Amount.Value, out int amount);
