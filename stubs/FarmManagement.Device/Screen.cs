@@ -118,7 +118,7 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
     IEnumerable<Element> Realize(Element list, IEnumerable source, DataTemplate template)
     {
         var made = realized.GetOrCreateValue(list);
-        var grouped = list is ItemsView { } iv && iv is GroupableItemsView { IsGrouped: true } || list is ListView { IsGroupingEnabled: true };
+        var grouped = list is GroupableItemsView { IsGrouped: true } || list is ListView { IsGroupingEnabled: true };
         foreach (var item in source ?? Array.Empty<object>())
         {
             if (grouped) yield return new Label { Text = item?.ToString() };
