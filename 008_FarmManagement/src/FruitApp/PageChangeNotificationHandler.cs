@@ -16,7 +16,7 @@ public class PageChangeNotificationHandler: IPageChangeNotificationHandler
     {
         if (Shell.Current != null)
         {
-            var page = Shell.Current.CurrentPage as Views.Pages.Work.MyWorkPage;
+            var page = Shell.Current.CurrentPage as FarmManagement.Views.Pages.Work.MyWorkPage;
             page?.CheckForChanges(ids);
         }
     }

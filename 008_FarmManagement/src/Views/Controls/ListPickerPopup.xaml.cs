@@ -1,7 +1,6 @@
 using CommunityToolkit.Maui.Behaviors;
 using FarmManagement.AppViewModels;
 using FarmManagement.Core.Language;
-using FarmManagement.Dependencies.Users;
 using FarmManagement.FruitApp.ViewModels;
 using FarmManagement.Models;
 using FarmManagement.MauiShared.Extensions;

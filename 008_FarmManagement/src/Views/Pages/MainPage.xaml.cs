@@ -8,7 +8,6 @@ using FarmManagement.Service.Interfaces;
 using Microsoft.Maui.Media;
 using Microsoft.Extensions.DependencyInjection;
 using FarmManagement.AppViewModels;
-using FarmManagement.ViewModels;
 
 namespace FarmManagement.Views.Pages;
 

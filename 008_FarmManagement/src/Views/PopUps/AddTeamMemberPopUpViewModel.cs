@@ -1,11 +1,8 @@
 using FarmManagement.AppViewModels;
 using FarmManagement.Business.Data;
-using FarmManagement.Business.Extensions;
 using FarmManagement.Business.Interfaces;
-using FarmManagement.Business.Requests;
 using FarmManagement.Models;
 using FarmManagement.Models.Core;
-using FarmManagement.Models.Enums;
 
 namespace FarmManagement.Views.PopUps;
 

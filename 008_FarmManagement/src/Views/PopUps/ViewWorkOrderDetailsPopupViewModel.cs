@@ -166,7 +166,7 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
         Quality = editPayload.EditItem.Item.SectorFeedback?.Quality.ToString();
         // Feedback counts as given only when it exists and its quality is something other than
         // NoFeedback.
-        HasFeedback = editPayload.EditItem.Item.SectorFeedback!=null && editPayload.EditItem.Item.SectorFeedback.Quality!=ScaleScore.NoFeedback;
+        HasFeedback = editPayload.EditItem.Item.SectorFeedback!=null && editPayload.EditItem.Item.SectorFeedback.Quality!=ScaleScore.None;
         Workers.Clear();
         var response = await workOrderPersonHandler.GetByWorkOrder(editPayload.EditItem.Item.Id);
         var returnlist = new List<WorkOrderDetailsPersonViewModel>();

@@ -3,14 +3,11 @@ using System.Timers;
 using CommunityToolkit.Maui.Core.Extensions;
 using FarmManagement.Business;
 using FarmManagement.Business.Data;
-using FarmManagement.Business.Factory;
 using FarmManagement.Business.Interfaces;
 using FarmManagement.Business.Model;
-using FarmManagement.Business.Enums;
 using FarmManagement.Business.Helpers;
 using FarmManagement.Core;
 using FarmManagement.Core.DotNetExtensions;
-using FarmManagement.Core.Extentions;
 using FarmManagement.Core.Language;
 using FarmManagement.FruitApp.ViewModels.Helper;
 using FarmManagement.Models;
@@ -1094,7 +1091,7 @@ namespace FarmManagement.Views.Pages.Work
                 registration.WorkOrderId = CurrentWorkOrder.Id;
                 // The view and statistics change only when the save succeeds, but the upload
                 // starts in either case.
-                BusinessLayerResponse<Registration> saveResult = await workOrderProcessor.Process(registration, true);
+                BusinessLayerResponse<bool> saveResult = await workOrderProcessor.Process(registration, true);
 
 
                 if (saveResult.Success == true)
@@ -1348,7 +1345,7 @@ namespace FarmManagement.Views.Pages.Work
             popup = popupHandler.CreatePopup<WorkRegistrationPopUp>();
 
             popup.Model.Title = btnModel.Name;
-            popup.Model.RegistrationTypeAllowsComma = CurrentWorkOrder.RegistrationType == RegistrationType.KG;
+            popup.Model.RegistrationTypeAllowsComma = CurrentWorkOrder.RegistrationType == RegistrationType.Kilogram;
             popup.Model.AmountIndicatorLabel = RegistrationTypeLabelHelper.RegistrationTypeLabel(CurrentWorkOrder.RegistrationType);
 
             var result = await popup.ShowAsync<Registration>();

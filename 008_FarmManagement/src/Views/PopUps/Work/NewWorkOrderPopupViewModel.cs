@@ -143,7 +143,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         BoxId = boxId;
         CropId = cropId;
         CropVarietyId = cropVarietyId;
-        UISelectedRegistrationType.Value = RegistrationTypeLabelHelper.RegistrationTypeName(registrationType ?? RegistrationType.Normal);
+        UISelectedRegistrationType.Value = RegistrationTypeLabelHelper.RegistrationTypeName(registrationType ?? RegistrationType.Amount);
 
         // The three loads run concurrently; LoadSectors usually sees no location yet, so sectors
         // are filled later through ReloadSections once a location is picked.

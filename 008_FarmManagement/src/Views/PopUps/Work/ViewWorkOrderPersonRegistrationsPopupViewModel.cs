@@ -223,7 +223,7 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
                 // The order being viewed is never offered as a move target.
                 if (order.Id == this.workOrderId) continue;
 
-                var harvestOrder = await this.harvestOrderHandler.Get(order.HarvestOrderId);
+                var harvestOrder = await harvestOrderHandler.Get(order.HarvestOrderId);
                 // Only orders whose harvest order has the same registration type as the first
                 // shown record are offered.
                 if (harvestOrder.Response.RegistrationType != currentHarvestOrder.Response.RegistrationType)
@@ -244,12 +244,12 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
         var workorder = await workOrderHandler.Get(targetWorkorderId);
         if (workorder.Response != null)
         {
-            var targetPersonWorkOrders = (await this.workOrderPersonHandler.GetByWorkOrder(targetWorkorderId)).Response.ToList();
-            var harvestOrder = await this.harvestOrderHandler.Get(workorder.Response.HarvestOrderId);
+            var targetPersonWorkOrders = (await workOrderPersonHandler.GetByWorkOrder(targetWorkorderId)).Response.ToList();
+            var harvestOrder = await harvestOrderHandler.Get(workorder.Response.HarvestOrderId);
             if (harvestOrder.Response != null)
             {
                 var selection = this.Registrations.Where(r => r.Selected).ToList();
-                var sourcePersonWorkOrders = await this.workOrderPersonHandler.GetByWorkOrder(selection.First().Item.WorkOrderId);
+                var sourcePersonWorkOrders = await workOrderPersonHandler.GetByWorkOrder(selection.First().Item.WorkOrderId);
                 foreach (var r in selection)
                 {
                     var sourcePersonWork = sourcePersonWorkOrders.Response.FirstOrDefault(w => w.Id == r.Item.PersonWorkOrderId);
@@ -271,7 +271,7 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
                         targetPersonWorkOrders.Add(targetPersonWork);
                         // The new target person order is saved right away rather than collected
                         // with the other changes.
-                        await this.workOrderPersonHandler.Save(targetPersonWork, false);
+                        await workOrderPersonHandler.Save(targetPersonWork, false);
                     }
 
                     r.Item.PersonWorkOrderId = targetPersonWork.Id;
@@ -345,7 +345,7 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
             WorkOrderId = workOrder.Id
         };
 
-        var popup = this.popupHandler.CreatePopup<WorkEditRegistrationPopUp>();
+        var popup = popupHandler.CreatePopup<WorkEditRegistrationPopUp>();
         popup.Model.SetRegistration(reg);
         var registrationEdit = await popup.ShowAsync<Registration>();
         if (registrationEdit != null)

@@ -75,7 +75,7 @@ public class WorkEditRegistrationPopUpViewModel : BasicViewModel
         Time = ctx.Time;
         // This is set after Amount, so the AllowsComma computed by that assignment still uses the
         // previous entry's type until Amount changes again.
-        RegistrationTypeAllowsComma = (ctx.RegistrationType == RegistrationType.Hours);
+        RegistrationTypeAllowsComma = (ctx.RegistrationType == RegistrationType.Kilogram);
     }
 
     bool amountEntered;

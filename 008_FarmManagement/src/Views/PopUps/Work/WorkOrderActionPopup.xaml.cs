@@ -116,7 +116,7 @@ public partial class WorkOrderActionPopup : AwaitablePopupPage
     {
         // Reads isFavourite as set on Appearing, so the result is the opposite of the current
         // state.
-        Close(isFavourite ? WorkOrderActionPopupResponse.RemoveFavourite : WorkOrderActionPopupResponse.SetFavourite);
+        Close(isFavourite ? WorkOrderActionPopupResponse.RemoveFavourite : WorkOrderActionPopupResponse.MarkFavourite);
     }
 
     private void ChangeSector_Clicked(object sender, EventArgs e)

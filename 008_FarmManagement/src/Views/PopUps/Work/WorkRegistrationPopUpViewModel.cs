@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using FarmManagement.AppViewModels;
 using FarmManagement.Core;
-using FarmManagement.Core.Records;
 using FarmManagement.Models;
 using FarmManagement.Service.Interfaces.CloudDb;
 
