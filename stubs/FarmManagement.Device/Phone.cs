@@ -1,7 +1,12 @@
 // Stands in for the phone: MAUI's platform side (UI thread, storage, dialogs, toasts, network) and
 // the person holding it, who reads the screen as text and types commands, one per line.
 using System.Diagnostics;
+using System.Reflection;
+using Android.Content;
+using Android.Runtime;
 using Microsoft.Maui.Dispatching;
+using Mopups.Pages;
+using Mopups.Services;
 
 namespace FarmManagement.Device;
 
@@ -30,6 +35,48 @@ public sealed class Phone
         Network.SetOnline(Environment.GetEnvironmentVariable(OfflineSetting) is not ("1" or "true"));
         Screen = new Screen(popups, closePopup, page => Dialogs?.Attach(page));
         Console.WriteLine($"device: {app}, folder {storage.AppDataDirectory}, {(Network.Online ? "online" : "offline")}");
+    }
+
+    public static readonly Dictionary<string, string> Apps = new() { ["fruit"] = "FarmManagement.FruitApp", ["plants"] = "FarmManagement.PlantsApp" };
+
+    // Starts the app as Android does (its MainApplication, then MainActivity.OnStart with the start
+    // link as the intent's data) and opens its window. What the UI thread does not catch goes to the
+    // app's handler; unhandled there, the app dies (crashed).
+    public static Phone Start(string app, string link, Action<Exception> crashed = null)
+    {
+        var phone = new Phone(app, () => MopupService.Instance.PopupStack, popup => MopupService.Instance.RemovePageAsync((PopupPage)popup));
+        phone.Ui.Unhandled = e =>
+        {
+            if (AndroidEnvironment.RaiseThrowable(e)) return;
+            Console.WriteLine($"! the app crashed: {e}");
+            (crashed ?? (_ => Environment.Exit(1)))(e);
+        };
+        // The apps are loaded by name, as the phone starts an installed package.
+        var types = Assembly.Load(Apps[app]).GetTypes();
+        var application = phone.Ui.Invoke(() =>
+        {
+            var application = (MauiApplication)Activator.CreateInstance(types.Single(t => t.IsSubclassOf(typeof(MauiApplication))),
+                IntPtr.Zero, JniHandleOwnership.DoNotTransfer)!;
+            application.OnCreate();
+            var activity = (Android.App.Activity)Activator.CreateInstance(types.Single(t => t.IsSubclassOf(typeof(Android.App.Activity))))!;
+            activity.Intent = new Intent { DataString = link };
+            activity.PerformStart();
+            return application;
+        });
+        MopupService.Instance.Pushed += phone.PopupsChanged;
+        MopupService.Instance.Popped += phone.PopupsChanged;
+        phone.Open(application.Application, application.Services);
+        return phone;
+    }
+
+    void PopupsChanged(object sender, EventArgs e) => Shown();
+
+    // Stops showing this phone's popups (another phone starts in the same process).
+    public void Close()
+    {
+        MopupService.Instance.Pushed -= PopupsChanged;
+        MopupService.Instance.Popped -= PopupsChanged;
+        Network.SetOnline(false);
     }
 
     // Opens the app's window as the platform does, which starts the app.

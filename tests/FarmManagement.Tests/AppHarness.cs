@@ -1,0 +1,78 @@
+using System.Reflection;
+using FarmManagement.Core;
+using FarmManagement.Device;
+using FarmManagement.MauiShared;
+using Microsoft.Maui.Controls;
+
+namespace FarmManagement.Tests;
+
+/// <summary>
+/// The Fruit or Plants app started in-process as the device program starts it, on a temporary phone
+/// folder inside a temporary cloud folder with the seed. App tests share process-wide statics: collection "Cloud".
+/// </summary>
+public sealed class AppHarness : IDisposable
+{
+    public readonly Cloud Cloud = new();
+    public readonly List<Exception> Crashes = [];
+    private readonly StringWriter printed = new();
+    private readonly TextWriter output, console = Console.Out;
+    private int seen;
+
+    public Phone Phone { get; private set; } = null!;
+
+    public AppHarness(string app, string? link = null)
+    {
+        Environment.SetEnvironmentVariable(Phone.FolderSetting, Path.Combine(Cloud.Folder, "phone"));
+        Console.SetOut(output = TextWriter.Synchronized(printed));
+        Start(app, link);
+    }
+
+    /// <summary>Starts the app (again, on the same folders: quit first), as a new process on the phone would.</summary>
+    public AppHarness Start(string app, string? link = null)
+    {
+        Quit();
+        EnvironmentSettings.DbName = null;
+        EnvironmentSettings.DisableUploadSync = false;
+        typeof(Routing).GetMethod("Clear", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
+        Phone = Phone.Start(app, link, Crashes.Add);
+        return this;
+    }
+
+    /// <summary>Runs typed commands, one a line as on the device program's input; returns what the phone printed since the last run (or the start).</summary>
+    public string Run(params string[] commands)
+    {
+        Phone.Run(new StringReader(string.Join("\n", commands)));
+        lock (output)
+        {
+            var all = printed.GetStringBuilder();
+            var text = all.ToString(seen, all.Length - seen);
+            seen = all.Length;
+            return text;
+        }
+    }
+
+    /// <summary>The screen as text now.</summary>
+    public string Screen => Phone.Ui.Invoke(Phone.Screen.Render);
+
+    /// <summary>A service from the app's current scope, as its pages get them.</summary>
+    public T Get<T>() => Phone.Ui.Invoke(AppCore.Get<T>);
+
+    /// <summary>Setup with the seeded company, then login (from a fresh start).</summary>
+    public string SignIn(string user = "admin@demofarm.example", string password = "admin1234") => Run(
+        "wait Setup_Button", "type Setup_CompanyId demofarm", "type Setup_CompanyToken demofarm-token", "tap Setup_Button",
+        "wait Login_Button", $"type Login_UserName {user}", $"type Login_Password {password}", "tap Login_Button", "wait signoutButton");
+
+    private void Quit()
+    {
+        if (Phone == null) return;
+        Phone.Ui.Invoke(() => { AppCore.Reset(); return 0; });
+        Phone.Close();
+    }
+
+    public void Dispose()
+    {
+        Quit();
+        Console.SetOut(console);
+        Cloud.Dispose();
+    }
+}

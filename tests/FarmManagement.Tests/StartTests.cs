@@ -1,0 +1,88 @@
+using FarmManagement.Business.Data;
+using FarmManagement.Core;
+using FarmManagement.Models.Core;
+
+namespace FarmManagement.Tests;
+
+/// <summary>Start, setup, login, shell by role, sign-out, start link and crash logging, as the device program runs them.</summary>
+[Collection("Cloud")]
+public class StartTests
+{
+    [Fact]
+    public void Fruit_starts_on_setup_refuses_a_wrong_token_and_starts_again_on_login()
+    {
+        using var app = new AppHarness("fruit");
+        Assert.Contains("== LoadingPage", app.Run("wait Setup_Button"));
+        app.Run("type Setup_CompanyId demofarm", "type Setup_CompanyToken wrong", "tap Setup_Button");
+        Assert.Contains("#Setup_Message \"Error\"", app.Screen);
+        app.Run("type Setup_CompanyToken demofarm-token", "tap Setup_Button", "wait Login_Button");
+        Assert.Contains("LoginPage", app.Start("fruit").Run("wait Login_Button"));
+    }
+
+    [Fact]
+    public void Plants_starts_on_setup_then_login()
+    {
+        using var app = new AppHarness("plants");
+        Assert.Contains("== SetupPage", app.Run("wait Setup_Button"));
+        app.Run("type Setup_CompanyId demofarm", "type Setup_CompanyToken demofarm-token", "tap Setup_Button", "wait Login_Button");
+        Assert.Contains("== LoginPage", app.Screen);
+    }
+
+    [Fact]
+    public void Login_refuses_an_empty_field_and_a_wrong_password()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn("", "admin1234");
+        Assert.Contains("#Login_Message \"EMAIL_NOT_FOUND\"", app.Screen);
+        app.Run("type Login_UserName admin@demofarm.example", "type Login_Password wrong", "tap Login_Button");
+        Assert.Contains("#Login_Message \"INVALID_PASSWORD\"", app.Screen);
+        app.Run("type Login_Password admin1234", "tap Login_Button", "wait signoutButton");
+        Assert.Equal("admin@demofarm.example", app.Get<ApplicationViewState>().CurrentUser.Email);
+    }
+
+    [Theory]
+    [InlineData("fruit", "admin@demofarm.example", "admin1234", true)]
+    [InlineData("fruit", "office@demofarm.example", "office1234", false)]
+    [InlineData("plants", "admin@demofarm.example", "admin1234", true)]
+    [InlineData("plants", "office@demofarm.example", "office1234", false)]
+    public void Shell_shows_the_field_tabs_to_team_leaders_only(string appName, string user, string password, bool fieldTabs)
+    {
+        using var app = new AppHarness(appName);
+        app.SignIn(user, password);
+        var tabs = app.Screen.Split('\n').FirstOrDefault(l => l.Contains("tabs:")) ?? "";
+        Assert.Equal(fieldTabs, tabs.Contains(appName == "fruit" ? "Work" : "Planting"));
+    }
+
+    [Fact]
+    public void Sign_out_asks_and_keeps_the_tenant()
+    {
+        using var app = new AppHarness("plants");
+        app.SignIn();
+        app.Run("tap signoutButton", "tap No");
+        Assert.Contains("#signoutButton", app.Screen);
+        app.Run("tap signoutButton", "tap Yes", "wait Login_Button");
+        Assert.Contains("== LoginPage", app.Screen);
+        Assert.Null(app.Get<ApplicationViewState>().Session.AuthToken);
+        Assert.Equal("demofarm-api-key", app.Get<ApplicationViewState>().Session.TenantApiKey);
+    }
+
+    [Theory]
+    [InlineData("dbname=test.db&disableSync=1", "test.db")]
+    [InlineData("dbname=../test.db", "FarmManagement.db3")]
+    public void Start_link_names_the_database_file_and_turns_sync_off(string link, string dbFile)
+    {
+        using var app = new AppHarness("fruit", link);
+        app.Run("wait Setup_Button");
+        Assert.Equal([dbFile], Directory.GetFiles(Path.Combine(app.Cloud.Folder, "phone"), "*.*db*", SearchOption.AllDirectories).Select(Path.GetFileName));
+        Assert.Equal(link.Contains("disableSync"), EnvironmentSettings.DisableUploadSync);
+    }
+
+    [Fact]
+    public void Crash_is_logged_and_shown()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        Assert.Contains("error has been logged", app.Run("crash", "wait error has been logged"));
+        Assert.Empty(app.Crashes);
+    }
+}
