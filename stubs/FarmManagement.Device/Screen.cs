@@ -105,9 +105,9 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
             case ItemsView list:
                 var items = Realize(list, list.ItemsSource, list.ItemTemplate).ToList();
                 if (items.Count == 0 && list.EmptyView != null)
-                    return list.EmptyView is View v ? [v] : [new Label { Text = list.EmptyView.ToString() }];
-                return items;
-            case ListView list: return Realize(list, list.ItemsSource, list.ItemTemplate);
+                    items = list.EmptyView is View v ? [v] : [new Label { Text = list.EmptyView.ToString() }];
+                return list is StructuredItemsView s ? [.. Part(s, s.Header, s.HeaderTemplate), .. items, .. Part(s, s.Footer, s.FooterTemplate)] : items;
+            case ListView list: return [.. Part(list, list.Header, list.HeaderTemplate), .. Realize(list, list.ItemsSource, list.ItemTemplate), .. Part(list, list.Footer, list.FooterTemplate)];
             case TableView table: return table.Root.SelectMany(section => section.Prepend<Element>(new Label { Text = section.Title }));
             case ViewCell cell: return cell.View == null ? [] : [cell.View];
             default: return ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
@@ -136,6 +136,21 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
                 yield return view;
             }
         }
+    }
+
+    // A list's header or footer: its view, else made from its template (kept), else its text.
+    IEnumerable<Element> Part(Element list, object part, DataTemplate template)
+    {
+        var made = realized.GetOrCreateValue(list);
+        var view = part as Element;
+        if (view == null && template != null && !made.TryGetValue(template, out view))
+        {
+            made[template] = view = template.CreateContent() as Element;
+            if (part != null) view.BindingContext = part;
+        }
+        if (view == null) return part == null ? [] : [new Label { Text = part.ToString() }];
+        view.Parent ??= list;
+        return [view];
     }
 
     string Describe(Element e)

@@ -144,6 +144,7 @@ namespace FarmManagement.Plants.Views.Pages
 				if (!EnvironmentSettings.DisableUploadSync)
 				{
 					IsFirstLoad = false;
+					IsLoaded = true;
 
 					if (applicationViewState.ShouldDoFullDataSync())
 						await DoFullSync();

@@ -114,6 +114,7 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
                 foreach (var item in stockData.Response)
                 {
                     var viewModel = await viewModelBuilder.BuildViewModel<StockActionViewModel, StockAction>(item);
+                    viewModel.PlantSourceName = Sources.FirstOrDefault(s => s.Id == item.PlantSourceId)?.Name;
                     TodayData.Add(viewModel);
                 }
 
