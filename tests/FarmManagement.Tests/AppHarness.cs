@@ -1,8 +1,10 @@
 using System.Reflection;
+using Android.Runtime;
 using FarmManagement.Core;
 using FarmManagement.Device;
 using FarmManagement.MauiShared;
 using Microsoft.Maui.Controls;
+using Mopups.Services;
 
 namespace FarmManagement.Tests;
 
@@ -67,6 +69,9 @@ public sealed class AppHarness : IDisposable
         if (Phone == null) return;
         Phone.Ui.Invoke(() => { AppCore.Reset(); return 0; });
         Phone.Close();
+        // What a new process on the phone starts without: the popup stack and the crash handlers.
+        MopupService.Instance = new PopupNavigation();
+        typeof(AndroidEnvironment).GetField(nameof(AndroidEnvironment.UnhandledExceptionRaiser), BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, null);
     }
 
     public void Dispose()

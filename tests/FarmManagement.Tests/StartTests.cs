@@ -1,5 +1,6 @@
 using FarmManagement.Business.Data;
 using FarmManagement.Core;
+using FarmManagement.Models;
 using FarmManagement.Models.Core;
 
 namespace FarmManagement.Tests;
@@ -49,8 +50,9 @@ public class StartTests
     {
         using var app = new AppHarness(appName);
         app.SignIn(user, password);
-        var tabs = app.Screen.Split('\n').FirstOrDefault(l => l.Contains("tabs:")) ?? "";
-        Assert.Equal(fieldTabs, tabs.Contains(appName == "fruit" ? "Work" : "Planting"));
+        var screen = app.Screen;
+        Assert.Contains("#signoutButton", screen);
+        Assert.Equal(fieldTabs, screen.Contains(appName == "fruit" ? "#tabWork" : "Planting"));
     }
 
     [Fact]
@@ -78,11 +80,29 @@ public class StartTests
     }
 
     [Fact]
-    public void Crash_is_logged_and_shown()
+    public async Task Resume_reloads_my_work()
     {
         using var app = new AppHarness("fruit");
         app.SignIn();
-        Assert.Contains("error has been logged", app.Run("crash", "wait error has been logged"));
+        app.Run("tap tabWork", "wait Date_Next");
+        var location = new HarvestLocation { Name = "Test field" };
+        await app.Get<HarvestLocationHandler>().Save(location);
+        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
+        await app.Get<HarvestSectorHandler>().Save(sector);
+        var me = app.Get<ApplicationViewState>().CurrentUser;
+        await app.Get<WorkOrderHandler>().Save(new WorkOrder { Date = DateTime.Today, Created = DateTime.Now, Open = true, AssignedLeaderId = me.Id, AssignedLeaderPersonId = me.PersonId, SectorId = sector.Id });
+        Assert.DoesNotContain("T7", app.Run("stop"));
+        app.Run("resume", "wait T7");
+        Assert.Contains("T7", app.Screen);
+    }
+
+    [Fact]
+    public async Task Crash_is_logged_and_shown()
+    {
+        using var app = new AppHarness("fruit", "disableSync=1");
+        app.SignIn();
+        Assert.Contains("[alert] crash typed on the device: error has been logged", app.Run("crash", "wait error has been logged"));
         Assert.Empty(app.Crashes);
+        Assert.Contains(await app.Get<ErrorLogHandler>().GetUnSynchronized(), e => e.Message == "crash typed on the device");
     }
 }
