@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FarmManagement.Business.Data;
+using FarmManagement.Core;
 
 namespace FarmManagement.Plants.Views.Pages.Popups;
 
@@ -54,6 +55,7 @@ public class OrderPaymentPopupViewModel : BasicViewModel
     internal void New()
     {
         var payment = new PaymentViewModel();
+        payment.EnsureId();
         payment.Date.Value = DateTime.Now;
         payment.Editing.Value = true;
         this.Payments.Add(payment);
@@ -72,6 +74,7 @@ public class OrderPaymentPopupViewModel : BasicViewModel
     internal async void Delete(PaymentViewModel ctx)
     {
         this.order.OrderPayments.Remove(ctx);
+        this.Payments.Remove(ctx);
         Payment toDelete = this.order.Payments.FirstOrDefault(p => p.Id == ctx.Id);
         var newAdjustments = this.order.Payments.ToList();
         newAdjustments.Remove(toDelete);
