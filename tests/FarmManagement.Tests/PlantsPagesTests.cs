@@ -1,0 +1,68 @@
+using FarmManagement.Business.Data.Plants;
+using FarmManagement.Models.Core;
+using FarmManagement.Models.Plants;
+
+namespace FarmManagement.Tests;
+
+/// <summary>The Plants app's planting, selection, amount calculator and shipping pages on the seeded tenant.</summary>
+[Collection("Cloud")]
+public class PlantsPagesTests
+{
+    private static AppHarness SignedIn()
+    {
+        var app = new AppHarness("plants");
+        app.SignIn();
+        for (var i = 0; i < 300 && app.Get<ApplicationViewState>().Session.DataSychronizedTime == DateTime.MinValue; i++)
+            Thread.Sleep(100); // the home page's first sync brings the seeded sources, sectors, trays and pallet
+        return app;
+    }
+
+    private static string[] Plant(string amount) =>
+        ["tap Planting", "tap +", "pick Plant_src Mother block 1", $"type Plant_amount {amount}", "pick Plant_sector Planting 2", "tap Save", "wait Ada Admin"];
+
+    private static async Task<List<StockAction>> Actions(AppHarness app, StockType type) =>
+        (await app.Get<StockActionHandler>().GetForActiveDate(type)).Response.ToList();
+
+    [Fact]
+    public async Task A_saved_planting_row_is_a_stock_action_of_its_sector_and_amount()
+    {
+        using var app = SignedIn();
+        app.Run(Plant("120"));
+
+        var action = Assert.Single(await Actions(app, StockType.Plant));
+        Assert.Equal(("-PlantSector0000002", 120, "-PlantSource00000001"), (action.ReferenceId, action.Amount, action.PlantSourceId));
+    }
+
+    [Fact]
+    public async Task Storing_more_than_is_available_is_saved_and_leaves_the_source_below_zero()
+    {
+        using var app = SignedIn();
+        app.Run(Plant("100"));
+        app.Run("tap Selection", "tap +", "pick Plant_src Mother block 1", "wait \"100\"", "type Plant_amount 150", "tap Save", "wait - Mother block 1");
+
+        Assert.Equal(150, Assert.Single(await Actions(app, StockType.Sprout)).Amount);
+        app.Run("tap +", "pick Plant_src Mother block 1", "wait \"-50\"");
+        Assert.Contains("Label \"-50\"", app.Screen);
+    }
+
+    [Fact]
+    public void The_calculator_gives_the_trays_times_their_count()
+    {
+        using var app = SignedIn();
+        app.Run("tap Planting", "tap +", "tap openCalculatorButton", "pick Tray Tray 54", "type Plant_tray_amount 3", "tap Apply");
+
+        Assert.Contains("#Plant_amount \"162\"", app.Screen);
+    }
+
+    [Fact]
+    public async Task A_shipment_is_stored_and_its_pallets_count_as_shipped()
+    {
+        using var app = SignedIn();
+        app.Run("go plantshipping/page", "wait buttonAddNew", "tap buttonAddNew", "check pallet_selected", "pick relationPicker Garden centre",
+            "type entryCmr CMR-7", "tap buttonSave", "wait CMR-7");
+
+        var shipment = Assert.Single((await app.Get<PlantShippingHandler>().Get()).Response);
+        Assert.Equal(("CMR-7", "-Relation0000000001", "-OrderPallet0000001"), (shipment.Cmr, shipment.RelationId, string.Join(",", shipment.Pallets)));
+        Assert.Equal(shipment.Id, (await app.Get<PlantOrderPalletHandler>().Get("-OrderPallet0000001")).Response.ShipmentId);
+    }
+}
