@@ -24,6 +24,7 @@ public sealed class Storage : IPreferences, IFileSystem
         const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
         typeof(Preferences).GetMethod("SetDefault", flags)!.Invoke(null, [this]);
         typeof(FileSystem).GetMethod("SetCurrent", flags)!.Invoke(null, [this]);
+        typeof(Microsoft.Maui.ApplicationModel.DataTransfer.Share).GetMethod("SetDefault", flags)!.Invoke(null, [new Sharing()]);
     }
 
     public string AppDataDirectory { get; }

@@ -8,7 +8,7 @@ public class SectorDataExportFormatter
 		return $"\"{id}\", \"{weeknumber}\",\"{sectorName}\", \"{locationName}\", \"{locationId}\",\"{CreatedFormattedText}\", \"{waste}\", \"{kg}\"";
 	}
 
-	private const string CsvHeader = "SectorId, SectorName, Location, LocationId, Date, Kg";
+	private const string CsvHeader = "SectorId, Week, SectorName, Location, LocationId, Date, Waste, Kg";
 
 	public static string Header()
 	{

@@ -165,7 +165,7 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
         Waste = editPayload.EditItem.Item.SectorFeedback?.AmountOfWaste;
         Quality = editPayload.EditItem.Item.SectorFeedback?.Quality.ToString();
         // Feedback counts as given only when it exists and its quality is something other than
-        // NoFeedback.
+        // None.
         HasFeedback = editPayload.EditItem.Item.SectorFeedback!=null && editPayload.EditItem.Item.SectorFeedback.Quality!=ScaleScore.None;
         Workers.Clear();
         var response = await workOrderPersonHandler.GetByWorkOrder(editPayload.EditItem.Item.Id);
@@ -210,10 +210,10 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             returnlist.Add(vwmodel);
         }
         // Adds pending rows the store does not return yet, such as a newly created team row. Their
-        // amount is 0 and the unit carries a "(changed)" suffix.
+        // amount is 0 and the unit carries a "(changed)" suffix. Deleted rows stay out.
         foreach (var worker in editPayload.EditpersonWorks)
         {
-            if(returnlist.Any(w=>w.Id == worker.Item.Id))
+            if(returnlist.Any(w=>w.Id == worker.Item.Id) || worker.Item.IsDeleted)
                 continue;
             
             var person = await personDataHandler.Get(worker.Item.PersonId);

@@ -2,10 +2,14 @@ namespace FarmManagement.MauiShared.DeviceSpecific
 {
     public interface IFileShare
     {
+        Task ShareFile(string title, string filePath, string contentType);
     }
 
+    /// <summary>Hands the file to the phone's share sheet.</summary>
     public class DefaultFileShare : IFileShare
     {
+        public Task ShareFile(string title, string filePath, string contentType) =>
+            Share.Default.RequestAsync(new ShareFileRequest(title, new ShareFile(filePath, contentType)));
     }
 
     public class ApplicationControl : IApplicationControl

@@ -1,0 +1,129 @@
+using Firebase.Auth;
+using FarmManagement.Business.Auth;
+using FarmManagement.Business.Data;
+using FarmManagement.Business.Helpers;
+using FarmManagement.Core;
+using FarmManagement.FruitApp.ViewModels.EditWork;
+using FarmManagement.Models;
+using FarmManagement.Views.PopUps;
+using FarmManagement.Views.PopUps.Work;
+
+namespace FarmManagement.Tests;
+
+/// <summary>The Fruit app's parts that no page opens: shown or called as the program shows its other popups.</summary>
+[Collection("Cloud")]
+public class AdminTests
+{
+    private static readonly TimeSpan Eight = TimeSpan.FromHours(8), Noon = TimeSpan.FromHours(12);
+
+    [Fact]
+    public async Task New_work_order_popup_saves_an_order_for_the_chosen_team_leader()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var location = new HarvestLocation { Name = "Test field" };
+        await app.Get<HarvestLocationHandler>().Save(location);
+        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
+        await app.Get<HarvestSectorHandler>().Save(sector);
+        await app.Get<CropCycleHandler>().Save(new CropCycle { SectorId = sector.Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) });
+
+        var shown = app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<NewWorkOrderPopup>();
+            (popup.CropId, popup.CropVarietyId) = ("c1", "v1");
+            return popup.ShowAsync<WorkOrder>();
+        });
+        Assert.Contains("disabled", app.Run("wait NewWork_SectorPicker", "tap Save"));
+        app.Run("pick newWork_LocationPicker Test field", "pick NewWork_SectorPicker T7", "pick NewWork_TeamPicker Ada", "pick NewWork_RegisterTypePicker kilogram", "tap Save");
+
+        var order = await shown;
+        var stored = (await app.Get<WorkOrderHandler>().Get(order.Id)).Response;
+        Assert.Equal(("-AdminAccount0000001", "-AdminPerson00000001", sector.Id, RegistrationType.Kilogram),
+            (stored.AssignedLeaderId, stored.AssignedLeaderPersonId, stored.SectorId, stored.RegistrationType));
+        Assert.Contains((await app.Get<WorkOrderPersonHandler>().GetByWorkOrder(order.Id)).Response, w => w.IsTeam);
+    }
+
+    [Fact]
+    public async Task Work_order_details_popup_deletes_a_worker_into_its_edit_result()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var order = new WorkOrder { Date = DateTime.Today, Started = Eight, Stopped = Noon, RegistrationType = RegistrationType.Kilogram };
+        await app.Get<WorkOrderHandler>().Save(order);
+        foreach (var name in new[] { "Ana", "Rui" })
+        {
+            var person = new Person { FirstName = name, LastName = "Picker" };
+            await app.Get<PersonDataHandler>().Save(person);
+            await app.Get<WorkOrderPersonHandler>().Save(new PersonWorkOrder { PersonId = person.Id, WorkOrderId = order.Id, Date = order.Date, Start = Eight, End = Noon });
+        }
+        var edit = new WorkOrderEditResult { EditItem = { Item = order }, Leader = "Ada", Sector = "T7" };
+
+        ViewWorkOrderDetailsPopupViewModel model = null!;
+        var shown = app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<ViewWorkOrderDetailsPopup>();
+            popup.SetInfo(edit);
+            model = (ViewWorkOrderDetailsPopupViewModel)popup.BindingContext;
+            return popup.ShowAsync<bool>();
+        });
+        app.Run("wait Rui Picker");
+        app.Phone.Ui.Invoke(() => model.Delete(model.Workers.Single(w => w.Name == "Rui Picker")));
+        app.Run("wait Delete Rui Picker?", "tap Dialog_Yes_Button");
+        Assert.DoesNotContain("Rui Picker", app.Screen);
+        app.Run("tap Save and close");
+
+        Assert.True(await shown);
+        var deleted = Assert.Single(edit.EditpersonWorks);
+        Assert.True(deleted.IsEdited && deleted.Item.IsDeleted);
+        Assert.Equal("Rui Picker", (await app.Get<PersonDataHandler>().Get(deleted.Item.PersonId)).Response.Name);
+    }
+
+    [Fact]
+    public async Task Registrations_of_a_day_are_exported_to_a_workbook()
+    {
+        using var device = new Device();
+        var location = new HarvestLocation { Name = "Test field" };
+        await device.Get<HarvestLocationHandler>().Save(location);
+        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
+        await device.Get<HarvestSectorHandler>().Save(sector);
+        var box = new BoxType { Name = "crate", Amount = 500 };
+        await device.Get<BoxHandler>().Save(box);
+        var person = new Person { FirstName = "Ana", LastName = "Picker" };
+        await device.Get<PersonDataHandler>().Save(person);
+        var day = new DateTime(2025, 6, 3);
+        foreach (var (date, type, amount) in new[] { (day, RegistrationType.Amount, 10.0), (day, RegistrationType.Kilogram, 3.0), (day.AddDays(1), RegistrationType.Kilogram, 9.0) })
+            await device.Get<WorkOrderRegistrationHandler>().Save(new Registration { Date = date, RegistrationType = type, Amount = amount, BoxId = box.Id, SectorId = sector.Id, PersonId = person.Id });
+
+        var formatter = device.Get<RegistrationExportFormatter>();
+        var lines = new List<string[]>();
+        foreach (var registration in (await device.Get<WorkOrderRegistrationHandler>().GetWithDate(day)).Response)
+            lines.Add((await formatter.Format(registration)).Trim('"').Split("\", \""));
+        var headers = formatter.Header().Split(',', StringSplitOptions.TrimEntries);
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+        File.WriteAllBytes(file, device.Get<ISheetGenerator>().Generate(headers, headers.Select((_, i) => (Func<string[], string>)(l => l[i])).ToList(), lines));
+
+        var reader = device.Get<ISheetReader>();
+        reader.OpenSheet(file, skipHeader: true);
+        var rows = new List<string>();
+        while (reader.ReadRow() is { } row)
+            rows.Add(string.Join("|", row.Select(c => c.Item2).Skip(5)));
+        reader.CloseSheet();
+        File.Delete(file);
+        Assert.Equal(["5.00|T7|Test field|Ana Picker", "3.00|T7|Test field|Ana Picker"], rows.OrderDescending());
+    }
+
+    [Fact]
+    public async Task Created_account_is_a_sign_in_known_by_its_email()
+    {
+        using var cloud = new Cloud();
+        using var device = await new Device(cloud).SignIn();
+        var person = new Person { FirstName = "Nina", LastName = "New", Email = "nina@demofarm.example" };
+        await device.Get<PersonDataHandler>().Save(person);
+
+        var created = await device.Get<AuthenticationEngine>().CreateAccount(person);
+
+        Assert.Equal(person.Id, (await device.Get<AccountDataHandler>().GetByAuthId(created.Response)).Response.PersonId);
+        var login = (await device.Get<AuthenticationEngine>().Login("nina@demofarm.example", "a guess")).Response;
+        Assert.Equal(AuthErrorReason.WrongPassword, Assert.IsType<FirebaseAuthException>(login.Exception).Reason);
+    }
+}
