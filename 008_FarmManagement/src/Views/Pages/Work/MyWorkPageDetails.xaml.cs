@@ -542,6 +542,7 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 
 			var optionsButton = new Button
 			{
+				AutomationId = "Work_Picker_Options",
 				FontSize = 17,
 				Padding = new Thickness(13, 0, 13, 0),
 				StyleClass = new List<string> { "IconButton" },

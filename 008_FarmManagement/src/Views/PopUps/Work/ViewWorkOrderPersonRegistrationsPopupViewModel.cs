@@ -146,8 +146,8 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
 
 
         var workorderRegistrationsResponse = await workOrderRegistrationHandler.GetByPersonWorkOrder(id);
-        // When the person order has no stored records, the list is left empty.
-        if (workorderRegistrationsResponse.Response.Any())
+        // Pending additions are shown even when the person order has no stored records yet.
+        if (workorderRegistrationsResponse.Response != null)
         {
             var newItems = new List<Registration>();
             foreach (var reg in workorderRegistrationsResponse.Response)
@@ -224,9 +224,9 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
                 if (order.Id == this.workOrderId) continue;
 
                 var harvestOrder = await harvestOrderHandler.Get(order.HarvestOrderId);
-                // Only orders whose harvest order has the same registration type as the first
-                // shown record are offered.
-                if (harvestOrder.Response.RegistrationType != currentHarvestOrder.Response.RegistrationType)
+                // Only orders with the same registration type as the first shown record are offered;
+                // as in Reload, a harvest order's type takes precedence over the work order's.
+                if ((harvestOrder.Response?.RegistrationType ?? order.RegistrationType) != (currentHarvestOrder.Response?.RegistrationType ?? workOrder.RegistrationType))
                     continue;
 
                 var sector = await harvestSectorHandler.Get(order.SectorId);
@@ -246,7 +246,6 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
         {
             var targetPersonWorkOrders = (await workOrderPersonHandler.GetByWorkOrder(targetWorkorderId)).Response.ToList();
             var harvestOrder = await harvestOrderHandler.Get(workorder.Response.HarvestOrderId);
-            if (harvestOrder.Response != null)
             {
                 var selection = this.Registrations.Where(r => r.Selected).ToList();
                 var sourcePersonWorkOrders = await workOrderPersonHandler.GetByWorkOrder(selection.First().Item.WorkOrderId);
@@ -281,7 +280,7 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
                     // carries the target's values, not the source's.
                     r.Item.SectorId = workorder.Response.SectorId;
                     r.Item.HarvestOrderId = workorder.Response.HarvestOrderId;
-                    r.Item.BoxId = harvestOrder.Response.BoxId;
+                    r.Item.BoxId = string.IsNullOrEmpty(workorder.Response.BoxId) ? harvestOrder.Response?.BoxId : workorder.Response.BoxId;
 
 
                     // The moved record leaves this view. The record and both person orders are

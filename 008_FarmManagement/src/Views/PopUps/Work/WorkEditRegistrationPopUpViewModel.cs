@@ -58,7 +58,7 @@ public class WorkEditRegistrationPopUpViewModel : BasicViewModel
         // leaves the previous value in place.
         if (double.TryParse(Amount, out var amountValue))
             AmountEntered = (amountValue != 0);
-        // A comma is offered only while an hour-based amount is non-empty and has no comma yet, so
+        // A comma is offered only while a kilogram amount is non-empty and has no comma yet, so
         // at most one decimal separator can be typed; for any other type AllowsComma stays false.
         AllowsComma = RegistrationTypeAllowsComma && Amount?.Length > 0 && !Amount.Contains(',');
     }
@@ -66,6 +66,7 @@ public class WorkEditRegistrationPopUpViewModel : BasicViewModel
     internal void SetRegistration(Registration ctx)
     {
         Registration = ctx;
+        RegistrationTypeAllowsComma = (ctx.RegistrationType == RegistrationType.Kilogram);
         // A fresh NumberFormatInfo with a comma separator makes the shown amount use a comma
         // regardless of device culture, e.g. 7.5 becomes "7,5".
         var provider = new System.Globalization.NumberFormatInfo();
@@ -73,9 +74,6 @@ public class WorkEditRegistrationPopUpViewModel : BasicViewModel
         provider.NumberDecimalSeparator = ",";
         Amount = ctx.Amount.ToString(provider);
         Time = ctx.Time;
-        // This is set after Amount, so the AllowsComma computed by that assignment still uses the
-        // previous entry's type until Amount changes again.
-        RegistrationTypeAllowsComma = (ctx.RegistrationType == RegistrationType.Kilogram);
     }
 
     bool amountEntered;
