@@ -83,8 +83,8 @@ public class AddTeamMemberPopUpViewModel : BasicViewModel
             }
             else
             {
-                // Name and e-mail are lowercased but the search text is not, so text with capitals
-                // matches nothing here.
+                // Name and e-mail are lowercased, so the search text is too.
+                text = text.ToLower();
                 result = result.Where(p => (p.Item.FirstName?.ToLower().Contains(text) == true ||
                                             p.Item.LastName?.ToLower().Contains(text) == true ||
                                             p.Item.Email?.ToLower().Contains(text) == true));

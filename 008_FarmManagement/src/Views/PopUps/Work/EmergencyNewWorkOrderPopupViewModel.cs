@@ -234,6 +234,8 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
                         newData.Add(sector);
                     }
                 }
+                // Loads overlap (location setter and Initialize), so the list is replaced at once.
+                Sectors.Clear();
                 Sectors.AddRange(newData);
             }
         }

@@ -1,0 +1,119 @@
+using FarmManagement.Business.Data;
+using FarmManagement.Models;
+
+namespace FarmManagement.Tests;
+
+/// <summary>A team leader's work orders in the Fruit app (My work and the order's details), on the seeded master data.</summary>
+[Collection("Cloud")]
+public class WorkOrderTests
+{
+    private static AppHarness MyWork()
+    {
+        var app = new AppHarness("fruit");
+        app.SignIn();
+        app.Run("wait Sync now", "tap tabWork", "wait Date_Next");
+        return app;
+    }
+
+    private static string NewOrder(AppHarness app, string tap = "newWorkButton") => app.Run($"tap {tap}", "wait NewWork_SaveButton",
+        "pick NewWork_CropPicker Strawberry", "pick NewWork_CropVarietyPicker Elsanta", "wait NewWork_SectorPicker \"\" [N1]",
+        "pick NewWork_SectorPicker N1", "tap NewWork_SaveButton", "wait kg/h");
+
+    private static async Task<WorkOrder[]> Orders(AppHarness app) => [.. (await app.Get<WorkOrderHandler>().GetMyWork()).Response];
+
+    private static async Task<WorkOrder[]> Orders(AppHarness app, Func<WorkOrder[], bool> until)
+    {
+        for (var i = 0; i < 100 && !until(await Orders(app)); i++) await Task.Delay(100);
+        return await Orders(app);
+    }
+
+    private static async Task<PersonWorkOrder[]> Rows(AppHarness app, WorkOrder order) =>
+        [.. (await app.Get<WorkOrderPersonHandler>().GetByWorkOrder(order.Id)).Response];
+
+    [Fact]
+    public async Task A_new_order_takes_the_picked_master_data_and_gets_its_team_row()
+    {
+        using var app = MyWork();
+        Assert.Contains("NewWork_SaveButton \"Save\" (disabled)", app.Run("tap newWorkButton", "wait NewWork_SaveButton"));
+        app.Run("tap Cancel");
+        var shown = NewOrder(app, "New");
+        Assert.DoesNotContain("N1 | N1", shown);
+        var order = Assert.Single(await Orders(app));
+        Assert.Equal(("-Sector000000000001", "-CropCycle000000001", "-FruitBox0000000001", RegistrationType.Amount),
+            (order.SectorId, order.CropCycleId, order.BoxId, order.RegistrationType));
+        Assert.True(Assert.Single(await Rows(app, order)).IsTeam);
+        Assert.Contains("Tray 5 kg", app.Screen);
+    }
+
+    [Fact]
+    public async Task Members_come_from_a_search_typed_with_capitals_and_from_my_favourites()
+    {
+        using var app = MyWork();
+        NewOrder(app);
+        app.Run("tap North field", "wait Work_AddWorker", "tap Work_AddWorker", "wait AddPerson_Apply", "type txtSearch Wim", "wait Wim Worker",
+            "tap Wim Worker", "tap AddPerson_Apply", "wait (11) Wim Worker", "tap Work_AddFavourites", "wait (12) Pia Picker");
+        var rows = await Rows(app, Assert.Single(await Orders(app)));
+        Assert.Equal(["", "-WorkerPerson0000011", "-WorkerPerson0000012"], rows.Select(r => r.IsTeam ? "" : r.PersonId).Order());
+        Assert.DoesNotContain("Work_AddFavourites", app.Screen);
+    }
+
+    [Fact]
+    public async Task Start_with_a_pause_then_lunch_stores_the_breaks_and_the_statistics()
+    {
+        using var app = MyWork();
+        NewOrder(app);
+        app.Run("tap North field", "wait Work_AddFavourites", "tap Work_AddFavourites", "wait Pia Picker", "tap Work_Start", "wait Work_Pause", "tap Work_Pause", "wait Resume work");
+        var order = Assert.Single(await Orders(app));
+        Assert.True(order.Started > TimeSpan.Zero && order.Breaks.Single().IsActive);
+        Assert.Equal(15, (order.Breaks[0].End - order.Breaks[0].Start).TotalMinutes, 0.1);
+        app.Run("tap Resume work", "wait Work_Lunch", "tap Work_Lunch", "wait Resume work");
+        order = Assert.Single(await Orders(app));
+        Assert.Equal(30, (order.Breaks[1].End - order.Breaks[1].Start).TotalMinutes, 0.1);
+        Assert.False(order.Breaks[0].IsActive);
+        Assert.Equal(1, order.Statistics.PersonCount);
+    }
+
+    [Fact]
+    public async Task Finishing_moves_the_active_worker_and_stores_the_feedback_and_statistics()
+    {
+        using var app = MyWork();
+        NewOrder(app);
+        app.Run("tap North field", "wait Work_AddFavourites", "tap Work_AddFavourites", "wait Pia Picker", "tap Work_Start", "wait Work_Pause", "tap Close");
+        NewOrder(app, "New");
+        app.Run("tap North field", "wait Work_Finish", "tap Work_Finish", "wait Dialog_Yes_Button", "tap Dialog_Yes_Button", "wait itemPicker",
+            "pick itemPicker N1 - Tray 5 kg", "wait FinishWorkFeedback_Amount", "tap FinishWorkFeedback_Amount", "tap 2", "tap 5",
+            "tap Custom_Keyboard_Button_Ok", "check radioGood", "type txtRemarks wet rows", "tap FinishWorkFeedback_Apply");
+        var orders = await Orders(app, o => o.Any(o => !o.Open));
+        app.Run("tap Show finished work");
+        Assert.Equal(3, app.Screen.Split("#WorkOrderReadView").Length);
+        var done = Assert.Single(orders, o => !o.Open);
+        Assert.Equal((25d, ScaleScore.Good, "wet rows"), (done.SectorFeedback.AmountOfWaste, done.SectorFeedback.Quality, done.SectorFeedback.Remarks));
+        Assert.True(done.Stopped >= done.Started);
+        Assert.Equal((1, 0.25, true), (done.Statistics.PersonCount, done.Statistics.HoursWorked, done.Statistics.HasBadRegistrations));
+        var next = Assert.Single(orders, o => o.Open);
+        Assert.True(next.Started > TimeSpan.Zero);
+        Assert.Contains(await Rows(app, next), r => r.PersonId == "-WorkerPerson0000012" && !r.Ended);
+    }
+
+    [Fact]
+    public async Task An_earlier_day_left_unfinished_is_warned_about_and_its_never_started_order_is_deleted_on_finish()
+    {
+        using var app = MyWork();
+        app.Run("tap Date_Previous", "wait newWorkButton");
+        NewOrder(app);
+        Assert.Contains(DateTime.Today.AddDays(-1).ToString("dd-MM-yyyy"), app.Run("tap Date_Next", "wait Work not finished"));
+        app.Run("tap Ok", "tap Date_Previous", "wait kg/h", "tap North field", "wait Work_Finish", "tap Work_Finish", "wait Dialog_Yes_Button", "tap Dialog_Yes_Button",
+            "wait itemPicker", "time itemPicker 16:00", "tap Ok", "wait newWorkButton");
+        Assert.Empty((await app.Get<WorkOrderHandler>().GetMyActiveWork()).Response);
+    }
+
+    [Fact]
+    public void The_sort_preference_is_stored_and_read_back()
+    {
+        using var app = MyWork();
+        Assert.Contains("#number (o)", app.Run("tap Sort by", "wait Number"));
+        app.Run("check name", "back");
+        Assert.Contains("#name (o)", app.Run("tap Sort by", "wait Number"));
+        Assert.Equal("Name", app.Get<Business.Interfaces.IDevicePreferenceHandler>().Get("SortWorkersBy", "Number"));
+    }
+}
