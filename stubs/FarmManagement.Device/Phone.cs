@@ -5,6 +5,7 @@ using System.Reflection;
 using Android.Content;
 using Android.Runtime;
 using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Handlers;
 using Mopups.Pages;
 using Mopups.Services;
 
@@ -20,6 +21,7 @@ public sealed class Phone
     public Screen Screen { get; }
     public Dialogs Dialogs { get; private set; }
     public Window Window { get; private set; }
+    public bool Ended { get; private set; }
 
     readonly object printing = new();
     string lastSeen, lastPrinted;
@@ -41,8 +43,8 @@ public sealed class Phone
 
     // Starts the app as Android does (its MainApplication, then MainActivity.OnStart with the start
     // link as the intent's data) and opens its window. What the UI thread does not catch goes to the
-    // app's handler; unhandled there, the app dies (crashed).
-    public static Phone Start(string app, string link, Action<Exception> crashed = null)
+    // app's handler; unhandled there, the app dies (crashed). Application.Quit ends it (ended).
+    public static Phone Start(string app, string link, Action<Exception> crashed = null, Action ended = null)
     {
         var phone = new Phone(app, () => MopupService.Instance.PopupStack, popup => MopupService.Instance.RemovePageAsync((PopupPage)popup));
         phone.Ui.Unhandled = e =>
@@ -65,6 +67,12 @@ public sealed class Phone
         });
         MopupService.Instance.Pushed += phone.PopupsChanged;
         MopupService.Instance.Popped += phone.PopupsChanged;
+        phone.Ui.Invoke(() => application.Application.Handler = new AppHandler(new MauiContext(application.Services), () =>
+        {
+            phone.Ended = true;
+            Console.WriteLine("! the app ended (Application.Quit)");
+            (ended ?? (() => Environment.Exit(0)))();
+        }));
         phone.Open(application.Application, application.Services);
         return phone;
     }
@@ -109,7 +117,7 @@ public sealed class Phone
     public int Run(TextReader input)
     {
         Settle();
-        while (input.ReadLine() is { } line)
+        while (!Ended && input.ReadLine() is { } line)
         {
             line = line.Trim();
             var (command, rest) = Split(line);
@@ -217,6 +225,16 @@ public sealed class Phone
 
     // Watches the screen between commands, so what the app shows by itself is printed too.
     public void Watch() => new Thread(() => { while (true) { Thread.Sleep(250); Refresh(); } }) { IsBackground = true }.Start();
+
+    // MAUI's platform side of the application: its Terminate command (Application.Quit) ends the app, as Android finishes its activities.
+    sealed class AppHandler : ElementHandler<IApplication, object>
+    {
+        public AppHandler(IMauiContext context, Action ended)
+            : base(new PropertyMapper<IApplication, AppHandler>(), new CommandMapper<IApplication, AppHandler> { ["Terminate"] = (_, _, _) => ended() }) =>
+            SetMauiContext(context);
+
+        protected override object CreatePlatformElement() => new();
+    }
 
     static (string first, string rest) Split(string s)
     {

@@ -36,7 +36,8 @@ public sealed class AppHarness : IDisposable
         EnvironmentSettings.DbName = null;
         EnvironmentSettings.DisableUploadSync = false;
         typeof(Routing).GetMethod("Clear", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
-        Phone = Phone.Start(app, link, Crashes.Add);
+        typeof(Business.InitializationEngine).GetField("HasCheckedForUpdate", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, false);
+        Phone = Phone.Start(app, link, Crashes.Add, () => { });
         return this;
     }
 

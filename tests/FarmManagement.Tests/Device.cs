@@ -31,13 +31,16 @@ public sealed class Cloud : IDisposable
 public class CloudCollection { }
 
 /// <summary>One phone: the services as 016 registers them and the Fruit app adds, with the MAUI layer's parts played here, on its own SQLite folder.</summary>
-public sealed class Device : IDisposable, IAppPreferences, INetworkState, IApplicationControl, IDevicePreferenceHandler, INotificationCenter, IPageChangeNotificationHandler
+public sealed class Device : IDisposable, IAppPreferences, INetworkState, IApplicationControl, IDevicePreferenceHandler, INotificationCenter, IPageChangeNotificationHandler, IUpdateHandler, IPopupHandler
 {
     private readonly string folder;
     private readonly Dictionary<string, string> preferences = [];
     public bool Online = true;
     public int Exits;
     public readonly List<string> ChangedWork = [];
+    public bool UpdateOffered, UpdateAccepted;
+    public readonly List<string> Questions = [];
+    public int Updates;
     public readonly IServiceProvider Services;
 
     /// <summary>Its SQLite folder lies in the cloud folder when given (removed with it), else in its own temporary folder.</summary>
@@ -59,11 +62,11 @@ public sealed class Device : IDisposable, IAppPreferences, INetworkState, IAppli
 
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
 
-    /// <summary>Tenant setup and login of the seeded admin, as the setup and login pages do.</summary>
-    public async Task<Device> SignIn()
+    /// <summary>Tenant setup and login of a seeded user (the admin unless named), as the setup and login pages do.</summary>
+    public async Task<Device> SignIn(string user = "admin@demofarm.example", string password = "admin1234")
     {
         Assert.True(await Get<SetupHandler>().Setup("demofarm", "demofarm-token"));
-        Assert.True((await Get<AuthenticationEngine>().Login("admin@demofarm.example", "admin1234")).Response.Ok);
+        Assert.True((await Get<AuthenticationEngine>().Login(user, password)).Response.Ok);
         return this;
     }
 
@@ -75,4 +78,10 @@ public sealed class Device : IDisposable, IAppPreferences, INetworkState, IAppli
     public Task Alert(string message) => Task.CompletedTask;
     public void Message(string message, MessageDuration duration = MessageDuration.Short) { }
     public void WorkChanges(IEnumerable<string> ids) => ChangedWork.AddRange(ids);
+    public Task<bool> CheckForUpdate() => Task.FromResult(UpdateOffered);
+    public Task<bool> Update() => Task.FromResult(++Updates > 0);
+    public Task<bool> QuestionPopup(string question) { Questions.Add(question); return Task.FromResult(UpdateAccepted); }
+    public Task<bool> Confirm(string title, string message) => throw new NotSupportedException();
+    public T CreatePopup<T>() where T : IAwaitablePopupPage => throw new NotSupportedException();
+    public Task Notify(string title, string message) => throw new NotSupportedException();
 }

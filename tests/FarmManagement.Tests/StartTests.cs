@@ -68,6 +68,38 @@ public class StartTests
         Assert.Equal("demofarm-api-key", app.Get<ApplicationViewState>().Session.TenantApiKey);
     }
 
+    [Fact]
+    public void A_required_version_above_the_build_stops_the_app_with_the_update_alert()
+    {
+        using var app = new AppHarness("fruit");
+        var tenant = Path.Combine(app.Cloud.Folder, "demofarm.example.json");
+        File.WriteAllText(tenant, File.ReadAllText(tenant).Replace("\"accounts\"", "\"requiredVersion\": \"999.0\", \"accounts\""));
+        var shown = app.Run("wait Setup_Button", "type Setup_CompanyId demofarm", "type Setup_CompanyToken demofarm-token", "tap Setup_Button",
+            "wait Login_Button", "type Login_UserName admin@demofarm.example", "type Login_Password admin1234", "tap Login_Button", "wait update required");
+        Assert.False(app.Phone.Ended);
+        Assert.Contains("Error update required", shown);
+        Assert.Contains("the app ended", app.Run("ok"));
+        Assert.True(app.Phone.Ended);
+    }
+
+    [Fact]
+    public async Task An_offered_update_is_asked_about_once_a_process_and_installed_only_when_accepted()
+    {
+        using var cloud = new Cloud();
+        using var device = new Device(cloud);
+        var check = typeof(Business.InitializationEngine).GetField("HasCheckedForUpdate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!;
+        device.UpdateOffered = true;
+        foreach (var accepted in new[] { false, true })
+        {
+            check.SetValue(null, false); // a new process
+            device.UpdateAccepted = accepted;
+            Assert.True(await device.Get<Business.InitializationEngine>().CheckAndUpdate());
+            Assert.False(await device.Get<Business.InitializationEngine>().CheckAndUpdate());
+        }
+        Assert.Equal(2, device.Questions.Count);
+        Assert.Equal(1, device.Updates);
+    }
+
     [Theory]
     [InlineData("dbname=test.db&disableSync=1", "test.db")]
     [InlineData("dbname=../test.db", "FarmManagement.db3")]

@@ -79,18 +79,4 @@ public class SyncTests : IDisposable
         Assert.Equal(["no internet"], log);
         Assert.Single(await device.Get<WorkOrderHandler>().GetUnSynchronized());
     }
-
-    [Fact]
-    public async Task RequiredVersionAboveTheBuildExitsTheApp()
-    {
-        var device = await new Device(cloud).SignIn();
-        await device.Get<SynchronizationEngine>().SynchronizeSettings(DateTime.Now, DateTime.Today);
-        Assert.Equal(0, device.Exits);
-
-        File.WriteAllText(Path.Combine(cloud.Folder, "demofarm.example.json"),
-            File.ReadAllText(Path.Combine(cloud.Folder, "demofarm.example.json")).Replace("\"accounts\"", "\"requiredVersion\": \"999.0\", \"accounts\""));
-        await device.Get<SynchronizationEngine>().SynchronizeSettings(DateTime.Now, DateTime.Today);
-
-        Assert.Equal(1, device.Exits);
-    }
 }

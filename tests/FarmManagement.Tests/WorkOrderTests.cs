@@ -108,6 +108,29 @@ public class WorkOrderTests
     }
 
     [Fact]
+    public async Task My_order_changed_by_another_user_on_a_second_device_is_told_on_my_work_after_the_timed_sync()
+    {
+        using var app = MyWork();
+        NewOrder(app);
+        var id = Assert.Single(await Orders(app)).Id;
+        using var office = await new Device(app.Cloud).SignIn("office@demofarm.example", "office1234");
+        var sync = office.Get<Business.SynchronizationEngine>();
+        WorkOrder? order = null;
+        for (var i = 0; i < 50 && order == null; i++, await Task.Delay(200))
+        {
+            await sync.StartDefaultSync(_ => { });
+            order = (await office.Get<WorkOrderHandler>().Get(id)).Response;
+        }
+        order!.Started = new TimeSpan(7, 0, 0);
+        await office.Get<WorkOrderHandler>().Save(order);
+        await sync.StartDefaultSync(_ => { });
+
+        // No sync tap on My work: only the one-minute background timer brings the change.
+        Assert.Contains("[toast] Work changes", app.Run("wait Work changes", "wait Work changes", "wait Work changes"));
+        Assert.Equal(new TimeSpan(7, 0, 0), Assert.Single(await Orders(app)).Started);
+    }
+
+    [Fact]
     public void The_sort_preference_is_stored_and_read_back()
     {
         using var app = MyWork();

@@ -23,7 +23,7 @@ namespace FarmManagement.MauiShared.DeviceSpecific
 
 namespace FarmManagement.MauiShared.DeviceSpecific.Android
 {
-    /// <summary>Updates come from the app store; this host has none, so no update is offered.</summary>
+    /// <summary>Stand-in for the app store's update service, which is not here: no update is offered.</summary>
     public class AndroidUpdater : IUpdateHandler
     {
         public Task<bool> CheckForUpdate()
