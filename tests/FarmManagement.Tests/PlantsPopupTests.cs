@@ -197,6 +197,7 @@ public class PlantsPopupTests
         {
             app.Phone.Ui.Invoke(() => { vm.NewType.Value = type; return vm.NewAmount.Value = amount; });
             Call(app, popup, "Save_new_clicked");
+            Until(app, () => vm.NewAmount.Value == "" ? "saved" : null);
         }
         Assert.Equal(230, (int)vm.StockAmount.Value);
         Call(app, (object)vm, "Delete", ((IEnumerable<StockAction>)vm.StockActions).Last());

@@ -6,7 +6,7 @@ using FarmManagement.Models.Plants;
 
 namespace FarmManagement.Tests;
 
-/// <summary>SynchronizationEngine between devices that share one cloud folder.</summary>
+/// <summary>SynchronizationEngine between devices that share one cloud folder, and the apps' home sync.</summary>
 [Collection("Cloud")]
 public class SyncTests : IDisposable
 {
@@ -33,16 +33,19 @@ public class SyncTests : IDisposable
     }
 
     [Fact]
-    public async Task PlantOrderMadeOnOnePlantsDeviceReachesAnother()
+    public async Task PlantOrderMadeOnAnotherDeviceReachesThePlantsAppOnItsHomeSync()
     {
-        Device a = await new Device(cloud, plants: true).SignIn(), b = await new Device(cloud, plants: true).SignIn();
+        using var app = new AppHarness("plants");
+        app.SignIn();
+        Idle(app);
+        using var office = await new Device(app.Cloud, plants: true).SignIn("office@demofarm.example", "office1234");
         var order = new PlantOrder { RelationId = "relation-1" };
-        await a.Get<PlantOrderHandler>().Save(order);
+        await office.Get<PlantOrderHandler>().Save(order);
+        await Sync(office);
 
-        await Sync(a);
-        await Sync(b);
+        HomeSync(app);
 
-        Assert.Equal("relation-1", (await b.Get<PlantOrderHandler>().Get(order.Id)).Response?.RelationId);
+        Assert.Equal("relation-1", (await app.Get<PlantOrderHandler>().Get(order.Id)).Response?.RelationId);
     }
 
     [Fact]
@@ -66,17 +69,46 @@ public class SyncTests : IDisposable
         Assert.Equal(("from-b", "from-b"), ((await Order(a, order.Id))!.SectorId, (await Order(b, order.Id))!.SectorId));
     }
 
-    [Fact]
-    public async Task OfflineSyncReportsNoInternetAndKeepsLocalChanges()
+    /// <summary>Waits until the home page's sync (the first load's) has ended.</summary>
+    private static void Idle(AppHarness app)
     {
-        var device = await new Device(cloud).SignIn();
-        await device.Get<WorkOrderHandler>().Save(new WorkOrder { Date = DateTime.Today });
-        device.Online = false;
-        var log = new List<string>();
-
-        await Sync(device, log);
-
-        Assert.Equal(["no internet"], log);
-        Assert.Single(await device.Get<WorkOrderHandler>().GetUnSynchronized());
+        for (var i = 0; i < 300 && app.Screen.Contains("ActivityIndicator") && app.Screen.Contains("(busy)"); i++) Thread.Sleep(100);
     }
+
+    /// <summary>Taps Sync now (or Reload all data) on the Fruit home page until a sync has ended after the tap.</summary>
+    private static void HomeSync(AppHarness app, string tap = "Sync now")
+    {
+        Idle(app);
+        var before = app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime;
+        app.Run($"tap {tap}");
+        for (var i = 0; i < 300 && app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime == before; i++) Thread.Sleep(100);
+    }
+
+    [Fact]
+    public async Task FruitHomeSyncOfflineReportsNoInternetAndReloadAllDataFetchesWhatTheDefaultSyncSkips()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        Idle(app);
+        using var office = await new Device(app.Cloud).SignIn("office@demofarm.example", "office1234");
+        var order = new WorkOrder { Date = DateTime.Today, Open = true, AssignedLeaderId = "-AdminAccount0000001" };
+        await office.Get<WorkOrderHandler>().Save(order);
+        await Sync(office);
+        HomeSync(app);
+        Assert.NotNull((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
+
+        await app.Get<WorkOrderHandler>().DestroyBefore(DateTime.Today.AddDays(1)); // as the team leaders' cleanup removes old work
+        var mine = new WorkOrder { Date = DateTime.Today, Open = true };
+        await app.Get<WorkOrderHandler>().Save(mine);
+        Assert.Contains("no internet", app.Run("offline", "tap Sync now", "wait no internet"));
+        Assert.Equal([mine.Id], (await app.Get<WorkOrderHandler>().GetUnSynchronized()).Select(o => o.Id));
+        app.Run("online");
+        HomeSync(app);
+        Assert.Empty(await app.Get<WorkOrderHandler>().GetUnSynchronized());
+        Assert.Null((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
+
+        HomeSync(app, "Reload all data");
+        Assert.NotNull((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
+    }
+
 }
