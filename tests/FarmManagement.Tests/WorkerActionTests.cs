@@ -55,6 +55,8 @@ public class WorkerActionTests
         using var _app = app;
         app.Run("tap Work_Picker_Options", "tap Change sector", "wait itemPicker", "pick itemPicker T2", "tap Dialog_Yes_Button", "tap Close");
         var rows = app.Get<WorkOrderPersonHandler>();
+        for (var i = 0; i < 100 && !((await rows.GetByWorkOrder(orders[1].Id)).Response.Any() && (await rows.GetByWorkOrder(orders[0].Id)).Response.All(r => r.Ended)); i++)
+            await Task.Delay(100); // the move ends in the background
         Assert.True(Assert.Single((await rows.GetByWorkOrder(orders[0].Id)).Response).Ended);
         var moved = Assert.Single((await rows.GetByWorkOrder(orders[1].Id)).Response);
         Assert.True(moved.PersonId == personId && moved.Start > TimeSpan.Zero && !moved.Ended);
