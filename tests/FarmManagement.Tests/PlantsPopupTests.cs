@@ -29,10 +29,10 @@ public class PlantsPopupTests
     /// <summary>Runs on the UI thread, as the app's pages do.</summary>
     private static Task<T> Ui<T>(AppHarness app, Func<Task<T>> work) => app.Phone.Ui.Invoke(work);
 
-    /// <summary>Calls a popup's (or view model's) own method, e.g. the handler its button is wired to, then lets the UI settle.</summary>
+    /// <summary>Calls a popup's (or view model's) own method, e.g. the handler its button is wired to, waits for the task it returns, then lets the UI settle.</summary>
     private static void Call(AppHarness app, object target, string method, params object[] args)
     {
-        app.Phone.Ui.Invoke(() => Invoke(target, method, args.Length == 0 ? [target, EventArgs.Empty] : args));
+        Assert.True(app.Phone.Ui.Invoke(() => Invoke(target, method, args.Length == 0 ? [target, EventArgs.Empty] : args)).Wait(TimeSpan.FromSeconds(30)));
         app.Run();
     }
 

@@ -71,6 +71,7 @@ public class WorkerActionTests
         app.Run("tap Ana Picker", "tap 2", "tap Registration_Submit", "wait Work_Picker_Amount \"5.5\"");
         Assert.Equal(5.5, await TotalKg(app, orders[0]));
         app.Run("tap Work_Picker_Options", "tap Details", "wait WorkRegistration_Edit", "tap WorkRegistration_Edit", "tap buttonDelete", "tap Close", "wait Work_Picker_Options", "tap Close");
+        for (var i = 0; i < 100 && await TotalKg(app, orders[0]) != 2; i++) await Task.Delay(100); // the statistics follow in the background
         Assert.Equal(2, await TotalKg(app, orders[0]));
     }
 }
