@@ -36,10 +36,14 @@ public sealed class AppHarness : IDisposable
         EnvironmentSettings.DbName = null;
         EnvironmentSettings.DisableUploadSync = false;
         typeof(Routing).GetMethod("Clear", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, null);
-        typeof(Business.InitializationEngine).GetField("HasCheckedForUpdate", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, false);
+        ForgetUpdateCheck();
         Phone = Phone.Start(app, link, Crashes.Add, () => { });
         return this;
     }
+
+    /// <summary>InitializationEngine checks for an update once a process; a new process starts without that check.</summary>
+    public static void ForgetUpdateCheck() =>
+        typeof(Business.InitializationEngine).GetField("HasCheckedForUpdate", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, false);
 
     /// <summary>Runs typed commands, one a line as on the device program's input; returns what the phone printed since the last run (or the start).</summary>
     public string Run(params string[] commands)

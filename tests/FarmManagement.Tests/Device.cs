@@ -36,7 +36,6 @@ public sealed class Device : IDisposable, IAppPreferences, INetworkState, IAppli
     private readonly string folder;
     private readonly Dictionary<string, string> preferences = [];
     public bool Online = true;
-    public int Exits;
     public readonly List<string> ChangedWork = [];
     public bool UpdateOffered, UpdateAccepted;
     public readonly List<string> Questions = [];
@@ -72,7 +71,7 @@ public sealed class Device : IDisposable, IAppPreferences, INetworkState, IAppli
 
     public string DataDirectory() => folder;
     public Task<bool> HasInternet() => Task.FromResult(Online);
-    public void Exit() => Exits++;
+    public void Exit() { }
     public string Get(string name, string defaultValue = null!) => preferences.GetValueOrDefault(name, defaultValue);
     public void Set(string name, string value) => preferences[name] = value;
     public Task Alert(string message) => Task.CompletedTask;

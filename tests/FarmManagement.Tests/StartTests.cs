@@ -87,11 +87,10 @@ public class StartTests
     {
         using var cloud = new Cloud();
         using var device = new Device(cloud);
-        var check = typeof(Business.InitializationEngine).GetField("HasCheckedForUpdate", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!;
         device.UpdateOffered = true;
         foreach (var accepted in new[] { false, true })
         {
-            check.SetValue(null, false); // a new process
+            AppHarness.ForgetUpdateCheck(); // a new process
             device.UpdateAccepted = accepted;
             Assert.True(await device.Get<Business.InitializationEngine>().CheckAndUpdate());
             Assert.False(await device.Get<Business.InitializationEngine>().CheckAndUpdate());

@@ -72,10 +72,10 @@ public class SyncTests : IDisposable
     /// <summary>Waits until the home page's sync (the first load's) has ended.</summary>
     private static void Idle(AppHarness app)
     {
-        for (var i = 0; i < 300 && app.Screen.Contains("ActivityIndicator") && app.Screen.Contains("(busy)"); i++) Thread.Sleep(100);
+        for (var i = 0; i < 300 && app.Screen.Contains(" (busy)"); i++) Thread.Sleep(100);
     }
 
-    /// <summary>Taps Sync now (or Reload all data) on the Fruit home page until a sync has ended after the tap.</summary>
+    /// <summary>Taps Sync now (or Reload all data) on the home page and waits until the sync it starts has ended.</summary>
     private static void HomeSync(AppHarness app, string tap = "Sync now")
     {
         Idle(app);
@@ -110,5 +110,4 @@ public class SyncTests : IDisposable
         HomeSync(app, "Reload all data");
         Assert.NotNull((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
     }
-
 }
