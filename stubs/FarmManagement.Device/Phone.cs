@@ -153,8 +153,8 @@ public sealed class Phone
             case "crash": Ui.Dispatch(() => throw new InvalidOperationException("crash typed on the device")); return null;
             case "wait": return Wait(rest);
             default:
-                return "commands: tap <id|text>, type <id> <text>, pick <id> <item>, check <id>, date <id> <yyyy-mm-dd>, " +
-                       "time <id> <hh:mm>, back, go <route>, show, wait <text>, resume, stop, online, offline, crash, quit";
+                return "commands (<id> also a text or a type, with #n for the n-th): tap <id>, type <id> <text>, pick <id> <item>, check <id>, " +
+                       "date <id> <yyyy-mm-dd>, time <id> <hh:mm>, back, go <route>, show, wait <text>, resume, stop, online, offline, crash, quit";
         }
     }
 

@@ -11,7 +11,7 @@ namespace FarmManagement.Device;
 
 public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> closePopup, Action<Page> showing)
 {
-    sealed record Target(Element Element, string Id, string Text);
+    sealed record Target(Element Element, string Id, string Text, string Kind);
 
     readonly List<Target> targets = new();
     readonly StringBuilder text = new();
@@ -81,7 +81,7 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
     {
         foreach (var item in page.ToolbarItems.Where(t => !string.IsNullOrWhiteSpace(t.Text) || Id(t) != null))
         {
-            Add(item, Id(item), item.Text);
+            Add(item, Id(item), item.Text, "toolbar");
             Line(1, $"toolbar{Hash(Id(item))}{Quote(item.Text)}{Off(item.IsEnabled)}");
         }
     }
@@ -93,7 +93,7 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
         if (line != null)
         {
             Line(depth++, (itemOf.TryGetValue(e, out _) ? "- " : "") + line);
-            Add(e, Id(e), Text(e));
+            Add(e, Id(e), Text(e), line.Split(' ')[0]);
         }
         foreach (var child in Children(e)) Visit(child, depth);
     }
@@ -205,17 +205,24 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
     static string Hint(string s) => string.IsNullOrEmpty(s) ? "" : $" (hint: {s})";
     static string Off(bool enabled) => enabled ? "" : " (disabled)";
 
-    void Add(Element e, string id, string text) => targets.Add(new Target(e, id, text));
+    void Add(Element e, string id, string text, string kind = null) => targets.Add(new Target(e, id, text, kind ?? e.GetType().Name));
     void Line(int depth, string s) => text.Append(' ', depth * 2).AppendLine(s);
 
-    // Finds a shown element by its id, else by its text (exact, then in part).
+    // Finds a shown element by its id, else by its text (exact), its type as printed, its text in part;
+    // "name#n" takes the n-th of those matches in printed order.
     T Find<T>(string what) where T : class
     {
         Render();
-        bool Eq(string a) => string.Equals(a, what, StringComparison.OrdinalIgnoreCase);
-        var found = targets.FirstOrDefault(t => Eq(t.Id) && t.Element is T)
-            ?? targets.FirstOrDefault(t => Eq(t.Text?.Trim()) && t.Element is T)
-            ?? targets.FirstOrDefault(t => t.Text != null && t.Text.Contains(what, StringComparison.OrdinalIgnoreCase) && t.Element is T);
+        Target Match(string name, int n)
+        {
+            bool Eq(string a) => string.Equals(a, name, StringComparison.OrdinalIgnoreCase);
+            var shown = targets.Where(t => t.Element is T).ToList();
+            return new[] { shown.Where(t => Eq(t.Id)), shown.Where(t => Eq(t.Text?.Trim())), shown.Where(t => Eq(t.Kind)),
+                shown.Where(t => t.Text != null && t.Text.Contains(name, StringComparison.OrdinalIgnoreCase)) }
+                .FirstOrDefault(m => m.Any())?.ElementAtOrDefault(n - 1);
+        }
+        var nth = System.Text.RegularExpressions.Regex.Match(what, @"^(.+)#(\d+)$");
+        var found = Match(what, 1) ?? (nth.Success ? Match(nth.Groups[1].Value, int.Parse(nth.Groups[2].Value)) : null);
         return found?.Element as T ?? throw new InvalidOperationException($"nothing shown called \"{what}\"" + (typeof(T) == typeof(Element) ? "" : $" ({typeof(T).Name})"));
     }
 

@@ -46,6 +46,16 @@ public class PlantsPagesTests
     }
 
     [Fact]
+    public void A_selection_row_names_who_stored_the_plants()
+    {
+        using var app = SignedIn();
+        app.Run(Plant("100"));
+        app.Run("tap Selection", "tap +", "pick Plant_src Mother block 1", "type Plant_amount 40", "tap Save", "wait - Mother block 1");
+
+        Assert.Contains("Label \"Ada Admin\"", app.Screen);
+    }
+
+    [Fact]
     public void The_calculator_gives_the_trays_times_their_count()
     {
         using var app = SignedIn();

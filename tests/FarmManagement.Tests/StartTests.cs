@@ -75,9 +75,9 @@ public class StartTests
         var tenant = Path.Combine(app.Cloud.Folder, "demofarm.example.json");
         File.WriteAllText(tenant, File.ReadAllText(tenant).Replace("\"accounts\"", "\"requiredVersion\": \"999.0\", \"accounts\""));
         var shown = app.Run("wait Setup_Button", "type Setup_CompanyId demofarm", "type Setup_CompanyToken demofarm-token", "tap Setup_Button",
-            "wait Login_Button", "type Login_UserName admin@demofarm.example", "type Login_Password admin1234", "tap Login_Button", "wait update required");
+            "wait Login_Button", "type Login_UserName admin@demofarm.example", "type Login_Password admin1234", "tap Login_Button", "wait Please update the app");
         Assert.False(app.Phone.Ended);
-        Assert.Contains("Error update required", shown);
+        Assert.Contains("This version of the app is no longer supported. Please update the app.", shown);
         Assert.Contains("the app ended", app.Run("ok"));
         Assert.True(app.Phone.Ended);
     }

@@ -74,20 +74,20 @@ public class WorkOrderTests
     }
 
     [Fact]
-    public async Task Finishing_moves_the_active_worker_and_stores_the_feedback_and_statistics()
+    public async Task Finishing_moves_the_active_worker_and_stores_the_feedback_with_a_comma_waste_and_statistics()
     {
         using var app = MyWork();
         NewOrder(app);
         app.Run("tap North field", "wait Work_AddFavourites", "tap Work_AddFavourites", "wait Pia Picker", "tap Work_Start", "wait Work_Pause", "tap Close");
         NewOrder(app, "New");
         app.Run("tap North field", "wait Work_Finish", "tap Work_Finish", "wait Dialog_Yes_Button", "tap Dialog_Yes_Button", "wait itemPicker",
-            "pick itemPicker N1 - Tray 5 kg", "wait FinishWorkFeedback_Amount", "tap FinishWorkFeedback_Amount", "tap 2", "tap 5",
+            "pick itemPicker N1 - Tray 5 kg", "wait FinishWorkFeedback_Amount", "tap FinishWorkFeedback_Amount", "tap 2", "tap ,", "tap 5",
             "tap Custom_Keyboard_Button_Ok", "check radioGood", "type txtRemarks wet rows", "tap FinishWorkFeedback_Apply");
         var orders = await Orders(app, o => o.Any(o => !o.Open));
         app.Run("tap Show finished work");
         Assert.Equal(3, app.Screen.Split("#WorkOrderReadView").Length);
         var done = Assert.Single(orders, o => !o.Open);
-        Assert.Equal((25d, ScaleScore.Good, "wet rows"), (done.SectorFeedback.AmountOfWaste, done.SectorFeedback.Quality, done.SectorFeedback.Remarks));
+        Assert.Equal((2.5, ScaleScore.Good, "wet rows"), (done.SectorFeedback.AmountOfWaste, done.SectorFeedback.Quality, done.SectorFeedback.Remarks));
         Assert.True(done.Stopped >= done.Started);
         Assert.Equal((1, 0.25, true), (done.Statistics.PersonCount, done.Statistics.HoursWorked, done.Statistics.HasBadRegistrations));
         var next = Assert.Single(orders, o => o.Open);

@@ -77,7 +77,7 @@ public partial class WorkOrderFeedbackPopup : AwaitablePopupPage
 
 		SectorFeedback.Remarks = model.Remarks.Value;
 
-		double.TryParse(model.Waste.Value, out double doubleValue);
+		double.TryParse(model.Waste.Value?.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture, out double doubleValue);
 		SectorFeedback.AmountOfWaste = Math.Round(doubleValue, 2);
 
 		Close(SectorFeedback);

@@ -23,6 +23,7 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
     private readonly StockActionHandler stockActionHandler;
     private readonly HarvestSectorHandler harvestSectorHandler;
     private readonly ApplicationViewState applicationViewState;
+    private readonly PersonDataHandler personDataHandler;
 
     public Observable<string> ActiveDate { get; set; } = new Observable<string>();
     public RangeObservableCollection<PlantSource> Sources { get; set; } = new RangeObservableCollection<PlantSource>();
@@ -38,13 +39,15 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
         ViewModelBuilder viewModelBuilder,
         StockActionHandler stockActionHandler,
         HarvestSectorHandler harvestSectorHandler,
-        ApplicationViewState applicationViewState)
+        ApplicationViewState applicationViewState,
+        PersonDataHandler personDataHandler)
     {
         this.plantSourceHandler = plantSourceHandler;
         this.viewModelBuilder = viewModelBuilder;
         this.stockActionHandler = stockActionHandler;
         this.harvestSectorHandler = harvestSectorHandler;
         this.applicationViewState = applicationViewState;
+        this.personDataHandler = personDataHandler;
 
         SelectedSource.Changed += SelectedSource_Changed;
     }
@@ -115,6 +118,7 @@ public class PlantStockSelectionPageViewModel : BasicViewModel
                 {
                     var viewModel = await viewModelBuilder.BuildViewModel<StockActionViewModel, StockAction>(item);
                     viewModel.PlantSourceName = Sources.FirstOrDefault(s => s.Id == item.PlantSourceId)?.Name;
+                    viewModel.CompletedByName = (await personDataHandler.Get(item.ByPersonId))?.Response?.Name;
                     TodayData.Add(viewModel);
                 }
 
