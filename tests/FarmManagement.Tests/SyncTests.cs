@@ -69,10 +69,10 @@ public class SyncTests : IDisposable
         Assert.Equal(("from-b", "from-b"), ((await Order(a, order.Id))!.SectorId, (await Order(b, order.Id))!.SectorId));
     }
 
-    /// <summary>Waits until the home page's sync (the first load's) has ended.</summary>
+    /// <summary>Waits until the home page's sync (the first load's, which may not have begun yet) has ended.</summary>
     private static void Idle(AppHarness app)
     {
-        for (var i = 0; i < 300 && app.Screen.Contains(" (busy)"); i++) Thread.Sleep(100);
+        for (var i = 0; i < 300 && (app.Screen.Contains(" (busy)") || app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime == DateTime.MinValue); i++) Thread.Sleep(100);
     }
 
     /// <summary>Taps Sync now (or Reload all data) on the home page and waits until the sync it starts has ended.</summary>
