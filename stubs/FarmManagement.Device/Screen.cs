@@ -221,8 +221,8 @@ public sealed class Screen(Func<IReadOnlyList<Page>> popups, Func<Page, Task> cl
                 shown.Where(t => t.Text != null && t.Text.Contains(name, StringComparison.OrdinalIgnoreCase)) }
                 .FirstOrDefault(m => m.Any())?.ElementAtOrDefault(n - 1);
         }
-        var nth = System.Text.RegularExpressions.Regex.Match(what, @"^(.+)#(\d+)$");
-        var found = Match(what, 1) ?? (nth.Success ? Match(nth.Groups[1].Value, int.Parse(nth.Groups[2].Value)) : null);
+        var hash = what.LastIndexOf('#');
+        var found = Match(what, 1) ?? (hash > 0 && int.TryParse(what[(hash + 1)..], out var n) ? Match(what[..hash], n) : null);
         return found?.Element as T ?? throw new InvalidOperationException($"nothing shown called \"{what}\"" + (typeof(T) == typeof(Element) ? "" : $" ({typeof(T).Name})"));
     }
 

@@ -274,7 +274,7 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 					// only when at least one person time was changed.
 					var fixes = await model.CorrectPersonTimesAfterEditWorkorderTimes(originalStart, originalEnd);
 					await model.SaveWorkOrder();
-					model.WorkOrderView.Value.Started.Value = CurrentWorkOrder.Order.Started;
+					CurrentWorkOrder.Started.Value = CurrentWorkOrder.Order.Started;
 					if (fixes)
 					{
 						// Reload needed for updating start and end times of workorder for persons in workorder.
