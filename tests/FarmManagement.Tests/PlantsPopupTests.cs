@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using FarmManagement.AppViewModels.UI;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
@@ -39,11 +40,13 @@ public class PlantsPopupTests
     private static Task Invoke(object target, string method, params object[] args) =>
         target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(target, args) as Task ?? Task.CompletedTask;
 
-    /// <summary>Waits (up to 10 s) for what the app does in the background, e.g. a popup it opens.</summary>
-    private static T Until<T>(AppHarness app, Func<T?> look) where T : class
+    /// <summary>Waits (up to 10 s) for what the app does in the background, e.g. a popup it opens; fails naming it when it does not come.</summary>
+    private static T Until<T>(AppHarness app, Func<T?> look, [CallerArgumentExpression(nameof(look))] string what = "") where T : class
     {
         for (var i = 0; i < 100 && app.Phone.Ui.Invoke(look) == null; i++) Thread.Sleep(100);
-        return app.Phone.Ui.Invoke(look)!;
+        var seen = app.Phone.Ui.Invoke(look);
+        Assert.True(seen != null, $"not seen in 10 s: {what}");
+        return seen;
     }
 
     /// <summary>Creates the popup with IPopupHandler, initializes it and shows it; the task ends when it closes.</summary>
@@ -137,12 +140,13 @@ public class PlantsPopupTests
         Call(app, popup, "Save_new_clicked");
         PaymentViewModel payment = app.Phone.Ui.Invoke(() => ((IEnumerable<PaymentViewModel>)vm.Payments).Single());
         app.Phone.Ui.Invoke(() => payment.Amount.Value = "100");
-        Call(app, (object)vm, "Save", payment);
-        Assert.Equal((250d, 150d), ((double)vm.Total.Value, (double)vm.Remaining.Value));
+        Call(app, (object)vm, "Save", payment); // async void: its end is seen in what it sets last
+        Until(app, () => vm.Remaining.Value == 150d ? "saved" : null);
+        Assert.Equal(250d, (double)vm.Total.Value);
         Assert.Equal(100, Assert.Single((await app.Get<PlantOrderHandler>().Get(order.Id)).Response.Payments).Amount);
 
         Call(app, (object)vm, "Delete", payment);
-        Assert.Equal(250d, (double)vm.Remaining.Value);
+        Until(app, () => vm.Remaining.Value == 250d ? "deleted" : null);
         Assert.Empty((await app.Get<PlantOrderHandler>().Get(order.Id)).Response.Payments);
         Call(app, popup, "close_clicked");
         await closed;

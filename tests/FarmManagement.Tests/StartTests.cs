@@ -33,7 +33,8 @@ public class StartTests
     public void Login_refuses_an_empty_field_and_a_wrong_password()
     {
         using var app = new AppHarness("fruit");
-        app.SignIn("", "admin1234");
+        app.Run("wait Setup_Button", "type Setup_CompanyId demofarm", "type Setup_CompanyToken demofarm-token", "tap Setup_Button",
+            "wait Login_Button", "type Login_Password admin1234", "tap Login_Button");
         Assert.Contains("#Login_Message \"EMAIL_NOT_FOUND\"", app.Screen);
         app.Run("type Login_UserName admin@demofarm.example", "type Login_Password wrong", "tap Login_Button");
         Assert.Contains("#Login_Message \"INVALID_PASSWORD\"", app.Screen);

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using FarmManagement.Business;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
@@ -43,9 +44,7 @@ public class SyncTests : IDisposable
         await office.Get<PlantOrderHandler>().Save(order);
         await Sync(office);
 
-        HomeSync(app);
-
-        Assert.Equal("relation-1", (await app.Get<PlantOrderHandler>().Get(order.Id)).Response?.RelationId);
+        await HomeSync(app, async () => (await app.Get<PlantOrderHandler>().Get(order.Id)).Response?.RelationId == "relation-1");
     }
 
     [Fact]
@@ -69,19 +68,21 @@ public class SyncTests : IDisposable
         Assert.Equal(("from-b", "from-b"), ((await Order(a, order.Id))!.SectorId, (await Order(b, order.Id))!.SectorId));
     }
 
-    /// <summary>Waits until the home page's sync (the first load's, which may not have begun yet) has ended.</summary>
+    /// <summary>Waits until the home page's sync (the first load's, which may not have begun yet) has ended and no other sync runs, so that a tap starts one.</summary>
     private static void Idle(AppHarness app)
     {
-        for (var i = 0; i < 300 && (app.Screen.Contains(" (busy)") || app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime == DateTime.MinValue); i++) Thread.Sleep(100);
+        bool Busy() => app.Screen.Contains(" (busy)") || app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime == DateTime.MinValue || app.Syncing;
+        for (var i = 0; i < 300 && Busy(); i++) Thread.Sleep(100);
+        Assert.False(Busy(), "the home page's sync, or another, still ran after 30 s");
     }
 
-    /// <summary>Taps Sync now (or Reload all data) on the home page and waits until the sync it starts has ended.</summary>
-    private static void HomeSync(AppHarness app, string tap = "Sync now")
+    /// <summary>Taps Sync now (or Reload all data) on the home page once no sync runs, and waits (up to 30 s) until the sync it starts has done what the test looks for.</summary>
+    private static async Task HomeSync(AppHarness app, Func<Task<bool>> done, string tap = "Sync now", [CallerArgumentExpression(nameof(done))] string what = "")
     {
         Idle(app);
-        var before = app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime;
         app.Run($"tap {tap}");
-        for (var i = 0; i < 300 && app.Get<Models.Core.ApplicationViewState>().Session.SychronizedTime == before; i++) Thread.Sleep(100);
+        for (var i = 0; i < 300 && !await done(); i++) await Task.Delay(100);
+        Assert.True(await done(), $"after {tap}, not done in 30 s: {what}");
     }
 
     [Fact]
@@ -94,8 +95,7 @@ public class SyncTests : IDisposable
         var order = new WorkOrder { Date = DateTime.Today, Open = true, AssignedLeaderId = "-AdminAccount0000001" };
         await office.Get<WorkOrderHandler>().Save(order);
         await Sync(office);
-        HomeSync(app);
-        Assert.NotNull((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
+        await HomeSync(app, async () => (await app.Get<WorkOrderHandler>().Get(order.Id)).Response != null);
 
         await app.Get<WorkOrderHandler>().DestroyBefore(DateTime.Today.AddDays(1)); // as the team leaders' cleanup removes old work
         var mine = new WorkOrder { Date = DateTime.Today, Open = true };
@@ -103,11 +103,10 @@ public class SyncTests : IDisposable
         Assert.Contains("no internet", app.Run("offline", "tap Sync now", "wait no internet"));
         Assert.Equal([mine.Id], (await app.Get<WorkOrderHandler>().GetUnSynchronized()).Select(o => o.Id));
         app.Run("online");
-        HomeSync(app);
-        Assert.Empty(await app.Get<WorkOrderHandler>().GetUnSynchronized());
+        await HomeSync(app, async () => !(await app.Get<WorkOrderHandler>().GetUnSynchronized()).Any());
+        Idle(app);
         Assert.Null((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
 
-        HomeSync(app, "Reload all data");
-        Assert.NotNull((await app.Get<WorkOrderHandler>().Get(order.Id)).Response);
+        await HomeSync(app, async () => (await app.Get<WorkOrderHandler>().Get(order.Id)).Response != null, "Reload all data");
     }
 }
