@@ -59,7 +59,7 @@ public sealed class AppHarness : IDisposable
             seen = all.Length;
         }
         var waited = Regex.Match(text, "^\\? (\".*\" not shown after 30 s)$", RegexOptions.Multiline);
-        Assert.False(waited.Success, waited.Groups[1].Value);
+        Assert.False(waited.Success, $"{waited.Groups[1].Value}; the phone printed:\n{text}");
         return text;
     }
 

@@ -17,8 +17,11 @@ public class PlantsPagesTests
         return app;
     }
 
+    /// <summary>Opens a tab and waits until its page has begun to load (it shows the active date) and its add row lists the sources.</summary>
+    private static string[] Add(string tab) => [$"tap {tab}", $"wait {DateTime.Today:dd-MM-yyyy}", "tap +", "wait Mother block 1"];
+
     private static string[] Plant(string amount) =>
-        ["tap Planting", "tap +", "pick Plant_src Mother block 1", $"type Plant_amount {amount}", "pick Plant_sector Planting 2", "tap Save", "wait Ada Admin"];
+        [.. Add("Planting"), "pick Plant_src Mother block 1", $"type Plant_amount {amount}", "pick Plant_sector Planting 2", "tap Save", "wait Ada Admin"];
 
     private static async Task<List<StockAction>> Actions(AppHarness app, StockType type) =>
         (await app.Get<StockActionHandler>().GetForActiveDate(type)).Response.ToList();
@@ -38,7 +41,7 @@ public class PlantsPagesTests
     {
         using var app = SignedIn();
         app.Run(Plant("100"));
-        app.Run("tap Selection", "tap +", "pick Plant_src Mother block 1", "wait \"100\"", "type Plant_amount 150", "tap Save", "wait - Mother block 1");
+        app.Run([.. Add("Selection"), "pick Plant_src Mother block 1", "wait \"100\"", "type Plant_amount 150", "tap Save", "wait - Mother block 1"]);
 
         Assert.Equal(150, Assert.Single(await Actions(app, StockType.Sprout)).Amount);
         app.Run("tap +", "pick Plant_src Mother block 1", "wait \"-50\"");
@@ -50,7 +53,7 @@ public class PlantsPagesTests
     {
         using var app = SignedIn();
         app.Run(Plant("100"));
-        app.Run("tap Selection", "tap +", "pick Plant_src Mother block 1", "type Plant_amount 40", "tap Save", "wait - Mother block 1");
+        app.Run([.. Add("Selection"), "pick Plant_src Mother block 1", "type Plant_amount 40", "tap Save", "wait - Mother block 1"]);
 
         Assert.Contains("Label \"Ada Admin\"", app.Screen);
     }
@@ -59,7 +62,7 @@ public class PlantsPagesTests
     public void The_calculator_gives_the_trays_times_their_count()
     {
         using var app = SignedIn();
-        app.Run("tap Planting", "tap +", "tap openCalculatorButton", "pick Tray Tray 54", "type Plant_tray_amount 3", "tap Apply");
+        app.Run([.. Add("Planting"), "tap openCalculatorButton", "pick Tray Tray 54", "type Plant_tray_amount 3", "tap Apply"]);
 
         Assert.Contains("#Plant_amount \"162\"", app.Screen);
     }

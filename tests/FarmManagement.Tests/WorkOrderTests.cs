@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using FarmManagement.Business.Data;
 using FarmManagement.Models;
 
@@ -125,8 +126,10 @@ public class WorkOrderTests
         await office.Get<WorkOrderHandler>().Save(order);
         await sync.StartDefaultSync(_ => { });
 
-        // No sync tap on My work: only the one-minute background timer brings the change.
-        Assert.Contains("[toast] Work changes", app.Run("wait Work changes", "wait Work changes", "wait Work changes"));
+        // No sync tap on My work: only the one-minute background timer brings the change (looked for up to 90 s).
+        var told = "";
+        for (var clock = Stopwatch.StartNew(); clock.Elapsed < TimeSpan.FromSeconds(90) && !told.Contains("[toast] Work changes");) told += app.Run();
+        Assert.Contains("[toast] Work changes", told);
         Assert.Equal(new TimeSpan(7, 0, 0), Assert.Single(await Orders(app)).Started);
     }
 
