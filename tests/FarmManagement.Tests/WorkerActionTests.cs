@@ -44,8 +44,7 @@ public class WorkerActionTests
         Assert.Contains("disabled", app.Run("tap 4", "tap ,"));
         app.Run("tap Registration_Submit", "wait Work_Picker_Amount \"4\"");
         Assert.Equal(20, await TotalKg(app, orders[0]));
-        Assert.Contains("\"20\"", app.Screen);
-        app.Run("tap Close");
+        app.Run("wait \"20\"", "tap Close"); // the page's statistics follow in the background
     }
 
     [Fact]
