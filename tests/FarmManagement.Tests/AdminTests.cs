@@ -69,6 +69,7 @@ public class AdminTests
         app.Run("wait Rui Picker");
         app.Phone.Ui.Invoke(() => model.Delete(model.Workers.Single(w => w.Name == "Rui Picker")));
         app.Run("wait Delete Rui Picker?", "tap Dialog_Yes_Button");
+        for (var i = 0; i < 100 && app.Screen.Contains("Rui Picker"); i++) await Task.Delay(100); // the list reloads in the background
         Assert.DoesNotContain("Rui Picker", app.Screen);
         app.Run("tap Save and close");
 
