@@ -57,7 +57,7 @@ public class BoxType : CanBeSyncronized
     public override int GetHashCode()
     {
         // Hashing the same Id keeps hash-based collections consistent with Equals.
-        return Id.GetHashCode();
+        return Id?.GetHashCode() ?? 0;
     }
 
     public static bool operator ==(BoxType optionsA, BoxType optionsB)

@@ -25,7 +25,7 @@ namespace FarmManagement.Models
                 result = personDirectKg / (HoursWorked ?? 1);
             }
 
-            if (double.IsNaN(result))
+            if (double.IsNaN(result) || double.IsInfinity(result))
             {
                 result = 0;
             }

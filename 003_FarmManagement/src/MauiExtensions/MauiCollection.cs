@@ -1,6 +1,6 @@
 /*
- * Gives each item an Index equal to its position whenever items are added, replaced or moved. The
- * position is written onto the item before the base class raises the change event.
+ * Gives each item an Index equal to its position whenever items are added, replaced, moved or removed.
+ * The position is written onto the item before the base class raises the change event.
  */
 using System.Collections.Specialized;
 
@@ -16,13 +16,15 @@ public class MauiCollection<T> : RangeObservableCollection<T>
             case NotifyCollectionChangedAction.Add:
             case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
-                // New items are consecutive from NewStartingIndex, so three items added at 5 get
-                // Index 5, 6 and 7.
-                for (int i = 0; i < e.NewItems.Count; i++)
+            case NotifyCollectionChangedAction.Remove:
+            case NotifyCollectionChangedAction.Reset:
+                // An insert, removal or move in the middle shifts the items after it too, so every
+                // item takes its position.
+                for (int i = 0; i < Count; i++)
                 {
-                    if (e.NewItems[i] is IIndexable item)
+                    if (this[i] is IIndexable item)
                     {
-                        item.Index = e.NewStartingIndex + i;
+                        item.Index = i;
                     }
                 }
                 break;

@@ -5,8 +5,6 @@ namespace FarmManagement.Firebase.DbModels.Fruit;
 
 public class SectorStatisticsDbModel : FirebaseModel
 {
-    public string Id { get; set; }
-
     public string Day { get; set; }
 
     public double HourlyAverage { get; set; }

@@ -17,11 +17,11 @@ namespace FarmManagement.MauiShared
             {
                 var url = Environment.GetEnvironmentVariable("FARMMANAGEMENT_CONNECTIVITY_URL") ?? apkUrl;
 
-                var http = new HttpClient() { BaseAddress = new Uri(url), Timeout = TimeSpan.FromMilliseconds(timeoutMs) };
+                using var http = new HttpClient() { BaseAddress = new Uri(url), Timeout = TimeSpan.FromMilliseconds(timeoutMs) };
 
                 var getTask = http.GetAsync("/");
 
-                await getTask.RunFor(TimeSpan.FromMilliseconds(timeoutMs));
+                using var response = await getTask.RunFor(TimeSpan.FromMilliseconds(timeoutMs));
 
                 return true;
             }

@@ -61,7 +61,8 @@ public static class DateExtensions
 
     public static DateTime GetMonday(this DateTime @this)
     {
-        return @this.AddDays(1 - (int)@this.DayOfWeek);
+        // Sunday is day 0 and ends the week, so it goes back six days.
+        return @this.AddDays(-(((int)@this.DayOfWeek + 6) % 7));
     }
 
     public static DateTime MondayByWeekOffset(DateTime @this, int offset)
