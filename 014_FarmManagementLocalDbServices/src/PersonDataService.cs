@@ -24,8 +24,9 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Person>> Search(string match)
         {
-            // Only stored names are lowercased, so an uppercase letter in match never matches; an
+            // Stored names and match are both lowercased, so the search ignores capitals; an
             // empty match returns every person whose first name, last name or email is not null.
+            match = match?.ToLower();
             return await (await this.Database.Table()).Where(p => 
             (p.FirstName != null && p.FirstName.ToLower().Contains(match)) || 
             (p.LastName != null && p.LastName.ToLower().Contains(match)) ||

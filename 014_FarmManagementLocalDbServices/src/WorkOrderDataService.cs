@@ -47,7 +47,7 @@ namespace FarmManagement.LocalDb.Services
             // including, the next midnight.
             var highLimit = dateTime.Date.AddDays(1D);
             var items = await lockObject.Where(o => (o.Date >= dateTime.Date)
-                    && (o.Date < highLimit))
+                    && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
 
             // Each row is converted by its own GetModel task, and Task.WhenAll keeps the results
@@ -66,7 +66,7 @@ namespace FarmManagement.LocalDb.Services
                 highLimit = endDate.Value;
             // Here startDate is compared with its time part kept, unlike the other date queries.
             var items = await lockObject.Where(o => (o.Date >= startDate)
-                    && (o.Date < highLimit))
+                    && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
 
             var results = items.Select(async m => await GetModel(m));
@@ -83,7 +83,7 @@ namespace FarmManagement.LocalDb.Services
                 highLimit = endDay.Value.EndOfDay();
             var items = await lockObject.Where(o => (o.SectorId == sectorId)
                     && (o.Date >= startDay.Date)
-                    && (o.Date < highLimit))
+                    && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
 
             var results = items.Select(async m => await GetModel(m));
@@ -94,7 +94,7 @@ namespace FarmManagement.LocalDb.Services
         {
             var lockObject = await Database.Table();
             var items =
-                await lockObject.Where(w => w.SectorFeedback != null && w.SectorId == sectorId)
+                await lockObject.Where(w => w.SectorFeedback != null && w.SectorId == sectorId && w.IsDeleted == false)
                     .OrderByDescending(w => w.Date)
                     .Take(5)
                     .ToListAsync();

@@ -18,10 +18,22 @@ public class DataLayerTests : IDisposable
         var day = new DateTime(2025, 6, 3);
         await Get<WorkOrderHandler>().Save(new WorkOrder { Date = day, SectorId = "s1", Started = TimeSpan.FromHours(8) });
         await Get<WorkOrderHandler>().Save(new WorkOrder { Date = day.AddDays(1), SectorId = "s2" });
+        var deleted = new WorkOrder { Date = day, SectorId = "s1", SectorFeedback = new SectorFeedback { Remarks = "done" } };
+        await Get<WorkOrderHandler>().Save(deleted);
+        await Get<WorkOrderHandler>().Delete(deleted);
 
         var found = Assert.Single((await Get<WorkOrderHandler>().GetWithDate(day.AddHours(14))).Response);
         Assert.Equal("s1", found.SectorId);
         Assert.Equal(TimeSpan.FromHours(8), found.Started);
+        Assert.Single((await Get<WorkOrderHandler>().GetByWeekForSector(day, "s1")).Response);
+        Assert.DoesNotContain((await Get<WorkOrderHandler>().GetLatest("s1")).Response, o => o.Id == deleted.Id);
+    }
+
+    [Fact]
+    public async Task PersonSearchIgnoresCapitals()
+    {
+        await Get<PersonDataHandler>().Save(new Person { FirstName = "Anna", LastName = "de Vries" });
+        Assert.Single((await Get<PersonDataHandler>().Search("Vries")).Response);
     }
 
     [Fact]
