@@ -80,4 +80,40 @@ public class CloudTests : IDisposable
         Assert.NotEqual("expired.token", device.Get<ApplicationViewState>().Session.AuthToken);
         Assert.Contains(await device.Get<IWorkOrderOnlineService>().GetChanges(DateTime.Today.AddDays(-1)), o => o.SectorId == "late");
     }
+
+    [Fact]
+    public async Task RawRegistrationsKeepEveryFieldAndAFailedDeletionThrows()
+    {
+        var device = await new Device(cloud).SignIn();
+        var registrations = device.Get<IWorkOrderRegistrationOnlineService>();
+        foreach (var (person, amount) in new[] { ("p1", 4.0), ("p2", 6.0) })
+            await registrations.Save(new Registration { Date = new DateTime(2025, 6, 3), WorkOrderId = "wo-1", PersonWorkOrderId = "pw-" + person, PersonId = person, Amount = amount, BoxId = "box-1", SectorId = "s-1" });
+        var raw = (await registrations.GetRaw()).OrderBy(r => r.PersonId).Select(r => (r.Date, r.Id != null, r.WorkOrderId, r.PersonWorkOrderId, r.PersonId, r.Amount, r.BoxId, r.SectorId));
+        Assert.Equal(new[] { "p1", "p2" }.Select((p, i) => (new DateTime(2025, 6, 3), true, "wo-1", "pw-" + p, p, 4.0 + 2 * i, "box-1", "s-1")), raw);
+
+        var order = await device.Get<IWorkOrderOnlineService>().Save(new WorkOrder { Date = DateTime.Today, SectorId = "s-1" });
+        var session = device.Get<ApplicationViewState>().Session;
+        (session.AuthToken, session.ExpireTicks) = ("refused.token", DateTime.UtcNow.AddHours(1).Ticks);
+        order!.IsDeleted = true;
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => device.Get<IWorkOrderOnlineService>().Save(order));
+    }
+
+    [Fact]
+    public async Task ServerTimeIsUtcOnADeviceOutsideUtc()
+    {
+        var device = await new Device(cloud).SignIn();
+        var zone = Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            Environment.SetEnvironmentVariable("TZ", "America/New_York");
+            TimeZoneInfo.ClearCachedData();
+            var time = await device.Get<FarmManagement.Core.IServerTimeService>().GetServerTime();
+            Assert.InRange(time!.Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
+    }
 }

@@ -117,7 +117,7 @@ public abstract class BasicDataservice<DbT, ModelT> where DbT : FirebaseModel wh
 
             return await Task.WhenAll(dbResponse
                 .Select(d => GetModel(d.Object))
-                .Concat(nullChanged
+                .Concat(nullChanged.Where(n => !dbResponse.Any(d => d.Key == n.Key))
                 .Select(d => GetModel(d.Object))).ToList());
         }
         catch (FirebaseException ex)
@@ -259,7 +259,7 @@ public abstract class BasicDataservice<DbT, ModelT> where DbT : FirebaseModel wh
                 }
                 catch (Exception e)
                 {
-                    if (e is FileNotFoundException || e is FirebaseException)
+                    if (e is FileNotFoundException)
                     {
                         if (!dbModel.IsDeleted)
                         {

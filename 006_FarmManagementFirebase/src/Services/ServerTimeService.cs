@@ -35,7 +35,7 @@ namespace FarmManagement.Firebase.Services
                     await db.PutAsync(new ServerTimeStamp());
                     var timeStamp = await db.OnceSingleAsync<long>();
 
-                    return DateTimeOffset.FromUnixTimeMilliseconds(timeStamp).DateTime.ToUniversalTime();
+                    return DateTimeOffset.FromUnixTimeMilliseconds(timeStamp).UtcDateTime;
                 }
             }
             catch (Exception)

@@ -78,10 +78,13 @@ namespace FarmManagement.Firebase.Services
                     {
                         if (reader.TokenType == JsonTokenType.StartObject)
                         {
-                            reader.Read();
+                            // On a work order's object, step over the first registration's key onto
+                            // its object; a later registration's object is already reached
+                            bool onWorkOrder = reader.CurrentDepth == 1;
+                            if (onWorkOrder) reader.Read();
                             Registration item = new Registration();
                             string propertyName = string.Empty;
-                            reader.Read();
+                            if (onWorkOrder) reader.Read();
                             // Read item properties
                             while (reader.Read())
                             {
