@@ -1,6 +1,8 @@
 using FarmManagement.Business.Data.Plants;
 using FarmManagement.Models.Core;
 using FarmManagement.Models.Plants;
+using FarmManagement.Plants.Views.Pages;
+using Microsoft.Maui.Controls;
 
 namespace FarmManagement.Tests;
 
@@ -77,5 +79,27 @@ public class PlantsPagesTests
         var shipment = Assert.Single((await app.Get<PlantShippingHandler>().Get()).Response);
         Assert.Equal(("CMR-7", "-Relation0000000001", "-OrderPallet0000001"), (shipment.Cmr, shipment.RelationId, string.Join(",", shipment.Pallets)));
         Assert.Equal(shipment.Id, (await app.Get<PlantOrderPalletHandler>().Get("-OrderPallet0000001")).Response.ShipmentId);
+
+        app.Run("tap edit_shipment", "type entryCmr CMR-8", "tap buttonSave", "wait edit_shipment");
+        var edited = (await app.Get<PlantShippingHandler>().Get(shipment.Id)).Response;
+        Assert.Equal(("CMR-8", "-OrderPallet0000001"), (edited.Cmr, string.Join(",", edited.Pallets)));
+        app.Run("tap buttonAddNew", "type entryCmr CMR-9", "tap buttonSave", "wait edit_shipment");
+        Assert.Null(Assert.Single((await app.Get<PlantShippingHandler>().Get()).Response, s => s.Cmr == "CMR-9").RelationId);
+    }
+
+    [Fact]
+    public void Sync_now_reloads_the_home_page_on_the_UI_thread()
+    {
+        using var app = SignedIn();
+        for (var i = 0; i < 300 && (app.Syncing || !app.Phone.Ui.IsIdle); i++) Thread.Sleep(100);
+        var changes = new List<(string name, bool offUi)>();
+        var home = app.Phone.Ui.Invoke(() => (MainPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        home.PropertyChanged += (_, e) => { lock (changes) changes.Add((e.PropertyName!, app.Phone.Ui.IsDispatchRequired)); };
+        app.Run("tap Sync now");
+        for (var i = 0; i < 300 && !Seen(); i++) Thread.Sleep(100);
+        Assert.True(Seen(), "the home page did not reload after Sync now");
+        lock (changes) Assert.DoesNotContain(changes, c => c.offUi);
+
+        bool Seen() { lock (changes) return changes.Any(c => c.name == nameof(MainPageViewModel.LastSyncTime)); }
     }
 }

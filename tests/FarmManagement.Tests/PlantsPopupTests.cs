@@ -97,6 +97,23 @@ public class PlantsPopupTests
     }
 
     [Fact]
+    public async Task Pallet_saved_before_an_order_or_a_stock_is_chosen_is_stored_without_them()
+    {
+        using var app = Plants();
+        var order = await Order(app, await Crop(app), ("v-red", 200, 1));
+        var (popup, vm, closed) = await Show<EditPalletPopup>(app, p => p.Initialize());
+        object model = vm;
+        Assert.True(app.Phone.Ui.Invoke(() => Invoke(model, "Save")).Wait(TimeSpan.FromSeconds(30)));
+        app.Phone.Ui.Invoke(() => { vm.SelectedOrder.Value = ((IEnumerable<PlantOrderViewModel>)vm.PlantOrders).Single(o => o.Id == order.Id); return vm.Amount.Value = "50"; });
+        Assert.True(app.Phone.Ui.Invoke(() => Invoke(model, "Save")).Wait(TimeSpan.FromSeconds(30)));
+        Call(app, popup, "Save_new_clicked");
+        var pallet = (OrderPallet)await closed;
+
+        Assert.Equal(order.Id, (await app.Get<PlantOrderPalletHandler>().Get(pallet.Id)).Response.OrderId);
+        Assert.Empty((await app.Get<StockActionHandler>().GetByReference(pallet.Id)).Response);
+    }
+
+    [Fact]
     public async Task Order_with_two_crop_lines_round_trips_through_the_cloud()
     {
         using var app = Plants();

@@ -105,11 +105,12 @@ namespace FarmManagement.Plants.Views.Pages
 			this.authenticationEngine = authenticationEngine;
 
 			SynchronizeCommand = new Command(
-				() =>
+				async () =>
 				{
 					try
 					{
-						Sync().ContinueWith(s => Load());
+						await Sync();
+						await Load();
                     }
                     catch (Exception)
 					{
@@ -131,28 +132,35 @@ namespace FarmManagement.Plants.Views.Pages
 
             IsLoaded = false;
 
-			UnsynchronizedRegistrationCount = (await stockActionHandler.GetUnSynchronized()).Count();
+			try
+			{
+				UnsynchronizedRegistrationCount = (await stockActionHandler.GetUnSynchronized()).Count();
 
-			LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ?
-				applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") :
-				applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy HH:mm:ss");
+				LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ?
+					applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") :
+					applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy HH:mm:ss");
 
-			ShowRegistrationInfo = UnsynchronizedRegistrationCount > 0;
+				ShowRegistrationInfo = UnsynchronizedRegistrationCount > 0;
 
-			if (IsFirstLoad)
-            {
-				if (!EnvironmentSettings.DisableUploadSync)
+				if (IsFirstLoad)
 				{
-					IsFirstLoad = false;
-					IsLoaded = true;
+					if (!EnvironmentSettings.DisableUploadSync)
+					{
+						IsFirstLoad = false;
+						IsLoaded = true;
 
-					if (applicationViewState.ShouldDoFullDataSync())
-						await DoFullSync();
-					else
-						await Sync();
+						if (applicationViewState.ShouldDoFullDataSync())
+							await DoFullSync();
+						else
+							await Sync();
 
-					await Load();
+						await Load();
+					}
 				}
+			}
+			catch (Exception e)
+			{
+				await popupHandler.Notify("error", e.Message);
 			}
 
 			IsLoaded = true;

@@ -21,6 +21,7 @@ public class ShippingPageViewModel :BasicViewModel
     public Observable<string> Cmr { get; set; } = new();
     public Observable<Relation> SelectedRelation { get; set; } = new();
     public Observable<bool> AddingNew { get; set; } = new();
+    private OrderPalletViewModel[] allPallets = [];
 
     public ShippingPageViewModel(
         PlantOrderPalletHandler plantOrderPalletHandler,
@@ -83,6 +84,7 @@ public class ShippingPageViewModel :BasicViewModel
         Pallets.Clear();
 
         var res = await Task.WhenAll(pallets.Response.Select(async p => await viewModelBuilder.BuildViewModel<OrderPalletViewModel, OrderPallet>(p)).ToList());
+        allPallets = res;
         Pallets.AddRange(res.Where(p => p.ShipmentId == null));
 
         Relations.Clear();
@@ -101,13 +103,19 @@ public class ShippingPageViewModel :BasicViewModel
 
         editItem.Cmr = Cmr.Value;
         editItem.Pallets = selectedPallets.Select(p => p.Id).ToArray();
-        editItem.RelationId = SelectedRelation.Value.Id;
+        editItem.RelationId = SelectedRelation.Value?.Id;
 
         await plantShippingHandler.Save(editItem, false);
 
         foreach (var pallet in selectedPallets)
         {
             pallet.ShipmentId = editItem.Id;
+            await plantOrderPalletHandler.Save(pallet, false);
+        }
+        // A pallet taken off the edited shipment is unshipped again
+        foreach (var pallet in Pallets.Where(p => !p.IsSelected.Value && p.ShipmentId == editItem.Id))
+        {
+            pallet.ShipmentId = null;
             await plantOrderPalletHandler.Save(pallet, false);
         }
         await DoLoad();
@@ -117,6 +125,9 @@ public class ShippingPageViewModel :BasicViewModel
     internal void Edit(PlantShippingActionViewModel ctx)
     {
         editItem = ctx.Model;
+        // The shipment's own pallets are listed with the unshipped ones, so that saving keeps them
+        Pallets.Clear();
+        Pallets.AddRange(allPallets.Where(p => p.ShipmentId == null || p.ShipmentId == editItem.Id));
 
         foreach (var p in Pallets)
         {

@@ -148,7 +148,8 @@ public class EditPalletPopupViewModel : BasicViewModel
 
     internal async Task Save()
     {
-        Result.OrderId = SelectedOrder.Value.Id;
+        if (SelectedOrder.Value != null)
+            Result.OrderId = SelectedOrder.Value.Id;
         if (Result.Created == DateTime.MinValue)
         {
             Result.Created = DateTime.Now;
@@ -178,7 +179,7 @@ public class EditPalletPopupViewModel : BasicViewModel
 
     private async Task DoApplyEditToPallet()
     {
-        if (!string.IsNullOrEmpty(Amount.Value))
+        if (!string.IsNullOrEmpty(Amount.Value) && SelectedStock.Value != null)
         {
             Result.EnsureId();
             BusinessLayerResponse<PlantSource> response = await plantSourceHandler.Get(SelectedStock.Value.PlantSourceId);

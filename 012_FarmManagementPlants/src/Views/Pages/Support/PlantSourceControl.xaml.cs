@@ -30,6 +30,7 @@ public partial class PlantSourceControl : ContentView
     public void InitializeTree()
     {
         plantBindingContext = BindingContext as PlantSourceViewModel;
+        childrenContainer.Children.Clear();
 
         if (plantBindingContext != null && plantBindingContext.HasChildren.Value == true)
         {
