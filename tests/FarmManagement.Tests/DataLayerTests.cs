@@ -4,7 +4,8 @@ using FarmManagement.Models;
 
 namespace FarmManagement.Tests;
 
-/// <summary>The business handlers on the local SQLite services, registered as 016 and the app do.</summary>
+/// <summary>The business handlers on the local SQLite services, registered as 016 and the app do. In "Cloud": the server-time test sets the time zone.</summary>
+[Collection("Cloud")]
 public class DataLayerTests : IDisposable
 {
     private readonly Device device = new();
