@@ -40,7 +40,7 @@ public partial class EmergencyNewWorkOrderPopup : AwaitablePopupPage
             {
                 this.registrationTypePicker.SelectedIndex = emergencyNewWorkOrderPopupViewModel.RegistrationTypes.IndexOf(emergencyNewWorkOrderPopupViewModel.UISelectedRegistrationType.Value);
             });
-        });
+        }, TaskContinuationOptions.OnlyOnRanToCompletion);
     }
 
     private void AddSection_Tapped(object sender, EventArgs e)
