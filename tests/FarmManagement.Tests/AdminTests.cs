@@ -80,6 +80,131 @@ public class AdminTests
     }
 
     [Fact]
+    public async Task New_work_order_popup_saves_for_a_passed_team_leader_in_the_location_picked_last()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var sectors = new List<HarvestSector>();
+        foreach (var (field, name) in new[] { ("Test field", "T7"), ("Other field", "T8") })
+        {
+            var location = new HarvestLocation { Name = field };
+            await app.Get<HarvestLocationHandler>().Save(location);
+            sectors.Add(new HarvestSector { Name = name, LocationId = location.Id });
+            await app.Get<HarvestSectorHandler>().Save(sectors[^1]);
+            await app.Get<CropCycleHandler>().Save(new CropCycle { SectorId = sectors[^1].Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) });
+        }
+
+        NewWorkOrderPopupViewModel model = null!;
+        var shown = app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<NewWorkOrderPopup>();
+            (popup.CropId, popup.CropVarietyId, popup.TeamLeaderId) = ("c1", "v1", "-AdminAccount0000001");
+            model = (NewWorkOrderPopupViewModel)popup.BindingContext;
+            return popup.ShowAsync<WorkOrder>();
+        });
+        app.Run("wait Other field");
+        // The second pick comes before the first pick's sectors are loaded.
+        app.Phone.Ui.Invoke(() => model.SelectedLocation = model.Locations.Single(l => l.Name == "Test field"));
+        app.Phone.Ui.Invoke(() => model.SelectedLocation = model.Locations.Single(l => l.Name == "Other field"));
+        app.Run("wait [T8]", "pick NewWork_SectorPicker T8");
+        Assert.DoesNotContain("T7", app.Screen);
+        Assert.DoesNotContain("? disabled", app.Run("tap Save"));
+
+        var order = await shown;
+        var stored = (await app.Get<WorkOrderHandler>().Get(order.Id)).Response;
+        Assert.Equal(("-AdminAccount0000001", sectors[1].Id), (stored.AssignedLeaderId, stored.SectorId));
+    }
+
+    [Fact]
+    public async Task Work_order_options_shift_a_night_start_and_end_both_by_twelve_hours()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var order = new WorkOrder { Date = DateTime.Today, Started = TimeSpan.FromHours(5), Stopped = TimeSpan.FromHours(5.5) };
+        var shown = app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<WorkOrderConfigurationPopup>();
+            popup.SetInfo(order, "T7");
+            return popup.ShowAsync<bool?>();
+        });
+        app.Run("wait T7", "tap Save", "wait starts at night", "tap Dialog_Yes_Button", "wait ends at night", "tap Dialog_Yes_Button");
+
+        Assert.True(await shown);
+        Assert.Equal((TimeSpan.FromHours(17), TimeSpan.FromHours(17.5)), (order.Started, order.Stopped));
+    }
+
+    [Fact]
+    public async Task Work_order_details_options_of_an_open_order_keep_ended_workers_and_no_skipped_row_is_listed()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var order = new WorkOrder { Date = DateTime.Today, Started = Eight, RegistrationType = RegistrationType.Kilogram };
+        await app.Get<WorkOrderHandler>().Save(order);
+        var edit = new WorkOrderEditResult { EditItem = { Item = order }, Leader = "Ada", Sector = "T7" };
+        foreach (var (name, start) in new[] { ("Ana", Eight), ("Eva", TimeSpan.Zero) })
+        {
+            var person = new Person { FirstName = name, LastName = "Picker" };
+            await app.Get<PersonDataHandler>().Save(person);
+            var row = new PersonWorkOrder { PersonId = person.Id, WorkOrderId = order.Id, Date = order.Date, Start = start, End = Noon };
+            await app.Get<WorkOrderPersonHandler>().Save(row);
+            if (start == TimeSpan.Zero) edit.EditpersonWorks.Add(new() { IsEdited = true, Item = row }); // ended with no start: the list skips it
+        }
+
+        ViewWorkOrderDetailsPopupViewModel model = null!;
+        app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<ViewWorkOrderDetailsPopup>();
+            popup.SetInfo(edit);
+            model = (ViewWorkOrderDetailsPopupViewModel)popup.BindingContext;
+            return popup.ShowAsync<bool>();
+        });
+        app.Run("wait Ana Picker");
+        Assert.DoesNotContain("Eva Picker", app.Screen);
+        var options = app.Phone.Ui.Invoke(model.ShowWorkOrderOptions);
+        app.Run("wait Breaks", "tap Save");
+        Assert.DoesNotContain("Work times do not match", app.Screen);
+        await options;
+        Assert.Equal(Noon, model.Workers.Single(w => w.Name == "Ana Picker").PersonWorkOrder.End);
+        Assert.Single(edit.EditpersonWorks);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task New_order_popup_from_an_order_whose_crop_or_sector_is_not_loaded_still_takes_its_registration_type(bool cropMissing)
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var sector = new HarvestSector { Name = "T7" };
+        await app.Get<HarvestSectorHandler>().Save(sector);
+        var cycle = new CropCycle { SectorId = sector.Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) };
+        await app.Get<CropCycleHandler>().Save(cycle);
+        var order = new WorkOrder { Date = DateTime.Today, RegistrationType = RegistrationType.Kilogram, CropCycleId = cropMissing ? cycle.Id : null, SectorId = cropMissing ? sector.Id : "-NoSuchSector" };
+
+        app.Phone.Ui.Invoke(() =>
+        {
+            var popup = app.Get<IPopupHandler>().CreatePopup<EmergencyNewWorkOrderPopup>();
+            popup.SetInitialValues(order);
+            return popup.ShowAsync<bool>();
+        });
+        app.Run("wait NewWork_RegisterTypePicker \"kilogram\"");
+    }
+
+    [Fact]
+    public async Task Member_searches_typed_during_the_first_fetch_list_each_person_once()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        var model = app.Get<AddTeamMemberPopUpViewModel>();
+        app.Phone.Ui.Invoke(() => { model.Search("", false, true); model.Search("i", false, true); return 0; });
+        for (var i = 0; i < 100 && !(model.IsLoaded && model.Persons.Any()); i++) await Task.Delay(100);
+        await app.Get<PersonDataHandler>().Get(false); // after the second search's fetch
+        app.Run();
+        Assert.Equal(model.Persons.Count, model.Persons.DistinctBy(p => p.Item.Id).Count());
+        Assert.Equal(model.FilteredPersons.Count, model.FilteredPersons.Distinct().Count());
+    }
+
+    [Fact]
     public async Task Registrations_of_a_day_are_exported_to_a_workbook()
     {
         using var device = new Device();

@@ -73,4 +73,18 @@ public class WorkerActionTests
         for (var i = 0; i < 100 && await TotalKg(app, orders[0]) != 2; i++) await Task.Delay(100); // the statistics follow in the background
         Assert.Equal(2, await TotalKg(app, orders[0]));
     }
+
+    [Fact]
+    public async Task Worker_details_list_new_registrations_but_not_the_one_moved_to_another_order()
+    {
+        var (app, _, _) = await Team(RegistrationType.Kilogram, 2);
+        using var _app = app;
+        app.Run("tap Ana Picker", "tap 3", "tap Registration_Submit", "wait Work_Picker_Amount \"3\"");
+        app.Run("tap Work_Picker_Options", "tap Details", "wait WorkRegistration_Edit", "check WorkRegistration_Select", "tap Move sector", "wait itemPicker", "pick itemPicker T2");
+        foreach (var key in new[] { "7", "8" })
+            app.Run("tap Register", "wait Apply", $"tap {key}", "tap Apply", $"wait \"{key}\"");
+        var screen = app.Screen.Split("popup ViewWorkOrderPersonRegistrationsPopup")[^1];
+        Assert.Equal(2, screen.Split("WorkRegistration_Edit").Length - 1);
+        Assert.DoesNotContain("\"3\"", screen);
+    }
 }

@@ -58,7 +58,9 @@ public class AddTeamMemberPopUpViewModel : BasicViewModel
         if (!Persons.Any())
         {
             var employeesResult = await employeeDataService.Get(false);
-            Persons.AddRange(employeesResult.Response.Select(p => new SelectionViewModel<Person>() { Item = p }));
+            // A search started meanwhile (fast typing) may have filled it already.
+            if (!Persons.Any())
+                Persons.AddRange(employeesResult.Response.Select(p => new SelectionViewModel<Person>() { Item = p }));
         }
 
         var currentUserId = applicationViewState.CurrentUserProfile.Id;
@@ -109,6 +111,8 @@ public class AddTeamMemberPopUpViewModel : BasicViewModel
             models = models.OrderBy(p => p?.Item?.Name ?? "").ToList();
         }
 
+        // Searches overlap while the first fetch runs, so the list is replaced at once.
+        FilteredPersons.Clear();
         FilteredPersons.AddRange(models);
         IsLoaded = true;
     }

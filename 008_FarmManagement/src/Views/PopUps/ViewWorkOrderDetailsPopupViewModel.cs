@@ -210,10 +210,11 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             returnlist.Add(vwmodel);
         }
         // Adds pending rows the store does not return yet, such as a newly created team row. Their
-        // amount is 0 and the unit carries a "(changed)" suffix. Deleted rows stay out.
+        // amount is 0 and the unit carries a "(changed)" suffix. Deleted rows, and stored rows the
+        // loop above skipped, stay out.
         foreach (var worker in editPayload.EditpersonWorks)
         {
-            if(returnlist.Any(w=>w.Id == worker.Item.Id) || worker.Item.IsDeleted)
+            if(returnlist.Any(w=>w.Id == worker.Item.Id) || worker.Item.IsDeleted || response.Response.Any(w=>w.Id == worker.Item.Id))
                 continue;
             
             var person = await personDataHandler.Get(worker.Item.PersonId);
@@ -286,8 +287,9 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
         var startsBeforeWork = personworks
             .Where(w => w.Start < editPayload.EditItem.Item.Started).ToList();
         var startsAfterWork = personworks
-            .Where(w => w.End > editPayload.EditItem.Item.Stopped).ToList();
-        // Open workers only count once the order itself has a stop time greater than zero.
+            .Where(w => editPayload.EditItem.Item.Stopped>TimeSpan.Zero && w.End > editPayload.EditItem.Item.Stopped).ToList();
+        // Open workers, and workers ending after the order, only count once the order itself has
+        // a stop time greater than zero.
         var notFinished = personworks
             .Where(w => editPayload.EditItem.Item.Stopped>TimeSpan.Zero && !w.Ended).ToList();
         if (startsAfterWork.Any() || startsBeforeWork.Any() || notFinished.Any())
@@ -304,13 +306,13 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             foreach (var worker in startsBeforeWork)
             {
                 // When a worker ended before the order started, their work span is moved to start
-                // at the order start, capped at the order stop. For example, order 08:00-12:00 and
-                // worker 06:00-07:00 gives 08:00-09:00.
+                // at the order start, capped at the order stop once it has one. For example, order
+                // 08:00-12:00 and worker 06:00-07:00 gives 08:00-09:00. An open worker stays open.
                 var diff = worker.End - worker.Start;
-                if(worker.End < editPayload.EditItem.Item.Started)
+                if(worker.Ended && worker.End < editPayload.EditItem.Item.Started)
                 {
                     worker.End = editPayload.EditItem.Item.Started + diff;
-                    if(worker.End > editPayload.EditItem.Item.Stopped)
+                    if(editPayload.EditItem.Item.Stopped>TimeSpan.Zero && worker.End > editPayload.EditItem.Item.Stopped)
                         worker.End = editPayload.EditItem.Item.Stopped;
                 }
                 worker.Start = editPayload.EditItem.Item.Started;

@@ -109,18 +109,15 @@ public class WorkOrderConfigurationPopupViewModel : BasicViewModel
 
     internal async Task PrepareForSave()
     {
-        // Times before 06:00 are offered a twelve-hour shift, e.g. 05:30 to 17:30. Start is
-        // shifted before End, so its clamp compares against the unshifted End.
+        // Times before 06:00 are offered a twelve-hour shift, e.g. 05:30 to 17:30. The accepted
+        // Start shift is applied after End's, so its clamp compares against the shifted End.
+        bool updateStart = false;
         if (Start != TimeSpan.Zero && Start.Hours < 6)
         {
             string startFormat = "hh\\:mm";
             string from = Start.ToString(startFormat);
             string to = Start.Add(TimeSpan.FromHours(12)).ToString(startFormat);
-            bool update = await popupHandler.QuestionPopup(string.Format(Strings.Warning_WorkOrderStartAtNightFormat, from, to));
-            if (update)
-            {
-                Start = Start.Add(TimeSpan.FromHours(12));
-            }
+            updateStart = await popupHandler.QuestionPopup(string.Format(Strings.Warning_WorkOrderStartAtNightFormat, from, to));
         }
 
         if (End != TimeSpan.Zero && End.Hours < 6)
@@ -133,6 +130,10 @@ public class WorkOrderConfigurationPopupViewModel : BasicViewModel
             {
                 End = End.Add(TimeSpan.FromHours(12));
             }
+        }
+        if (updateStart)
+        {
+            Start = Start.Add(TimeSpan.FromHours(12));
         }
 
         // The popup list replaces the order's breaks in its displayed order.

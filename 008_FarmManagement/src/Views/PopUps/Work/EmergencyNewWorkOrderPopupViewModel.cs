@@ -85,7 +85,8 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
     private void SetVarieties()
     {
         SelectedFruitVariantTypes.Clear();
-        SelectedFruitVariantTypes.AddRange(SelectedCropType.CropVarieties);
+        if (SelectedCropType != null)
+            SelectedFruitVariantTypes.AddRange(SelectedCropType.CropVarieties);
     }
     
     private CropVariety selectedCropVariety;
@@ -199,6 +200,8 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
         if (!allSectors.Any())
         {
             var sectorsResponse = await harvestSectorHandler.Get();
+            // Loads overlap, so the cache is replaced, not appended to.
+            allSectors.Clear();
             allSectors.AddRange(sectorsResponse.Response);
         }
         
@@ -206,15 +209,17 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
         {
             var cropCyclesResponse = await cropCycleHandler.Get();
             // Only include active crop cycles (StartDate is not MinValue and EndDate is MinValue)
+            allActiveCropCycles.Clear();
             allActiveCropCycles.AddRange(cropCyclesResponse.Response.Where(c => c.StartDate > DateTime.MinValue && c.EndDate == DateTime.MinValue));
         }
         
         Sectors.Clear();
         // Sectors are only offered once location, crop and variety are all chosen; otherwise the
         // list stays empty.
-        if (SelectedLocation != null && SelectedCropType != null && SelectedCropVariety != null)
+        var location = SelectedLocation;
+        if (location != null && SelectedCropType != null && SelectedCropVariety != null)
         {
-            var sectorsResponse = await harvestSectorHandler.GetByLocationId(SelectedLocation.Id);
+            var sectorsResponse = await harvestSectorHandler.GetByLocationId(location.Id);
 
             if (sectorsResponse.Success)
             {
@@ -227,14 +232,16 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
                     // A cycle covers the work date when it started on or before it and either has
                     // no end (MinValue) or ends on or after it. One request is made per sector.
                     var cycles = (await cropCycleHandler.GetBySector(sector.Id)).Response
-                        .Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date));
+                        ?.Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date));
 
-                    if (cycles.Any(c => c.CropId == SelectedCropType.Id && c.CropVarietyId == SelectedCropVariety.Id))
+                    if (cycles?.Any(c => c.CropId == SelectedCropType.Id && c.CropVarietyId == SelectedCropVariety.Id) == true)
                     {
                         newData.Add(sector);
                     }
                 }
-                // Loads overlap (location setter and Initialize), so the list is replaced at once.
+                // Loads overlap (location setter and Initialize), so the list is replaced at once, and
+                // only by the load of the location still selected.
+                if (location != SelectedLocation) return;
                 Sectors.Clear();
                 Sectors.AddRange(newData);
             }
@@ -378,7 +385,7 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
         if (date.Date < DateTime.Now.Date)
         {
             var activeCycle = (await cropCycleHandler.GetBySector(SelectedSector.Id)).Response
-                .Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date))
+                ?.Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date))
                 .FirstOrDefault();
             
             if (activeCycle != null)
@@ -455,7 +462,7 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
             sector = allSectors.FirstOrDefault(s => s.Id == BaseWorkOrder.SectorId);
             // Setting the location starts its own sector reload without awaiting it; the awaited
             // load below makes sure Sectors is filled before the sector is selected.
-            SelectedLocation = Locations.FirstOrDefault(l => l.Id == sector.LocationId);
+            SelectedLocation = Locations.FirstOrDefault(l => l.Id == sector?.LocationId);
         }
         
         await LoadSectors();

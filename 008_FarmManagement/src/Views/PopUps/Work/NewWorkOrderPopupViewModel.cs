@@ -35,9 +35,9 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
 
     private void UpdateState()
     {
-        // Saving requires a location, a sector and a team leader; every setter of these calls
-        // this.
-        CanSave = SelectedLocation != null && SelectedSector != null && SelectedTeamLeader != null;
+        // Saving requires a location, a sector and a team leader, picked or passed in; every
+        // setter of these calls this.
+        CanSave = SelectedLocation != null && SelectedSector != null && (SelectedTeamLeader != null || !string.IsNullOrEmpty(TeamLeaderId));
     }
 
     private HarvestSector? selectedSector;
@@ -188,9 +188,10 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
     {
         Sectors.Clear();
 
-        if (SelectedLocation != null)
+        var location = SelectedLocation;
+        if (location != null)
         {
-            var sectors = await harvestSectorHandler.GetByLocationId(SelectedLocation.Id);
+            var sectors = await harvestSectorHandler.GetByLocationId(location.Id);
 
             if (sectors.Success)
             {
@@ -202,13 +203,17 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
                     var cycles = await cropCycleHandler.GetBySector(sector.Id);
                     // A cycle counts if it is active on the view's date; an EndDate of
                     // DateTime.MinValue means the cycle has no end yet.
-                    if (cycles.Response.Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date))
+                    if (cycles.Response != null && cycles.Response.Where(c => c.StartDate <= date && (c.EndDate == DateTime.MinValue || c.EndDate >= date))
                         .Any(c => c.CropId == CropId && c.CropVarietyId == CropVarietyId))
                     {
                         newData.Add(sector);
                     }
                 }
 
+                // Loads overlap when the location is picked again, so only the load of the location
+                // still selected fills the list, replacing it at once.
+                if (location != SelectedLocation) return;
+                Sectors.Clear();
                 Sectors.AddRange(newData);
             }
         }
@@ -302,7 +307,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
                 Date = applicationViewState.ActiveDate,
                 Created = DateTime.UtcNow,
                 AssignedLeaderId = TeamLeaderId ?? SelectedTeamLeader!.AccountId,
-                AssignedLeaderPersonId = SelectedTeamLeader!.PersonId,
+                AssignedLeaderPersonId = SelectedTeamLeader?.PersonId,
                 RegistrationType = rt,
                 BoxId = BoxId,
                 CropCycleId = SelectedSector!.CropCycleId

@@ -153,11 +153,12 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
             foreach (var reg in workorderRegistrationsResponse.Response)
             {
                 // Pending edits take precedence over the stored copy of a record. An edited record
-                // marked as deleted is dropped from the list instead of being shown.
+                // marked as deleted, or moved to another person order, is dropped from the list
+                // instead of being shown.
                 var item = this.editResult.Editregistrations.FirstOrDefault(r => r.Item.Id == reg.Id);
                 if (item != null && item.IsEdited)
                 {
-                    if (!item.Item.IsDeleted)
+                    if (!item.Item.IsDeleted && item.Item.PersonWorkOrderId == id)
                         newItems.Add(item.Item);
                 }
                 else
@@ -167,10 +168,11 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
             }
 
             // Edited records that are not among the fetched ones, such as newly added records, are
-            // appended so unsaved additions stay visible.
+            // appended so unsaved additions stay visible; these have no id yet, so they are told
+            // apart by reference.
             var wrapperItems = this.editResult.Editregistrations
                 .Select(r => r.Item)
-                .Where(r => !r.IsDeleted && !newItems.Any(n => n.Id == r.Id));
+                .Where(r => !r.IsDeleted && r.PersonWorkOrderId == id && !newItems.Any(n => n == r || r.Id != null && n.Id == r.Id));
             newItems.AddRange(wrapperItems);
             // Records are shown in time order, whatever order they were fetched or edited in.
             this.Registrations.AddRange(newItems
