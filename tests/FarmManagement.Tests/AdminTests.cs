@@ -175,11 +175,15 @@ public class AdminTests
     {
         using var app = new AppHarness("fruit");
         app.SignIn();
-        var sector = new HarvestSector { Name = "T7" };
+        var location = new HarvestLocation { Name = "Test field" };
+        await app.Get<HarvestLocationHandler>().Save(location);
+        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
         await app.Get<HarvestSectorHandler>().Save(sector);
-        var cycle = new CropCycle { SectorId = sector.Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) };
+        var crop = new CropType { Name = "Kiwi", CropVarieties = [new CropVariety { Id = "v1", Name = "Hayward" }] };
+        await app.Get<CropHandler>().Save(crop);
+        var cycle = new CropCycle { SectorId = sector.Id, CropId = cropMissing ? "c1" : crop.Id, CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) };
         await app.Get<CropCycleHandler>().Save(cycle);
-        var order = new WorkOrder { Date = DateTime.Today, RegistrationType = RegistrationType.Kilogram, CropCycleId = cropMissing ? cycle.Id : null, SectorId = cropMissing ? sector.Id : "-NoSuchSector" };
+        var order = new WorkOrder { Date = DateTime.Today, RegistrationType = RegistrationType.Kilogram, CropCycleId = cycle.Id, SectorId = cropMissing ? sector.Id : "-NoSuchSector" };
 
         app.Phone.Ui.Invoke(() =>
         {
