@@ -21,9 +21,14 @@ public class MainApplication : MauiApplication
 
     private static void AndroidEnvironment_UnhandledExceptionRaiser(object? sender, RaiseThrowableEventArgs e)
     {
-        var handler = AppCore.Get<ErrorLogHandler>();
-        handler.Log(e.Exception);
-        _ = Shell.Current.CurrentPage.DisplayAlert(e.Exception.Message, $"error has been logged", "ok");
+        // Before AppCore.Init there is no scope to log through, and before the shell exists (loading,
+        // setup, login) there is no shell page to show the alert on.
+        if (AppCore.Instance != null)
+        {
+            var handler = AppCore.Get<ErrorLogHandler>();
+            handler.Log(e.Exception);
+        }
+        _ = Shell.Current?.CurrentPage?.DisplayAlert(e.Exception.Message, $"error has been logged", "ok");
         // Marking it handled keeps the process running after the error is logged and shown.
         e.Handled = true;
     }

@@ -132,6 +132,8 @@ public class StartTests
     public async Task Crash_is_logged_and_shown()
     {
         using var app = new AppHarness("fruit", "disableSync=1");
+        app.Run("wait Setup_Button", "crash", "show"); // before any shell page exists: logged, no alert, the app lives on
+        Assert.Empty(app.Crashes);
         app.SignIn();
         Assert.Contains("[alert] crash typed on the device: error has been logged", app.Run("crash", "wait error has been logged"));
         Assert.Empty(app.Crashes);

@@ -109,4 +109,17 @@ public class SyncTests : IDisposable
 
         await HomeSync(app, async () => (await app.Get<WorkOrderHandler>().Get(order.Id)).Response != null, "Reload all data");
     }
+
+    [Fact]
+    public async Task FruitSyncNowReloadsTheHomePageOnTheUiThread()
+    {
+        using var app = new AppHarness("fruit");
+        app.SignIn();
+        Idle(app);
+        var home = app.Phone.Ui.Invoke(() => (FarmManagement.Views.Pages.MainPageViewModel)Microsoft.Maui.Controls.Shell.Current.CurrentPage.BindingContext);
+        bool reloaded = false, offUi = false;
+        home.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(home.LastSyncTime)) { offUi |= app.Phone.Ui.IsDispatchRequired; reloaded = true; } };
+        await HomeSync(app, () => Task.FromResult(reloaded));
+        Assert.False(offUi);
+    }
 }

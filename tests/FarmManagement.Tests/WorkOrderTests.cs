@@ -1,6 +1,9 @@
 using System.Diagnostics;
 using FarmManagement.Business.Data;
 using FarmManagement.Models;
+using FarmManagement.Models.Core;
+using FarmManagement.Views.Pages.Work;
+using Microsoft.Maui.Controls;
 
 namespace FarmManagement.Tests;
 
@@ -141,5 +144,31 @@ public class WorkOrderTests
         app.Run("check name", "back");
         Assert.Contains("#name (o)", app.Run("tap Sort by", "wait Number"));
         Assert.Equal("Name", app.Get<Business.Interfaces.IDevicePreferenceHandler>().Get("SortWorkersBy", "Number"));
+    }
+
+    [Fact]
+    public async Task An_order_whose_sector_or_leader_account_is_gone_still_gets_its_row_and_a_worker_keeps_its_options_binding()
+    {
+        using var app = MyWork();
+        NewOrder(app);
+        var gone = new WorkOrder { Date = DateTime.Today, Open = true, AssignedLeaderId = app.Get<ApplicationViewState>().CurrentUser.Id, SectorId = "-GoneSector", BoxId = "-FruitBox0000000001" };
+        await app.Get<WorkOrderHandler>().Save(gone);
+        app.Run("tap Work_Refresh");
+        for (var i = 0; i < 100 && app.Screen.Split("#WorkOrderReadView").Length < 3; i++) await Task.Delay(100);
+        Assert.Equal(3, app.Screen.Split("#WorkOrderReadView").Length);
+
+        var list = app.Phone.Ui.Invoke(() => (MyWorkPageViewModel)Shell.Current.CurrentPage.BindingContext);
+        app.Run("tap North field", "wait Work_AddFavourites", "tap Work_AddFavourites", "wait Pia Picker");
+        var details = app.Phone.Ui.Invoke(() => (MyWorkPageDetailsViewModel)list.ActivePopup.BindingContext);
+        gone.AssignedLeaderId = "-GoneAccount";
+        Assert.NotNull(await list.BuildViewModel(gone));
+        Assert.NotNull(await details.BuildViewModel(gone));
+
+        // The options popup once opened and closed; the card's button still follows CanOpenOptions.
+        app.Run("tap Work_Picker_Options", "wait buttonFavourite", "tap buttonFavourite", "wait Pia Picker");
+        app.Phone.Ui.Invoke(() => { foreach (var row in details.Persons) row.CanOpenOptions.Value = false; return 0; });
+        var buttons = app.Screen.Split('\n').Where(l => l.Contains("#Work_Picker_Options")).ToList();
+        Assert.Equal(2, buttons.Count);
+        Assert.All(buttons, b => Assert.EndsWith("(disabled)", b.TrimEnd()));
     }
 }

@@ -116,11 +116,13 @@ public class MainPageViewModel : BasicViewModel
         this.personDataHandler = personDataHandler;
         this.accountDataHandler = accountDataHandler;
         this.authenticationEngine = authenticationEngine;
-        SynchronizeCommand = new Command(() =>
+        SynchronizeCommand = new Command(async () =>
         {
             try
             {
-                Sync().ContinueWith((t) => Load());
+                // Awaited, so Load continues on the UI thread and its exceptions reach the catch.
+                await Sync();
+                await Load();
             }
             catch (Exception ex)
             {
@@ -142,66 +144,72 @@ public class MainPageViewModel : BasicViewModel
         }
 
         IsLoaded = false;
-        this.UnsynchronizedRegistrationCount = (await this.workOrderRegistrationHandler.GetUnSynchronized()).Count();
-
-        // Same-day syncs show only the time; older ones show date and time, using a 12-hour "hh"
-        // with no AM/PM marker.
-        LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ? applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") : applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy hh:mm:ss");
-
-        ShowRegistrationInfo = UnsynchronizedRegistrationCount > 0;
-
-        if (applicationViewState.CurrentUser.IsFieldManager || applicationViewState.CurrentUser.IsAdmin)
+        try
         {
-            ShowPickerInfo = true;
-            BusinessLayerResponse<IEnumerable<Account>> responses = await accountDataHandler.GetPickerTeamLeaders();
+            this.UnsynchronizedRegistrationCount = (await this.workOrderRegistrationHandler.GetUnSynchronized()).Count();
 
-            // Rows are matched by person Id and never removed, so a leader who drops out of the
-            // list keeps their last row.
-            if (responses.Success && responses.Response.Any())
+            // Same-day syncs show only the time; older ones show date and time, using a 12-hour "hh"
+            // with no AM/PM marker.
+            LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ? applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") : applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy hh:mm:ss");
+
+            ShowRegistrationInfo = UnsynchronizedRegistrationCount > 0;
+
+            if (applicationViewState.CurrentUser.IsFieldManager || applicationViewState.CurrentUser.IsAdmin)
             {
-                foreach (Account account in responses.Response)
+                ShowPickerInfo = true;
+                BusinessLayerResponse<IEnumerable<Account>> responses = await accountDataHandler.GetPickerTeamLeaders();
+
+                // Rows are matched by person Id and never removed, so a leader who drops out of the
+                // list keeps their last row.
+                if (responses.Success && responses.Response.Any())
                 {
-                    BusinessLayerResponse<Person> response = await personDataHandler.Get(account.PersonId);
-                    if (response.Success && response.Response != null)
+                    foreach (Account account in responses.Response)
                     {
-                        // A null result (no work order) becomes DateTime.MinValue through
-                        // GetValueOrDefault, so it never replaces an existing later date.
-                        DateTime? dataChange = await GetLastLeaderSyncTime(account);
-
-                        PickerChangeDateViewModel date = TeamLeaderData.FirstOrDefault((d) => d.Id == response.Response.Id);
-
-                        if (date == null)
+                        BusinessLayerResponse<Person> response = await personDataHandler.Get(account.PersonId);
+                        if (response.Success && response.Response != null)
                         {
-                            date = new PickerChangeDateViewModel();
-                            date.Id = response.Response.Id;
-                            TeamLeaderData.Add(date);
-                        }
-                        else if (date.DateTime.Value > dataChange.GetValueOrDefault())
-                        {
-                            // We already have loaded a more recent data point
-                            continue;
-                        }
+                            // A null result (no work order) becomes DateTime.MinValue through
+                            // GetValueOrDefault, so it never replaces an existing later date.
+                            DateTime? dataChange = await GetLastLeaderSyncTime(account);
 
-                        date.DateTime.Value = dataChange.GetValueOrDefault();
-                        date.Name = string.IsNullOrWhiteSpace(response.Response.Name) ? "No-name" : response.Response.Name;
+                            PickerChangeDateViewModel date = TeamLeaderData.FirstOrDefault((d) => d.Id == response.Response.Id);
+
+                            if (date == null)
+                            {
+                                date = new PickerChangeDateViewModel();
+                                date.Id = response.Response.Id;
+                                TeamLeaderData.Add(date);
+                            }
+                            else if (date.DateTime.Value > dataChange.GetValueOrDefault())
+                            {
+                                // We already have loaded a more recent data point
+                                continue;
+                            }
+
+                            date.DateTime.Value = dataChange.GetValueOrDefault();
+                            date.Name = string.IsNullOrWhiteSpace(response.Response.Name) ? "No-name" : response.Response.Name;
+                        }
                     }
                 }
             }
-        }
 
-        // The first load triggers one automatic sync and a reload. IsLoaded must be true first,
-        // because Sync returns at once otherwise.
-        if (IsFirstLoad && !EnvironmentSettings.DisableUploadSync)
+            // The first load triggers one automatic sync and a reload. IsLoaded must be true first,
+            // because Sync returns at once otherwise.
+            if (IsFirstLoad && !EnvironmentSettings.DisableUploadSync)
+            {
+                IsFirstLoad = false;
+                IsLoaded = true;
+                await Sync();
+                await Load();
+            }
+        }
+        finally
         {
-            IsFirstLoad = false;
+            // This is reached again after the nested Load above returns, so the outer call finishes
+            // normally without looping; also after a failed data call, or every later load and
+            // sync would return early.
             IsLoaded = true;
-            await Sync();
-            await Load();
         }
-
-        // This is reached again after the nested Load above returns, so the outer call finishes
-        // normally without looping.
-        IsLoaded = true;
 
         if (reloadRequested)
         {

@@ -135,20 +135,27 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 
 	private async void TeamViewer_SetVacation(object? sender, (FruitApp.ViewModels.PersonWorkOrderViewModel personWorkOrder, string personWorkOrderId) e)
 	{
-		var popup = popupHandler.CreatePopup<EmployeeVacationPopup>();
-		popup.PersonDescription = e.personWorkOrder.Description;
-		var result = await popup.ShowAsync<(DateTime date, int minutes)>();
-		// DateTime.MinValue means the leave popup was cancelled; nothing is set then.
-		if(result.date > DateTime.MinValue)
+		try
 		{
-			model.SetVacation(e.personWorkOrder.PersonId, result.date, result.minutes);
-			// Compared against the UTC date, so near midnight local time the leave may or may not
-			// count as today.
-			if(result.date.Date == DateTime.UtcNow.Date)
+			var popup = popupHandler.CreatePopup<EmployeeVacationPopup>();
+			popup.PersonDescription = e.personWorkOrder.Description;
+			var result = await popup.ShowAsync<(DateTime date, int minutes)>();
+			// DateTime.MinValue means the leave popup was cancelled; nothing is set then.
+			if(result.date > DateTime.MinValue)
 			{
-				// Finish work order for person if they started vacation and it is today.
-				await model.FinishPersonWorkOrder(e.personWorkOrder.Id);
+				model.SetVacation(e.personWorkOrder.PersonId, result.date, result.minutes);
+				// Compared against the UTC date, so near midnight local time the leave may or may not
+				// count as today.
+				if(result.date.Date == DateTime.UtcNow.Date)
+				{
+					// Finish work order for person if they started vacation and it is today.
+					await model.FinishPersonWorkOrder(e.personWorkOrder.Id);
+				}
 			}
+		}
+		catch (Exception ex)
+		{
+			await errorLogHandler.Log(ex);
 		}
 	}
 
@@ -394,12 +401,13 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 	async void Options_Clicked(object sender, EventArgs e)
 	{
 		// The button is disabled while its popup is open so repeated taps do not open several
-		// popups; finally re-enables it even after an error.
+		// popups; finally restores its CanOpenOptions binding (the local value replaced it) even
+		// after an error.
 		var btn = (Button)sender;
 		try
 		{
-			// A tap that arrives while the button is disabled returns at once; finally still sets
-			// it enabled again.
+			// A tap that arrives while the button is disabled returns at once; finally still binds
+			// it to CanOpenOptions again.
 			if (!btn.IsEnabled)
 			{
 				return;
@@ -450,7 +458,7 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 		}
 		finally
 		{
-			btn.IsEnabled = true;
+			btn.SetBinding(VisualElement.IsEnabledProperty, new Binding("CanOpenOptions.Value"));
 		}
 	}
 

@@ -251,8 +251,7 @@ namespace FarmManagement.Views.Pages.Work
             // name.
             readView.Sector = Strings.Sector + ": " + sector.Response?.Name;
 
-            // Dereferences sector.Response without a null check, so a missing sector throws here.
-            BusinessLayerResponse<HarvestLocation> location = await harvestLocationHandler.Get(sector.Response.LocationId);
+            BusinessLayerResponse<HarvestLocation> location = await harvestLocationHandler.Get(sector.Response?.LocationId);
             readView.Location = location.Response?.Name;
 
             // The crop comes from the crop cycle when one is set and found; otherwise, and also
@@ -270,8 +269,8 @@ namespace FarmManagement.Views.Pages.Work
             }
             if (string.IsNullOrEmpty(cropId))
             {
-                cropId = sector.Response.CropId;
-                cropVarietyId = sector.Response.CropVarietyId;
+                cropId = sector.Response?.CropId;
+                cropVarietyId = sector.Response?.CropVarietyId;
             }
 
             // crop
@@ -829,7 +828,7 @@ namespace FarmManagement.Views.Pages.Work
             }
 
             BusinessLayerResponse<IEnumerable<PersonWorkOrder>> previous = await workOrderPersonHandler.GetActiveForPerson(person.Id);
-            foreach (PersonWorkOrder wo in previous.Response)
+            foreach (PersonWorkOrder wo in previous.Response ?? Enumerable.Empty<PersonWorkOrder>())
             {
                 BusinessLayerResponse<PersonWorkOrder> finishResult = await workOrderPersonHandler.FinishPersonsWork(wo  , timeContainer);
                 if (finishResult.Response != null  )
@@ -1021,9 +1020,7 @@ namespace FarmManagement.Views.Pages.Work
             if (!string.IsNullOrEmpty(orderModel.AssignedLeaderId))
             {
                 BusinessLayerResponse<Account> account = await accountDataService.Get(orderModel.AssignedLeaderId);
-                    // account.Response is dereferenced without a null check, so an unknown account
-                    // id throws here.
-                    BusinessLayerResponse<Person> accountPerson = await personDataHandler.Get(account.Response.PersonId);
+                    BusinessLayerResponse<Person> accountPerson = await personDataHandler.Get(account.Response?.PersonId);
                 if (accountPerson.Response != null)
                 {
                     return accountPerson.Response?.Name;

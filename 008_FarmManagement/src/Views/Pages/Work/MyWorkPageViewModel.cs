@@ -251,7 +251,7 @@ public class MyWorkPageViewModel : PageViewModel
         }
         var sector = await harvestSectorHandler.Get(orderModel.SectorId);
         viewModel.Sector = sector.Response?.Name;
-        var location = await harvestLocationHandler.Get(sector.Response.LocationId);
+        var location = await harvestLocationHandler.Get(sector.Response?.LocationId);
         viewModel.Location = location.Response?.Name;
         // Crop comes from the crop cycle when it yields a crop id, otherwise from the sector.
         string cropId = string.Empty;
@@ -267,8 +267,8 @@ public class MyWorkPageViewModel : PageViewModel
         }
         if (string.IsNullOrEmpty(cropId))
         {
-            cropId = sector.Response.CropId;
-            cropVarietyId = sector.Response.CropVarietyId;
+            cropId = sector.Response?.CropId;
+            cropVarietyId = sector.Response?.CropVarietyId;
         }
         var fruitResult = await cropHandler.Get(cropId);
         if (fruitResult.Response != null)
@@ -313,7 +313,7 @@ public class MyWorkPageViewModel : PageViewModel
         if (!string.IsNullOrEmpty(orderModel.AssignedLeaderId))
         {
             var leaderResult = await accountDataService.Get(orderModel.AssignedLeaderId);
-            var leaderPerson = await personDataHandler.Get(leaderResult.Response.PersonId);
+            var leaderPerson = await personDataHandler.Get(leaderResult.Response?.PersonId);
             if (leaderPerson.Response != null)
             {
                 return leaderPerson.Response?.Name;
