@@ -86,17 +86,24 @@ public partial class App : Application, IFarmManagementApp
 
         // Page changes must happen on the UI thread; callers may be on background threads after
         // ContinueWith.
-        Dispatcher.Dispatch(() =>
+        Dispatcher.Dispatch(async () =>
         {
-            // Shell-style pages get the activation hook before becoming visible, so session state
-            // is applied first.
-            if (page is IShellPageActivated res)
+            try
             {
-                res.ShellPageActivated();
+                // Shell-style pages get the activation hook before becoming visible, so session state
+                // is applied first.
+                if (page is IShellPageActivated res)
+                {
+                    await res.ShellPageActivated();
+                }
+                // Only the first window is ever replaced; the app assumes a single window.
+                Windows[0].Page = page;
+                resultSource.SetResult();
             }
-            // Only the first window is ever replaced; the app assumes a single window.
-            Windows[0].Page = page;
-            resultSource.SetResult();
+            catch (Exception e)
+            {
+                resultSource.SetException(e);
+            }
         });
         return resultSource.Task;
     }

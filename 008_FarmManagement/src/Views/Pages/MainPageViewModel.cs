@@ -148,9 +148,8 @@ public class MainPageViewModel : BasicViewModel
         {
             this.UnsynchronizedRegistrationCount = (await this.workOrderRegistrationHandler.GetUnSynchronized()).Count();
 
-            // Same-day syncs show only the time; older ones show date and time, using a 12-hour "hh"
-            // with no AM/PM marker.
-            LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ? applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") : applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy hh:mm:ss");
+            // Same-day syncs show only the time; older ones show date and time, both in 24-hour form.
+            LastSyncTime = applicationViewState.Session.DataSychronizedTime.Date == DateTime.Now.Date ? applicationViewState.Session.DataSychronizedTime.ToString("HH:mm:ss") : applicationViewState.Session.DataSychronizedTime.ToString("dd-MM-yyy HH:mm:ss");
 
             ShowRegistrationInfo = UnsynchronizedRegistrationCount > 0;
 

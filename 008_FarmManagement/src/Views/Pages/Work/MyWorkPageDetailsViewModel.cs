@@ -175,22 +175,24 @@ namespace FarmManagement.Views.Pages.Work
 
             try
             {
+                loadInProgress = true;
                 // LoadData is not awaited, so this method returns before loading finishes and the
                 // catch only sees synchronous failures; errors inside LoadData are logged by
-                // LoadData itself. The continuation runs on a thread-pool thread, not the UI
-                // thread.
-                LoadData().ContinueWith(t =>
+                // LoadData itself. The continuation is dispatched to the UI thread, which owns the
+                // bound state.
+                LoadData().ContinueWith(t => Dispatcher.DispatchIfRequired(() =>
                 {
                     loadInProgress = false;
-                    DoUpdateState();
-                    // loadRequested is never reset in the shown code, so once set, every finished
-                    // load starts another Load.
+                    UpdateState();
+                    // Reset before the extra load, so several requests made during one load give a
+                    // single reload.
                     if (loadRequested)
                     {
+                        loadRequested = false;
                         Load();
                     }
 
-                });
+                }));
             }
             catch (Exception ex)
             {
