@@ -175,22 +175,24 @@ namespace FarmManagement.Views.Pages.Work
 
             try
             {
+                loadInProgress = true;
                 // LoadData is not awaited, so this method returns before loading finishes and the
                 // catch only sees synchronous failures; errors inside LoadData are logged by
-                // LoadData itself. The continuation runs on a thread-pool thread, not the UI
-                // thread.
-                LoadData().ContinueWith(t =>
+                // LoadData itself. The continuation is dispatched to the UI thread, which owns the
+                // bound state.
+                LoadData().ContinueWith(t => Dispatcher.DispatchIfRequired(() =>
                 {
                     loadInProgress = false;
-                    DoUpdateState();
-                    // loadRequested is never reset in the shown code, so once set, every finished
-                    // load starts another Load.
+                    UpdateState();
+                    // Reset before the extra load, so several requests made during one load give a
+                    // single reload.
                     if (loadRequested)
                     {
+                        loadRequested = false;
                         Load();
                     }
 
-                });
+                }));
             }
             catch (Exception ex)
             {
@@ -251,8 +253,7 @@ namespace FarmManagement.Views.Pages.Work
             // name.
             readView.Sector = Strings.Sector + ": " + sector.Response?.Name;
 
-            // Dereferences sector.Response without a null check, so a missing sector throws here.
-            BusinessLayerResponse<HarvestLocation> location = await harvestLocationHandler.Get(sector.Response.LocationId);
+            BusinessLayerResponse<HarvestLocation> location = await harvestLocationHandler.Get(sector.Response?.LocationId);
             readView.Location = location.Response?.Name;
 
             // The crop comes from the crop cycle when one is set and found; otherwise, and also
@@ -270,8 +271,8 @@ namespace FarmManagement.Views.Pages.Work
             }
             if (string.IsNullOrEmpty(cropId))
             {
-                cropId = sector.Response.CropId;
-                cropVarietyId = sector.Response.CropVarietyId;
+                cropId = sector.Response?.CropId;
+                cropVarietyId = sector.Response?.CropVarietyId;
             }
 
             // crop
@@ -829,7 +830,7 @@ namespace FarmManagement.Views.Pages.Work
             }
 
             BusinessLayerResponse<IEnumerable<PersonWorkOrder>> previous = await workOrderPersonHandler.GetActiveForPerson(person.Id);
-            foreach (PersonWorkOrder wo in previous.Response)
+            foreach (PersonWorkOrder wo in previous.Response ?? Enumerable.Empty<PersonWorkOrder>())
             {
                 BusinessLayerResponse<PersonWorkOrder> finishResult = await workOrderPersonHandler.FinishPersonsWork(wo  , timeContainer);
                 if (finishResult.Response != null  )
@@ -1021,9 +1022,7 @@ namespace FarmManagement.Views.Pages.Work
             if (!string.IsNullOrEmpty(orderModel.AssignedLeaderId))
             {
                 BusinessLayerResponse<Account> account = await accountDataService.Get(orderModel.AssignedLeaderId);
-                    // account.Response is dereferenced without a null check, so an unknown account
-                    // id throws here.
-                    BusinessLayerResponse<Person> accountPerson = await personDataHandler.Get(account.Response.PersonId);
+                    BusinessLayerResponse<Person> accountPerson = await personDataHandler.Get(account.Response?.PersonId);
                 if (accountPerson.Response != null)
                 {
                     return accountPerson.Response?.Name;
