@@ -2,6 +2,7 @@ using FarmManagement.Business.Auth;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
 using FarmManagement.Models;
+using FarmManagement.Models.Authentication;
 using FarmManagement.Models.Core;
 using FarmManagement.Models.Plants;
 using FarmManagement.Service.Interfaces.Authentication;
@@ -40,6 +41,7 @@ public class CloudTests : IDisposable
 
         Assert.True((await device.Get<AuthenticationEngine>().Login("admin@demofarm.example", "admin1234")).Response.Ok);
         Assert.True(state.IsAuthenticated() && state.Session.RefreshToken != null);
+        Assert.DoesNotContain("admin1234", (await device.Get<ISessionDataService>().GetFirstOrDefault()).AuthData);
         Assert.Equal("-AdminAccount0000001", state.CurrentUser?.Id);
         Assert.Equal("Ada", state.CurrentUserProfile?.FirstName);
     }
@@ -79,5 +81,44 @@ public class CloudTests : IDisposable
         Assert.True((await device.Get<WorkOrderHandler>().Upload(new WorkOrder { Date = DateTime.Today, SectorId = "late" })).Success);
         Assert.NotEqual("expired.token", device.Get<ApplicationViewState>().Session.AuthToken);
         Assert.Contains(await device.Get<IWorkOrderOnlineService>().GetChanges(DateTime.Today.AddDays(-1)), o => o.SectorId == "late");
+    }
+
+    [Fact]
+    public async Task UploadRefusedWhileTheSessionCannotBeRefreshedStaysUnsynchronised()
+    {
+        var device = await new Device(cloud).SignIn();
+        var session = device.Get<ApplicationViewState>().Session;
+        (session.AuthToken, session.ExpireTicks) = ("revoked.token", DateTime.UtcNow.AddHours(1).Ticks);
+        var order = new WorkOrder { Date = DateTime.Today, SectorId = "refused" };
+        await device.Get<WorkOrderHandler>().Save(order);
+
+        Assert.False((await device.Get<WorkOrderHandler>().Upload(order)).Success);
+        Assert.Contains(await device.Get<WorkOrderHandler>().GetUnSynchronized(), o => o.Id == order.Id);
+    }
+
+    /// <summary>The stand-in's sign-in service, with a refresh that succeeds but hands back no token.</summary>
+    private sealed class RefreshWithoutToken(IAuthenticationService inner) : IAuthenticationService
+    {
+        public Task<AuthenticationResponse> Login(string username, string password) => inner.Login(username, password);
+        public Task<(bool IsSuccess, string AuthToken, string RefreshToken, int ExpireTime)> RefreshAuthentication(bool force = false) => Task.FromResult((true, (string)null!, (string)null!, 0));
+        public AuthenticationResponse FormatForCurrentUser() => inner.FormatForCurrentUser();
+        public Task<string> CreateAccount(Person person) => inner.CreateAccount(person);
+        public Task ResetPassword(string email) => inner.ResetPassword(email);
+    }
+
+    [Fact]
+    public async Task RefreshWithoutTokenSignsInAgainKeepingTheSession()
+    {
+        var device = await new Device(cloud).SignIn();
+        var state = device.Get<ApplicationViewState>();
+        var handler = new AuthenticationHandler(new RefreshWithoutToken(device.Get<IAuthenticationService>()), state, device.Get<ISessionDataService>(), device);
+        Assert.True((await handler.Login("admin@demofarm.example", "admin1234")).Ok);
+        var session = state.Session;
+
+        Assert.True(await handler.RefreshAuthentication());
+        Assert.True(await handler.RefreshAuthentication());
+
+        Assert.Same(session, state.Session);
+        Assert.Equal((true, "demofarm-api-key"), (state.Session.AuthToken != null, state.Session.TenantApiKey));
     }
 }

@@ -16,6 +16,10 @@ namespace FarmManagement.Business.Auth
         private readonly ApplicationViewState applicationViewState;
         private readonly ISessionDataService sessionDataService;
         private readonly INetworkState networkState;
+        /// <summary>
+        /// The password of the last login, kept in memory for ReLogin and never in the stored session.
+        /// </summary>
+        private string? password;
 
         public AuthenticationHandler(
             IAuthenticationService authenticationService,
@@ -55,6 +59,8 @@ namespace FarmManagement.Business.Auth
                     {
                         return false;
                     }
+
+                    return true;
                 }
 
                 if (!response.IsSuccess)
@@ -102,10 +108,10 @@ namespace FarmManagement.Business.Auth
                 this.applicationViewState.Session.RefreshToken = response.RefreshToken;
                 this.applicationViewState.Session.AuthId = response.AuthId;
 
+                this.password = userPassword;
                 this.applicationViewState.Session.AuthData = JsonSerializer.Serialize(new UserSessionAuthData()
                 {
                     U = userName,
-                    P = userPassword,
                 });
 
                 if (saveSession)
@@ -133,11 +139,11 @@ namespace FarmManagement.Business.Auth
 
             if (authData != null)
             {
-                var response = await this.service.Login(authData.U, authData.P);
+                var response = await this.service.Login(authData.U, this.password);
 
                 if (response.Ok)
                 {
-                    this.applicationViewState.Session = new UserSession();
+                    this.applicationViewState.Session ??= new UserSession();
 
                     this.applicationViewState.Session.AuthToken = response.AuthToken;
                     this.applicationViewState.Session.RefreshToken = response.RefreshToken;

@@ -183,10 +183,14 @@ public abstract class BaseDataHandler<T>
             {
                 if (await this.authenticationHandler.RefreshAuthentication(false, false))
                     data = await this.onlineService.Save(data);
+                else
+                    throw;
             } catch (OnlineDataException)
             {
                 if (await this.authenticationHandler.RefreshAuthentication(false, false))
                     data = await this.onlineService.Save(data);
+                else
+                    throw;
             }
 
             await Save(data, true);
