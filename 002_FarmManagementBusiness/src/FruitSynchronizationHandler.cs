@@ -59,9 +59,9 @@ namespace FarmManagement.Business
         /// Calls the data handler directly, outside the single-run guard, so it does not mark the
         /// handler busy.
         /// </summary>
-        public void UploadDataOnly()
+        public async Task UploadDataOnly()
         {
-            dataSynchronizationEngine.UploadDataOnly();
+            await dataSynchronizationEngine.UploadDataOnly();
         }
     }
 }

@@ -7,6 +7,6 @@ namespace FarmManagement.Business
         Task SynchronizeFullData(DateTime currentTime, Action<string> callback = null);
         bool IsBusy();
         Task PrepData();
-        void UploadDataOnly();
+        Task UploadDataOnly();
     }
 }

@@ -37,10 +37,10 @@ namespace FarmManagement.Business
             }
         }
 
-        public void UploadDataOnly()
+        public async Task UploadDataOnly()
         {
             // Bypasses the single-run guard, so it neither checks nor sets the busy state.
-            dataSynchronizationEngine.UploadDataOnly();
+            await dataSynchronizationEngine.UploadDataOnly();
         }
     }
 }

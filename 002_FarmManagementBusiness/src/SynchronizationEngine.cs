@@ -59,8 +59,8 @@ namespace FarmManagement.Business
         /// </summary>
         CancellationToken? currentCancelationToken = null;
         /// <summary>
-        /// Created once and shared by every sync; each run takes its Token, and StopAll cancels
-        /// this one source for all of them.
+        /// Shared by every sync; each run takes its Token, and StopAll cancels this one source for
+        /// all of them and replaces it.
         /// </summary>
         private CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
         private bool disposedValue;
@@ -121,12 +121,13 @@ namespace FarmManagement.Business
         }
 
         /// <summary>
-        /// Returns at once if a sync holds the flag; otherwise it claims the flag, enforces the
-        /// minimum version, then syncs settings, and the finally block always releases the flag.
+        /// Returns false at once if a sync holds the flag; otherwise it claims the flag, enforces
+        /// the minimum version, then syncs settings, and the finally block always releases the
+        /// flag. Returns true only when the settings were synced.
         /// </summary>
-        public async Task SynchronizeSettings(DateTime syncTime, DateTime startAt, Action<string>? callback = null)
+        public async Task<bool> SynchronizeSettings(DateTime syncTime, DateTime startAt, Action<string>? callback = null)
         {
-            if (HasCancelationToken()) return;
+            if (HasCancelationToken()) return false;
 
             currentCancelationToken = cancellationTokenSource.Token;
             try
@@ -153,6 +154,7 @@ namespace FarmManagement.Business
                 if (this.currentCancelationToken != null)
                 {
                     await DoSynchronizeSettings(this.currentCancelationToken.Value, syncTime, startAt, callback);
+                    return true;
                 }
             }            
             catch (Exception)
@@ -166,6 +168,7 @@ namespace FarmManagement.Business
                     if (response.Success && response.Response)
                     {
                         await DoSynchronizeSettings(this.currentCancelationToken!.Value, syncTime, startAt, callback);
+                        return true;
                     }
                 }
                 catch (Exception) { }
@@ -174,6 +177,7 @@ namespace FarmManagement.Business
             {
                 currentCancelationToken = null;
             }
+            return false;
         }
 
         /// <summary>
@@ -276,12 +280,14 @@ namespace FarmManagement.Business
         }
 
         /// <summary>
-        /// Cancels the shared source, which every running sync's token comes from, and clears the
-        /// busy flag so IsBusy reports false at once.
+        /// Cancels the shared source, which every running sync's token comes from, puts a fresh
+        /// one in its place for later syncs, and clears the busy flag so IsBusy reports false at
+        /// once.
         /// </summary>
         public void StopAll()
         {
             this.cancellationTokenSource?.Cancel();
+            this.cancellationTokenSource = new CancellationTokenSource();
             currentCancelationToken = null;
         }
 
@@ -369,11 +375,11 @@ namespace FarmManagement.Business
         /// <returns></returns>
         public async Task StartDefaultSync(Action<string> appendLog)
         {
-            // Unlike the other entry points, this one does not return when busy. It signals
-            // cancellation on the shared source and then claims the flag itself.
+            // Unlike the other entry points, this one does not return when busy. It cancels the
+            // running sync through StopAll and then claims the flag itself.
             if (this.HasCancelationToken())
             {
-                this.cancellationTokenSource.Cancel();
+                this.StopAll();
             }
             this.currentCancelationToken = this.cancellationTokenSource.Token;            
             try
@@ -487,13 +493,12 @@ namespace FarmManagement.Business
         /// <returns></returns>
         internal async Task SyncSettingsNoState()
         {
-            await this.SynchronizeSettings(DateTime.Now.AddDays(-1), DateTime.MinValue);
+            await this.SynchronizeSettings(DateTime.Now.AddDays(1), DateTime.MinValue);
         }
 
         /// <summary>
-        /// Has no busy check of its own and relies on SynchronizeSettings for that. That method
-        /// returns no result, so the settings timestamp is advanced and saved whenever server time
-        /// was obtained.
+        /// Has no busy check of its own and relies on SynchronizeSettings for that. The settings
+        /// timestamp is advanced and saved only when that method reports the settings synced.
         /// </summary>
         internal async Task StartSettingsSync()
         {
@@ -502,19 +507,19 @@ namespace FarmManagement.Business
             {
                 EnsureSyncTimesAreInThePast(currentTime.Value);
                 // Sync settings                
-                await SynchronizeSettings(currentTime.Value, applicationViewState.Session.SychronizedTime);
+                if (!await SynchronizeSettings(currentTime.Value, applicationViewState.Session.SychronizedTime)) return;
                 applicationViewState.Session.SychronizedTime = currentTime.Value;                
                 await this.sessionDataService.Save(applicationViewState.Session, false);
             }
         }
 
         /// <summary>
-        /// Delegates directly and synchronously to the part handler, without touching the busy flag
-        /// or session timestamps.
+        /// Delegates directly to the part handler, without touching the busy flag or session
+        /// timestamps; the task ends when the uploads have ended.
         /// </summary>
-        public void UploadDataOnly()
+        public async Task UploadDataOnly()
         {
-            this.applicationPartSyncEngine.UploadDataOnly();
+            await this.applicationPartSyncEngine.UploadDataOnly();
         }
     }
 }

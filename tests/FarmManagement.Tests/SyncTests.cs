@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using FarmManagement.Business;
 using FarmManagement.Business.Data;
@@ -66,6 +67,74 @@ public class SyncTests : IDisposable
         await Sync(a);
 
         Assert.Equal(("from-b", "from-b"), ((await Order(a, order.Id))!.SectorId, (await Order(b, order.Id))!.SectorId));
+    }
+
+    [Fact]
+    public async Task SyncAfterStopAllOrOverARunningSyncStillUploadsTheSettings()
+    {
+        var a = await new Device(cloud).SignIn();
+        var boxes = a.Get<BoxHandler>();
+        await boxes.Save(new BoxType { Name = "after stop", Amount = 250 });
+        a.Get<SynchronizationEngine>().StopAll();
+        await Sync(a);
+        Assert.Empty(await boxes.GetUnSynchronized());
+
+        await boxes.Save(new BoxType { Name = "over a running sync", Amount = 500 });
+        var running = Sync(a);
+        await Sync(a);
+        await running;
+        Assert.Empty(await boxes.GetUnSynchronized());
+    }
+
+    [Fact]
+    public async Task SettingsSyncSkippedWhileAnotherSyncRunsLeavesTheirChangesToTheNextSync()
+    {
+        Device a = await new Device(cloud).SignIn(), b = await new Device(cloud).SignIn();
+        await Sync(a);
+        var box = new BoxType { Name = "from b", Amount = 300 };
+        await b.Get<BoxHandler>().Save(box);
+        await Sync(b);
+
+        var engine = a.Get<SynchronizationEngine>();
+        var busy = typeof(SynchronizationEngine).GetField("currentCancelationToken", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        busy.SetValue(engine, (CancellationToken?)CancellationToken.None); // as while another sync runs
+        await (Task)typeof(SynchronizationEngine).GetMethod("StartSettingsSync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(engine, null)!;
+        busy.SetValue(engine, null);
+        await Sync(a);
+
+        Assert.Equal("from b", (await a.Get<BoxHandler>().Get(box.Id)).Response?.Name);
+    }
+
+    [Fact]
+    public async Task UploadOnlyEndsWithThePendingWorkInTheCloud()
+    {
+        var fruit = await new Device(cloud).SignIn();
+        var order = new WorkOrder { Date = DateTime.Today, SectorId = "sector-1", Open = true };
+        await fruit.Get<WorkOrderHandler>().Save(order);
+        var work = new PersonWorkOrder { WorkOrderId = order.Id, PersonId = "-AdminPerson00000001", Date = order.Date };
+        await fruit.Get<WorkOrderPersonHandler>().Save(work);
+        await fruit.Get<WorkOrderRegistrationHandler>().Save(new Registration { WorkOrderId = order.Id, PersonWorkOrderId = work.Id, RegistrationType = RegistrationType.Kilogram, Amount = 2, Date = DateTime.Today });
+        var plants = await new Device(cloud, plants: true).SignIn();
+        await plants.Get<StockActionHandler>().Save(new StockAction { Action = StockActionType.Add, StockType = StockType.Sprout, Amount = 50, PlantSourceId = "-PlantSource00000001", Date = DateTime.Now });
+
+        await fruit.Get<SynchronizationEngine>().UploadDataOnly();
+        await plants.Get<SynchronizationEngine>().UploadDataOnly();
+
+        Assert.Empty(await fruit.Get<WorkOrderHandler>().GetUnSynchronized());
+        Assert.Empty(await fruit.Get<WorkOrderPersonHandler>().GetUnSynchronized());
+        Assert.Empty(await fruit.Get<WorkOrderRegistrationHandler>().GetUnSynchronized());
+        Assert.Empty(await plants.Get<StockActionHandler>().GetUnSynchronized());
+    }
+
+    [Fact]
+    public async Task SettingsMissingAtStartAreFetchedUpToNow()
+    {
+        var office = await new Device(cloud).SignIn();
+        Assert.True((await office.Get<BusinessSettingsHandler>().Upload(new BusinessSettings { Id = "-Business0000000001", Name = "Renamed today" })).Success);
+        var a = await new Device(cloud).SignIn();
+
+        Assert.Equal(InitializationResponse.Ok, await a.Get<InitializationEngine>().Initialize(false, _ => { }));
+        Assert.Equal("Renamed today", (await a.Get<BusinessSettingsHandler>().GetFirstOrDefault()).Response?.Name);
     }
 
     /// <summary>Waits until the home page's sync (the first load's, which may not have begun yet) has ended and no other sync runs, so that a tap starts one.</summary>

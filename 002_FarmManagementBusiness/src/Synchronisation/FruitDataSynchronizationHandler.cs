@@ -109,11 +109,11 @@ public class FruitDataSynchronizationHandler : DataSynchronizationHandlerBase
         await workOrderProcessor.PrepareNewWorkForSynchronization();
     }
 
-    internal void UploadDataOnly()
+    internal async Task UploadDataOnly()
     {
         var tokenSource = new CancellationTokenSource();
-        workOrderHandler.PushChangesToCloud(tokenSource.Token, null);
-        workOrderPersonHandler.PushChangesToCloud(tokenSource.Token, null);
-        workOrderRegistrationHandler.PushChangesToCloud(tokenSource.Token, null);
+        await workOrderHandler.PushChangesToCloud(tokenSource.Token, null);
+        await workOrderPersonHandler.PushChangesToCloud(tokenSource.Token, null);
+        await workOrderRegistrationHandler.PushChangesToCloud(tokenSource.Token, null);
     }
 }

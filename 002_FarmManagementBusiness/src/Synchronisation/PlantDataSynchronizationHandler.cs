@@ -50,11 +50,11 @@ public class PlantDataSynchronizationHandler : DataSynchronizationHandlerBase
         return hasData;
     }
 
-    internal void UploadDataOnly()
+    internal async Task UploadDataOnly()
     {
         var tokenSource = new CancellationTokenSource();
-        plantingPalletHandler.PushChangesToCloud(tokenSource.Token, null);
-        plantShippingHandler.PushChangesToCloud(tokenSource.Token, null);
-        stockActionHandler.PushChangesToCloud(tokenSource.Token, null);
+        await plantingPalletHandler.PushChangesToCloud(tokenSource.Token, null);
+        await plantShippingHandler.PushChangesToCloud(tokenSource.Token, null);
+        await stockActionHandler.PushChangesToCloud(tokenSource.Token, null);
     }
 }
