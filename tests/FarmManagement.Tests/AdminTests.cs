@@ -114,6 +114,19 @@ public class AdminTests
     }
 
     [Fact]
+    public async Task Registration_of_a_removed_sector_is_exported_with_no_boxes_or_persons_stored()
+    {
+        using var device = new Device();
+        var location = new HarvestLocation { Name = "Test field" };
+        await device.Get<HarvestLocationHandler>().Save(location);
+        await device.Get<HarvestSectorHandler>().Save(new HarvestSector { Name = "T7", LocationId = location.Id });
+
+        var line = await device.Get<RegistrationExportFormatter>().Format(new Registration { RegistrationType = RegistrationType.Kilogram, Amount = 3, SectorId = "removed", PersonId = "p9" });
+
+        Assert.EndsWith("\"removed\", \"\", \"3.00\", \"\", \"\", \"deleted(p9)\"", line);
+    }
+
+    [Fact]
     public async Task Created_account_is_a_sign_in_known_by_its_email()
     {
         using var cloud = new Cloud();

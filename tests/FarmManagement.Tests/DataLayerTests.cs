@@ -1,5 +1,7 @@
+using System.Reflection;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Helpers;
+using FarmManagement.Business.Model;
 using FarmManagement.Models;
 
 namespace FarmManagement.Tests;
@@ -69,5 +71,32 @@ public class DataLayerTests : IDisposable
 
         await handler.Save(box, sync: true);
         Assert.DoesNotContain(await handler.GetUnSynchronized(), b => b.Id == box.Id);
+    }
+
+    [Fact]
+    public async Task ClosedOrderCountsAWorkerNotMarkedEndedUpToItsStop()
+    {
+        var order = new WorkOrder { Date = DateTime.Today, Started = TimeSpan.FromHours(8), Stopped = TimeSpan.FromHours(12), Open = false };
+        await Get<WorkOrderHandler>().Save(order);
+        var work = new PersonWorkOrder { PersonId = "p1", WorkOrderId = order.Id, Date = order.Date, Start = TimeSpan.FromHours(8) };
+        await Get<WorkOrderPersonHandler>().Save(work);
+        await Get<WorkOrderRegistrationHandler>().Save(new Registration { PersonWorkOrderId = work.Id, WorkOrderId = order.Id, PersonId = "p1", RegistrationType = RegistrationType.Kilogram, Amount = 8 });
+
+        await Get<WorkOrderStatisticsBuilder>().BuildStatistics(order.Id);
+
+        Assert.Equal(4, (await Get<WorkOrderHandler>().Get(order.Id)).Response.Statistics.HoursWorked);
+    }
+
+    [Fact]
+    public async Task BatchWhoseSaveFailsLeavesTheSyncTimeWhereItWas()
+    {
+        var process = typeof(WorkOrderStatisticsBuilder).Assembly.GetType("FarmManagement.Business.Helpers.SynchronisationBatchHelper")!
+            .GetMethod("ProcessBatch", BindingFlags.Static | BindingFlags.NonPublic)!.MakeGenericMethod(typeof(BoxType));
+        DateTime? stored = null;
+        Func<IReadOnlyCollection<BoxType>, Task<BusinessLayerResponse<bool>>> failing = _ => Task.FromResult(new BusinessLayerResponse<bool> { Error = new IOException("disk full") });
+
+        var ok = await (Task<bool>)process.Invoke(null, [new List<BoxType> { new() { Timestamp = 1_750_000_000_000 } }, (Action<DateTime>)(d => stored = d), (Action<string>)(_ => { }), failing, new DateTime(2025, 1, 1)])!;
+
+        Assert.Equal((false, (DateTime?)null), (ok, stored));
     }
 }

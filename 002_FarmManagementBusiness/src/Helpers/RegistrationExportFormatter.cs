@@ -33,15 +33,15 @@ public class RegistrationExportFormatter
 		{
 			await LoadData();
 		}
-		var sector = harvestSectorsCache.FirstOrDefault(s => s.Id == r.SectorId)!;
-		var location = harvestLocationCache.FirstOrDefault(l => l.Id == sector.LocationId)!;
-		var box = BoxTypeCache.FirstOrDefault(b => b.Id == r.BoxId);
+		var sector = harvestSectorsCache?.FirstOrDefault(s => s.Id == r.SectorId);
+		var location = harvestLocationCache?.FirstOrDefault(l => l.Id == sector?.LocationId);
+		var box = BoxTypeCache?.FirstOrDefault(b => b.Id == r.BoxId);
 		var kg = r.RegistrationToKg(box);
 		var kgFormatted = kg.ToString("0.00", CultureInfo.InvariantCulture);
-		var person = PersonCache.FirstOrDefault(p => p.Id == r.PersonId);
+		var person = PersonCache?.FirstOrDefault(p => p.Id == r.PersonId);
 		var personName = person == null ? "deleted("+r.PersonId+")" : person.Name;
 
-		return $"\"{r.Id}\", \"{r.Date}\", \"{r.PersonId}\", \"{sector.Id}\", \"{location.Id}\", \"{kgFormatted}\", \"{sector.Name}\", \"{location.Name}\", \"{personName}\"";
+		return $"\"{r.Id}\", \"{r.Date}\", \"{r.PersonId}\", \"{r.SectorId}\", \"{location?.Id}\", \"{kgFormatted}\", \"{sector?.Name}\", \"{location?.Name}\", \"{personName}\"";
 	}
 
 	private async Task LoadData()

@@ -41,7 +41,8 @@ internal static class SynchronisationBatchHelper
 		{
 			actionCallback($"{Strings.Save}... {orderedItems.Count()}");
 			var response = await saveCallback(orderedItems.ToList());
-			storeSyncDateTime(DateTimeOffset.FromUnixTimeMilliseconds(orderedItems.Last().Timestamp).DateTime);
+			if (response.Success)
+				storeSyncDateTime(DateTimeOffset.FromUnixTimeMilliseconds(orderedItems.Last().Timestamp).DateTime);
 			return response.Success;
 		}
 

@@ -139,7 +139,7 @@ public class WorkOrderStatisticsBuilder
 			endTime = DateTime.Now.TimeOfDay;
 		}
 
-		if (!order.Open && person.End > order.Stopped)
+		if (!order.Open && (!person.Ended || person.End > order.Stopped))
 		{
 			endTime = order.Stopped;
 		}
