@@ -57,7 +57,7 @@ public partial class HarvestOrderHandler
             var all = await harvestOrderDataService.Get(day, includeDeleted);
             return new BusinessLayerResponse<IEnumerable<HarvestOrder>>
             {
-                Response =  all.Where(o => o.State == OrderState.Open),
+                Response =  all.Where(o => o.State == OrderState.Open || (includeDeleted && o.State == OrderState.Deleted)),
             };
         }
         catch (Exception e)

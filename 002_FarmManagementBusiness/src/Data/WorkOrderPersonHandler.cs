@@ -34,7 +34,7 @@ namespace FarmManagement.Business.Data
             {
                 var data = new Models.PersonWorkOrder
                 {
-                    Date = DateTime.UtcNow.Date,
+                    Date = DateTime.Now.Date,
                     PersonId = person.Id,
                     WorkOrderId = workOrderId
                 };
@@ -58,7 +58,7 @@ namespace FarmManagement.Business.Data
         {
             var data = new Models.PersonWorkOrder
             {
-                Date = DateTime.UtcNow.Date,
+                Date = DateTime.Now.Date,
                 PersonId = null,
                 WorkOrderId = workOrderId,
                 IsTeam = true
