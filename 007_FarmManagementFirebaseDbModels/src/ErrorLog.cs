@@ -23,4 +23,6 @@ public class ErrorLog : FirebaseModel
     public bool? IsPickerTeamLeader { get; set; }
 
     public bool? IsHr { get; set; }
+
+    public bool? IsWarehouseManager { get; set; }
 }

@@ -13,6 +13,7 @@ namespace FarmManagement.Models
         public bool? IsAdmin { get; set; }
         public bool? IsPickerTeamLeader { get; set; }
         public bool? IsHr { get; set; }
+        public bool? IsWarehouseManager { get; set; }
 
         public static ErrorLog Build(Exception exception)
         {

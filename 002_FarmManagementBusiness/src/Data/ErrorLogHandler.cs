@@ -44,7 +44,7 @@ public class ErrorLogHandler : BaseDataHandler<ErrorLog>
             error.IsFieldManager = this.viewState.CurrentUser?.IsFieldManager;
             error.IsAdmin = this.viewState.CurrentUser?.IsAdmin;
             error.IsPickerTeamLeader = this.viewState.CurrentUser?.IsFieldTeamLeader;
-            error.IsFieldManager = this.viewState.CurrentUser?.IsWarehouseManager;
+            error.IsWarehouseManager = this.viewState.CurrentUser?.IsWarehouseManager;
             error.IsHr = this.viewState.CurrentUser?.IsHr;
 
             var result = await base.Save(error);
