@@ -16,15 +16,22 @@ public class AdminTests
 {
     private static readonly TimeSpan Eight = TimeSpan.FromHours(8), Noon = TimeSpan.FromHours(12);
 
+    /// <summary>Stores a location and one sector in it.</summary>
+    private static async Task<HarvestSector> Sector(AppHarness app, string field = "Test field", string name = "T7")
+    {
+        var location = new HarvestLocation { Name = field };
+        await app.Get<HarvestLocationHandler>().Save(location);
+        var sector = new HarvestSector { Name = name, LocationId = location.Id };
+        await app.Get<HarvestSectorHandler>().Save(sector);
+        return sector;
+    }
+
     [Fact]
     public async Task New_work_order_popup_saves_an_order_for_the_chosen_team_leader()
     {
         using var app = new AppHarness("fruit");
         app.SignIn();
-        var location = new HarvestLocation { Name = "Test field" };
-        await app.Get<HarvestLocationHandler>().Save(location);
-        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
-        await app.Get<HarvestSectorHandler>().Save(sector);
+        var sector = await Sector(app);
         await app.Get<CropCycleHandler>().Save(new CropCycle { SectorId = sector.Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) });
 
         var shown = app.Phone.Ui.Invoke(() =>
@@ -87,10 +94,7 @@ public class AdminTests
         var sectors = new List<HarvestSector>();
         foreach (var (field, name) in new[] { ("Test field", "T7"), ("Other field", "T8") })
         {
-            var location = new HarvestLocation { Name = field };
-            await app.Get<HarvestLocationHandler>().Save(location);
-            sectors.Add(new HarvestSector { Name = name, LocationId = location.Id });
-            await app.Get<HarvestSectorHandler>().Save(sectors[^1]);
+            sectors.Add(await Sector(app, field, name));
             await app.Get<CropCycleHandler>().Save(new CropCycle { SectorId = sectors[^1].Id, CropId = "c1", CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) });
         }
 
@@ -175,10 +179,7 @@ public class AdminTests
     {
         using var app = new AppHarness("fruit");
         app.SignIn();
-        var location = new HarvestLocation { Name = "Test field" };
-        await app.Get<HarvestLocationHandler>().Save(location);
-        var sector = new HarvestSector { Name = "T7", LocationId = location.Id };
-        await app.Get<HarvestSectorHandler>().Save(sector);
+        var sector = await Sector(app);
         var crop = new CropType { Name = "Kiwi", CropVarieties = [new CropVariety { Id = "v1", Name = "Hayward" }] };
         await app.Get<CropHandler>().Save(crop);
         var cycle = new CropCycle { SectorId = sector.Id, CropId = cropMissing ? "c1" : crop.Id, CropVarietyId = "v1", StartDate = DateTime.Today.AddDays(-7) };
