@@ -24,9 +24,10 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Person>> Search(string match)
         {
-            // Stored names and match are both lowercased, so the search ignores capitals; an
-            // empty match returns every person whose first name, last name or email is not null.
-            match = match?.ToLower();
+            // Stored names and match are both lowercased, so the search ignores capitals; SQLite's
+            // lower() folds A to Z alone, so the match is folded the same way. An empty match
+            // returns every person whose first name, last name or email is not null.
+            match = match == null ? null : string.Concat(match.Select(c => c >= 'A' && c <= 'Z' ? char.ToLowerInvariant(c) : c));
             return await (await this.Database.Table()).Where(p => 
             (p.FirstName != null && p.FirstName.ToLower().Contains(match)) || 
             (p.LastName != null && p.LastName.ToLower().Contains(match)) ||

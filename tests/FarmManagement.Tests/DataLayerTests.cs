@@ -37,6 +37,8 @@ public class DataLayerTests : IDisposable
     {
         await Get<PersonDataHandler>().Save(new Person { FirstName = "Anna", LastName = "de Vries" });
         Assert.Single((await Get<PersonDataHandler>().Search("Vries")).Response);
+        await Get<PersonDataHandler>().Save(new Person { FirstName = "Óscar", LastName = "Núñez" });
+        Assert.Single((await Get<PersonDataHandler>().Search("Óscar")).Response);
     }
 
     [Fact]
