@@ -515,7 +515,7 @@ namespace FarmManagement.Business
 
         /// <summary>
         /// Delegates directly to the part handler, without touching the busy flag or session
-        /// timestamps; the task ends when the uploads have ended.
+        /// timestamps; the task ends when the uploads have ended, and fails when one of them failed.
         /// </summary>
         public async Task UploadDataOnly()
         {

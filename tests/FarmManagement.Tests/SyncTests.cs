@@ -4,6 +4,7 @@ using FarmManagement.Business;
 using FarmManagement.Business.Data;
 using FarmManagement.Business.Data.Plants;
 using FarmManagement.Models;
+using FarmManagement.Models.Core;
 using FarmManagement.Models.Plants;
 
 namespace FarmManagement.Tests;
@@ -124,6 +125,17 @@ public class SyncTests : IDisposable
         Assert.Empty(await fruit.Get<WorkOrderPersonHandler>().GetUnSynchronized());
         Assert.Empty(await fruit.Get<WorkOrderRegistrationHandler>().GetUnSynchronized());
         Assert.Empty(await plants.Get<StockActionHandler>().GetUnSynchronized());
+
+        foreach (var device in new[] { fruit, plants })
+        {
+            var session = device.Get<ApplicationViewState>().Session;
+            (session.AuthToken, session.ExpireTicks) = ("revoked.token", DateTime.UtcNow.AddHours(1).Ticks);
+        }
+        await fruit.Get<WorkOrderHandler>().Save(new WorkOrder { Date = DateTime.Today, SectorId = "refused" });
+        await plants.Get<StockActionHandler>().Save(new StockAction { Action = StockActionType.Add, StockType = StockType.Sprout, Amount = 5, PlantSourceId = "-PlantSource00000001", Date = DateTime.Now });
+        await Assert.ThrowsAnyAsync<Exception>(() => fruit.Get<SynchronizationEngine>().UploadDataOnly());
+        await Assert.ThrowsAnyAsync<Exception>(() => plants.Get<SynchronizationEngine>().UploadDataOnly());
+        Assert.NotEmpty(await fruit.Get<WorkOrderHandler>().GetUnSynchronized());
     }
 
     [Fact]

@@ -327,8 +327,13 @@ public abstract class BaseDataHandler<T>
         };
     }
 
-    public async Task PushChangesToCloud(CancellationToken token, Action<string>? callback = null)
+    /// <summary>
+    /// Uploads every unsynchronised item; the result carries the last failed upload's error, if
+    /// any, while the failed items stay unsynchronised for the next push.
+    /// </summary>
+    public async Task<BusinessLayerResponse<bool>> PushChangesToCloud(CancellationToken token, Action<string>? callback = null)
     {
+        var result = new BusinessLayerResponse<bool>() { Response = true };
         if (CanUpload())
         {
             var unsynchronised = await this.GetUnSynchronized();
@@ -338,10 +343,12 @@ public abstract class BaseDataHandler<T>
                 foreach (var changed in unsynchronised)
                 {
                     token.ThrowIfCancellationRequested();
-                    await this.Upload(changed);
+                    var response = await this.Upload(changed);
+                    if (!response.Success) result = response;
                 }
             }
         }
+        return result;
     }
 
     public async Task DestroyBefore(DateTime before)

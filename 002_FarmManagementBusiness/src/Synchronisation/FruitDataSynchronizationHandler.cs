@@ -112,8 +112,14 @@ public class FruitDataSynchronizationHandler : DataSynchronizationHandlerBase
     internal async Task UploadDataOnly()
     {
         var tokenSource = new CancellationTokenSource();
-        await workOrderHandler.PushChangesToCloud(tokenSource.Token, null);
-        await workOrderPersonHandler.PushChangesToCloud(tokenSource.Token, null);
-        await workOrderRegistrationHandler.PushChangesToCloud(tokenSource.Token, null);
+        // Every push runs; the first failed one is thrown once they have ended.
+        var pushes = new[]
+        {
+            await workOrderHandler.PushChangesToCloud(tokenSource.Token, null),
+            await workOrderPersonHandler.PushChangesToCloud(tokenSource.Token, null),
+            await workOrderRegistrationHandler.PushChangesToCloud(tokenSource.Token, null),
+        };
+        var failed = pushes.FirstOrDefault(p => !p.Success);
+        if (failed != null) throw failed.Error;
     }
 }

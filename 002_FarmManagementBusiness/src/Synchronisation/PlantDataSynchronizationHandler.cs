@@ -53,8 +53,14 @@ public class PlantDataSynchronizationHandler : DataSynchronizationHandlerBase
     internal async Task UploadDataOnly()
     {
         var tokenSource = new CancellationTokenSource();
-        await plantingPalletHandler.PushChangesToCloud(tokenSource.Token, null);
-        await plantShippingHandler.PushChangesToCloud(tokenSource.Token, null);
-        await stockActionHandler.PushChangesToCloud(tokenSource.Token, null);
+        // Every push runs; the first failed one is thrown once they have ended.
+        var pushes = new[]
+        {
+            await plantingPalletHandler.PushChangesToCloud(tokenSource.Token, null),
+            await plantShippingHandler.PushChangesToCloud(tokenSource.Token, null),
+            await stockActionHandler.PushChangesToCloud(tokenSource.Token, null),
+        };
+        var failed = pushes.FirstOrDefault(p => !p.Success);
+        if (failed != null) throw failed.Error;
     }
 }
