@@ -143,7 +143,7 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 			// DateTime.MinValue means the leave popup was cancelled; nothing is set then.
 			if(result.date > DateTime.MinValue)
 			{
-				model.SetVacation(e.personWorkOrder.PersonId, result.date, result.minutes);
+				await model.SetVacation(e.personWorkOrder.PersonId, result.date, result.minutes);
 				// Compared against the UTC date, so near midnight local time the leave may or may not
 				// count as today.
 				if(result.date.Date == DateTime.UtcNow.Date)

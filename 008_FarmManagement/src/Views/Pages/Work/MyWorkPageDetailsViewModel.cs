@@ -1187,9 +1187,9 @@ namespace FarmManagement.Views.Pages.Work
         }
 
         /// <summary>
-        /// async void: callers cannot await the save or see its errors.
+        /// Its task fails when the save fails, so an awaiting caller sees the error.
         /// </summary>
-        internal async void SetVacation(string personId, DateTime date, int days)
+        internal async Task SetVacation(string personId, DateTime date, int days)
         {
             PersonVacation vacation = new PersonVacation() { PersonId = personId, Days = days, StartDate = date };
             await personDataHandler.Save(vacation);

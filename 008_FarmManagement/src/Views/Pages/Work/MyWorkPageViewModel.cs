@@ -361,9 +361,9 @@ public class MyWorkPageViewModel : PageViewModel
     }
 
     /// <summary>
-    /// async void: callers cannot await the save or see its errors.
+    /// Its task fails when the save fails, so an awaiting caller sees the error.
     /// </summary>
-    internal async void SetVacation(string personId, DateTime date, int days)
+    internal async Task SetVacation(string personId, DateTime date, int days)
     {
         PersonVacation vacationModel = new() { PersonId = personId, Days = days, StartDate = date };
         await personDataHandler.Save(vacationModel);
