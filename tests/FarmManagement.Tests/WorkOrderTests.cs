@@ -89,6 +89,7 @@ public class WorkOrderTests
             "tap Custom_Keyboard_Button_Ok", "check radioGood", "type txtRemarks wet rows", "tap FinishWorkFeedback_Apply");
         var orders = await Orders(app, o => o.Any(o => !o.Open));
         app.Run("tap Show finished work");
+        for (var i = 0; i < 100 && app.Screen.Split("#WorkOrderReadView").Length != 3; i++) await Task.Delay(100); // the list reloads in the background
         Assert.Equal(3, app.Screen.Split("#WorkOrderReadView").Length);
         var done = Assert.Single(orders, o => !o.Open);
         Assert.Equal((2.5, ScaleScore.Good, "wet rows"), (done.SectorFeedback.AmountOfWaste, done.SectorFeedback.Quality, done.SectorFeedback.Remarks));
