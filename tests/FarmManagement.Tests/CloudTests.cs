@@ -10,7 +10,7 @@ using FarmManagement.Service.Interfaces.CloudDb;
 
 namespace FarmManagement.Tests;
 
-/// <summary>002's handlers on 006's services against the Firebase stand-ins, on a temporary cloud folder holding the seed.</summary>
+/// <summary>The business handlers on the Firebase services against the Firebase stand-ins, on a temporary cloud folder holding the seed.</summary>
 [Collection("Cloud")]
 public class CloudTests : IDisposable
 {

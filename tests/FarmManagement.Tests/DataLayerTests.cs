@@ -6,7 +6,7 @@ using FarmManagement.Models;
 
 namespace FarmManagement.Tests;
 
-/// <summary>The business handlers on the local SQLite services, registered as 016 and the app do. In "Cloud": the server-time test sets the time zone.</summary>
+/// <summary>The business handlers on the local SQLite services, registered as FarmManagement.Dependencies and the app do. In "Cloud": the server-time test sets the time zone.</summary>
 [Collection("Cloud")]
 public class DataLayerTests : IDisposable
 {

@@ -30,7 +30,7 @@ public sealed class Cloud : IDisposable
 [CollectionDefinition("Cloud")]
 public class CloudCollection { }
 
-/// <summary>One phone: the services as 016 registers them and the Fruit app adds, with the MAUI layer's parts played here, on its own SQLite folder.</summary>
+/// <summary>One phone: the services as FarmManagement.Dependencies registers them and the Fruit app adds, with the MAUI layer's parts played here, on its own SQLite folder.</summary>
 public sealed class Device : IDisposable, IAppPreferences, INetworkState, IApplicationControl, IDevicePreferenceHandler, INotificationCenter, IPageChangeNotificationHandler, IUpdateHandler, IPopupHandler
 {
     private readonly string folder;
