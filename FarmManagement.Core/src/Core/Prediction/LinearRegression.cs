@@ -84,7 +84,7 @@ namespace FarmManagement.Core.Prediction
             double sxy = n * sumOfXy - (sumOfX * sumOfY);
             // This is the product of the two n-scaled variances. When all values are equal it is
             // 0, so r, and with it R squared, comes out NaN even though the slope is 0.
-            double dDenominatorr = ((n * sumOfX2) - (sumOfX * sumOfX)) * ((n * sumOfY2) - (sumOfY * sumOfY));
+            double denominator = ((n * sumOfX2) - (sumOfX * sumOfX)) * ((n * sumOfY2) - (sumOfY * sumOfY));
             // ssXY is the joint deviation of x and y. For points (0,1), (1,3), (2,5): ssXY = 13 −
             // 27/3 = 4 and ssX = 5 − 9/3 = 2, so the slope is 2. The intercept is 3 − 2·1 = 1, and
             // the prediction at time 3 is 7.
@@ -94,7 +94,7 @@ namespace FarmManagement.Core.Prediction
 
             // Pearson's r from raw sums. For the same points, sxy = 39 − 27 = 12 and the
             // denominator is 6·24 = 144, so r = 12/12 = 1 and R squared is 1.
-            var r = sxy / Math.Sqrt(dDenominatorr);
+            var r = sxy / Math.Sqrt(denominator);
 
             rSquared = r * r;
             yIntercept = yAvg - (ssXY / ssX) * xAvg;
