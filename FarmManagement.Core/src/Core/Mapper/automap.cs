@@ -8,13 +8,13 @@ namespace FarmManagement.Core.Mapper
   {
     public static T Map<T, Tsource>(Tsource source)
     {
-      var mapper = new MapperConfiguration(cfg =>
+      var configuration = new MapperConfiguration(cfg =>
       {
         cfg.CreateMap<Tsource, T>();
       });
-      var mapper1 = mapper.CreateMapper();
+      var mapper = configuration.CreateMapper();
 
-      var MappedObject = mapper1.Map<T>(source);
+      var MappedObject = mapper.Map<T>(source);
 
       return MappedObject;
     }
