@@ -14,8 +14,7 @@ public static class VersionNumberHelper
 
     public static Version GetBuildId()
     {
-        var appVersion = GetVersionAssembly().GetName().Version;
-        return appVersion;
+        return GetVersionAssembly().GetName().Version;
     }
 
     public static string GetVersionText()

@@ -90,8 +90,7 @@ public static class DateExtensions
         {
             weeksToSubtract--;
         }
-        var subt = firstThursday.AddDays(weeksToSubtract * 7).AddDays(-3);
-        return subt;
+        return firstThursday.AddDays(weeksToSubtract * 7).AddDays(-3);
     }
 
     public static int DayNumberOfWeekISO(this DateTime date)

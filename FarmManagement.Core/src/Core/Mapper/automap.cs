@@ -14,9 +14,7 @@ namespace FarmManagement.Core.Mapper
       });
       var mapper = configuration.CreateMapper();
 
-      var MappedObject = mapper.Map<T>(source);
-
-      return MappedObject;
+      return mapper.Map<T>(source);
     }
   }
 }

@@ -12,18 +12,16 @@ namespace FarmManagement.Core.ViewBuilder
 
 		private Type GetViewModelFirstType()
 		{
-			var type =
+			return
 				GetType().GetInterfaces().First(i => i.GetGenericArguments().Count() == 2)
 					.GetGenericArguments()[0];
-			return type;
 		}
 
 		public Type GetModelType()
 		{
-			var type =
+			return
 				GetType().GetInterfaces().First(i => i.GetGenericArguments().Count() == 2)
 					.GetGenericArguments()[1];
-			return type;
 		}
 	}
 }
