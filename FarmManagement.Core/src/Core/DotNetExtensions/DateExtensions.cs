@@ -95,6 +95,6 @@ public static class DateExtensions
 
     public static int DayNumberOfWeekISO(this DateTime date)
     {
-        return (int)date.DayOfWeek == 0 ? 7 : (int)date.DayOfWeek;
+        return date.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)date.DayOfWeek;
     }
 }
