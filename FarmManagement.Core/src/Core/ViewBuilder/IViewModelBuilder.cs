@@ -10,5 +10,5 @@ public interface IViewModelBuilder<ViewModelType, ModelType> : IViewModelBuilder
 {
     Task<ModelType> BuildModel(ViewModelType model);
 
-    Task<ViewModelType> BuildViewModel(ModelType d);
+    Task<ViewModelType> BuildViewModel(ModelType model);
 }
