@@ -128,11 +128,11 @@ namespace FarmManagement.ExcelSheetGenerator
             string columnReference = Regex.Replace(cellReference.ToUpper(), @"[\d]", string.Empty);
 
             int columnNumber = -1;
-            int mulitplier = 1;
+            int multiplier = 1;
             foreach (char c in (columnReference).ToCharArray().Reverse())
             {
-                columnNumber += mulitplier * (c - 64);
-                mulitplier = mulitplier * 26;
+                columnNumber += multiplier * (c - 64);
+                multiplier = multiplier * 26;
             }
 
             return columnNumber;
