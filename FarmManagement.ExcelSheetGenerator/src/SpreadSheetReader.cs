@@ -78,9 +78,9 @@ namespace FarmManagement.ExcelSheetGenerator
                         {
                             text = value.ToString();
                         }
-                        else if (StringToDoubleParser.ParseAllCultures(c.InnerText, out var rslt))
+                        else if (StringToDoubleParser.ParseAllCultures(c.InnerText, out var parsed))
                         {
-                            text = rslt.ToString();
+                            text = parsed.ToString();
                         }
                     }
                     else if (c.DataType == CellValues.SharedString)
