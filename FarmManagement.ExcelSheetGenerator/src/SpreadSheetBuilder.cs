@@ -51,7 +51,7 @@ public class SpreadSheetBuilder : ISheetGenerator
             var row = data.ElementAt(i);
             var rowNumber = i + 2;
 
-            Row crntRow = new Row { RowIndex = (uint)rowNumber };
+            Row currentRow = new Row { RowIndex = (uint)rowNumber };
             for (int j = 0; j < headerNumber; j++)
             {
                 var rowValue = fields[j].Invoke(row);
@@ -61,9 +61,9 @@ public class SpreadSheetBuilder : ISheetGenerator
                     CellValue = new CellValue(rowValue),
                     DataType = CellValues.String
                 };
-                crntRow.Append(cell);
+                currentRow.Append(cell);
             }
-            sheetData.Append(crntRow);
+            sheetData.Append(currentRow);
         }
         sheets.Append(sheet);
         workbookPart.Workbook.Save();
