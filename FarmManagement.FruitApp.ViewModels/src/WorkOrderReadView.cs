@@ -75,11 +75,11 @@ namespace FarmManagement.FruitApp.ViewModels
         public void SetBackgroundColor()
         {
             // Colour keys are prefixed by theme, e.g. "Dark_Background_A".
-            var nakedName = resourceColors.IsDarkTheme() ? "Dark_" : "Light_";
+            var themePrefix = resourceColors.IsDarkTheme() ? "Dark_" : "Light_";
 
             // If either colour is missing, the previous background is kept.
-            if (resourceColors.TryGetColor($"{nakedName}Background_A", out var background_a) &&
-                resourceColors.TryGetColor($"{nakedName}Background_B", out var background_b))
+            if (resourceColors.TryGetColor($"{themePrefix}Background_A", out var background_a) &&
+                resourceColors.TryGetColor($"{themePrefix}Background_B", out var background_b))
             {
                 if (IsClosed())
                 {
