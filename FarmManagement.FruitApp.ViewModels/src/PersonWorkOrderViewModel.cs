@@ -75,11 +75,11 @@ namespace FarmManagement.FruitApp.ViewModels
             ViewColors.TryGetThemedColor("Primary", out var primary);
             ViewColors.TryGetThemedColor("Background_B", out var background_b);
             ViewColors.TryGetThemedColor("Text", out var text);
-            ViewColors.TryGetThemedColor("Text_Inactive", out var text_d);
+            ViewColors.TryGetThemedColor("Text_Inactive", out var text_inactive);
 
             // Ended rows use the secondary background; open rows use the primary colour.
             BackgroundColor.Value = PersonWorkOrder.Ended ? background_b : primary;
-            TextColor.Value = PersonWorkOrder.Ended ? text_d : text;
+            TextColor.Value = PersonWorkOrder.Ended ? text_inactive : text;
 
         }
     }
