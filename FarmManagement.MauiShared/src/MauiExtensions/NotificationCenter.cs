@@ -15,11 +15,11 @@ namespace FarmManagement.MauiExtensions
             {
                 var cancellationTokenSource = new CancellationTokenSource();
 
-                var duration1 = ((ToastDuration)duration);
+                var toastDuration = ((ToastDuration)duration);
 
                 var fontSize = 14;
 
-                var toast = Toast.Make(message, duration1, fontSize);
+                var toast = Toast.Make(message, toastDuration, fontSize);
 
                 toast.Show(cancellationTokenSource.Token);
             });
