@@ -5,7 +5,7 @@ namespace FarmManagement.MauiShared
 {
     public class NetworkState : INetworkState
     {
-        const string apkUrl = "https://connectivity-check.example/";
+        const string connectivityCheckUrl = "https://connectivity-check.example/";
 
         public async Task<bool> HasInternet()
         {
@@ -15,7 +15,7 @@ namespace FarmManagement.MauiShared
         {
             try
             {
-                var url = Environment.GetEnvironmentVariable("FARMMANAGEMENT_CONNECTIVITY_URL") ?? apkUrl;
+                var url = Environment.GetEnvironmentVariable("FARMMANAGEMENT_CONNECTIVITY_URL") ?? connectivityCheckUrl;
 
                 using var http = new HttpClient() { BaseAddress = new Uri(url), Timeout = TimeSpan.FromMilliseconds(timeoutMs) };
 
