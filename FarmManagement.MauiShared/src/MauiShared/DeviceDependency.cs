@@ -27,7 +27,7 @@ namespace FarmManagement.MauiShared
         {
             var intent = new Intent(Android.App.Application.Context, typeof(AndroidUploadService));
 
-            if ((int) Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 Android.App.Application.Context.StartForegroundService(intent);
             }
