@@ -90,12 +90,11 @@ public static class DateExtensions
         {
             weeksToSubtract--;
         }
-        var subt = firstThursday.AddDays(weeksToSubtract * 7).AddDays(-3);
-        return subt;
+        return firstThursday.AddDays(weeksToSubtract * 7).AddDays(-3);
     }
 
     public static int DayNumberOfWeekISO(this DateTime date)
     {
-        return (int)date.DayOfWeek == 0 ? 7 : (int)date.DayOfWeek;
+        return date.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)date.DayOfWeek;
     }
 }
