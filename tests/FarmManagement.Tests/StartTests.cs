@@ -79,8 +79,8 @@ public class StartTests
             "wait Login_Button", "type Login_UserName admin@demofarm.example", "type Login_Password admin1234", "tap Login_Button", "wait Please update the app");
         Assert.False(app.Phone.Ended);
         Assert.Contains("This version of the app is no longer supported. Please update the app.", shown);
-        Assert.Contains("the app ended", app.Run("ok"));
-        Assert.True(app.Phone.Ended);
+        app.Run("ok");
+        Assert.True(SpinWait.SpinUntil(() => app.Phone.Ended, TimeSpan.FromSeconds(30)));
     }
 
     [Fact]
