@@ -69,8 +69,7 @@ public partial class ListPickerPopup : AwaitablePopupPage
     {
         if (itemPicker.SelectedItem is KeyValuePair<string, string> item)
         {
-            // This literal matches ListPickerPopupViewModel.NothingKey and must change with it.
-            if (item.Key == "0")
+            if (item.Key == ListPickerPopupViewModel.NothingKey)
             {
                 Close();
             }
