@@ -506,7 +506,7 @@ namespace FarmManagement.Views.Pages.Work
                         // The timer fires at the break end so the screen can refresh. When the end
                         // has already passed, it retries every 2 seconds, so the refreshes repeat
                         // until no break is active.
-                        breakTimer.Interval = (double)(activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds < 1 ? TimeSpan.FromSeconds(2).TotalMilliseconds : (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds;
+                        breakTimer.Interval = (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds < 1 ? TimeSpan.FromSeconds(2).TotalMilliseconds : (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds;
                         breakTimer.Enabled = true;
                     }
                     catch (Exception)
@@ -1113,7 +1113,7 @@ namespace FarmManagement.Views.Pages.Work
             {
                 if (order != null)
                 {
-                    double amount = (double)order.Amount;
+                    double amount = order.Amount;
                     amount += registration.Amount;
                     order.Amount.Value = Math.Round(amount, 2);
                 }
