@@ -178,8 +178,7 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 
 	async Task<string> SelectNextWorkPopup()
 	{
-		var result = await model.SelectNextWorkOrder();
-		return result;
+		return await model.SelectNextWorkOrder();
 	}
 
 	async Task FinishWork()

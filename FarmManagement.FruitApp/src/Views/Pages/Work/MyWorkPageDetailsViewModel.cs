@@ -1347,8 +1347,7 @@ namespace FarmManagement.Views.Pages.Work
             popup.Model.RegistrationTypeAllowsComma = CurrentWorkOrder.RegistrationType == RegistrationType.Kilogram;
             popup.Model.AmountIndicatorLabel = RegistrationTypeLabelHelper.RegistrationTypeLabel(CurrentWorkOrder.RegistrationType);
 
-            var result = await popup.ShowAsync<Registration>();
-            Registration registration = result;
+            Registration registration = await popup.ShowAsync<Registration>();
             if (registration != null)
             {
                 await EnsureWorkIsStarted();

@@ -253,8 +253,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         }
 
         // Very expensive, but at the moment we have only a few location.
-        var sectorResponse = await harvestSectorHandler.GetByLocationId(location.Id);
-        var sectors = sectorResponse;
+        var sectors = await harvestSectorHandler.GetByLocationId(location.Id);
 
         // Active cycles are fetched once and cached across locations; only cycles with a start and
         // no end are kept.
