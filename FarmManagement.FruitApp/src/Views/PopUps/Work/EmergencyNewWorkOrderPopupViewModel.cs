@@ -37,7 +37,7 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
             OnPropertyChanged();
             DetermineCanSave();
             // Sectors depend on the location, so changing it reloads them.
-            ReloadSections();
+            ReloadSectors();
         }
     }
     
@@ -430,7 +430,7 @@ public class EmergencyNewWorkOrderPopupViewModel: BasicViewModel
         await LoadLocations();
     }
 
-    internal async void ReloadSections()
+    internal async void ReloadSectors()
     {
         await LoadSectors();
     }

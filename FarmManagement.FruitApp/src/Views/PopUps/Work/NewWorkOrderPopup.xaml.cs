@@ -38,7 +38,7 @@ public partial class NewWorkOrderPopup : AwaitablePopupPage
 
     void locationPicker_SelectedIndexChanged(object sender, EventArgs e)
     {
-        this.viewModel.ReloadSections();
+        this.viewModel.ReloadSectors();
     }
 
     void CancelButton_Tapped(object sender, EventArgs e)

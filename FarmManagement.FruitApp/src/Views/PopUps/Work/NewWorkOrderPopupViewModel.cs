@@ -146,7 +146,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         UISelectedRegistrationType.Value = RegistrationTypeLabelHelper.RegistrationTypeName(registrationType ?? RegistrationType.Amount);
 
         // The three loads run concurrently; LoadSectors usually sees no location yet, so sectors
-        // are filled later through ReloadSections once a location is picked.
+        // are filled later through ReloadSectors once a location is picked.
         await Task.WhenAll(LoadLocations(), LoadSectors(), LoadTeamLeaders());
     }
 
@@ -337,7 +337,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
     /// async void so it can be fired from a selection handler; exceptions from LoadSectors are not
     /// returned to the caller.
     /// </summary>
-    internal async void ReloadSections()
+    internal async void ReloadSectors()
     {
         await LoadSectors();
     }
