@@ -192,7 +192,7 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             var kg = worker.Kg;
             var person = await personDataHandler.Get(worker.PersonId);
             
-            var vwmodel = new WorkOrderDetailsPersonViewModel
+            var workerViewModel = new WorkOrderDetailsPersonViewModel
             {
                 Amount = kg,
                 AmountUnit = RegistrationTypeLabelHelper.RegistrationTypeLabel(editPayload.EditItem.Item.RegistrationType),
@@ -205,9 +205,9 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             // Matches on the stored row id, so a worker is flagged as changed whenever any pending
             // registration points at it, even if the row itself is unchanged.
             if(editPayload.Editregistrations.Any(r => r.Item.PersonWorkOrderId == resp.Id))
-                vwmodel.HasChanged=true;
+                workerViewModel.HasChanged=true;
             
-            returnlist.Add(vwmodel);
+            returnlist.Add(workerViewModel);
         }
         // Adds pending rows the store does not return yet, such as a newly created team row. Their
         // amount is 0 and the unit carries a "(changed)" suffix. Deleted rows, and stored rows the
@@ -262,9 +262,9 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
     {
         if (editPayload.EditItem.Item != null)
         {
-            var worderconfigpopup = popupHandler.CreatePopup<WorkOrderConfigurationPopup>();
-            worderconfigpopup.SetInfo(editPayload.EditItem.Item,editPayload.Sector);
-            var result = await worderconfigpopup.ShowAsync<bool?>();
+            var configurationPopup = popupHandler.CreatePopup<WorkOrderConfigurationPopup>();
+            configurationPopup.SetInfo(editPayload.EditItem.Item,editPayload.Sector);
+            var result = await configurationPopup.ShowAsync<bool?>();
 
             if (result is true)
             {
@@ -349,39 +349,39 @@ public class ViewWorkOrderDetailsPopupViewModel : BasicViewModel
             reg.WorkOrderId = editPayload.EditItem.Item.Id;
             reg.SectorId = editPayload.EditItem.Item.SectorId;
             reg.RegistrationType = editPayload.EditItem.Item.RegistrationType;
-            var kgpeople = Workers.FirstOrDefault(w=>w.PersonWorkOrder.IsTeam);
-            var workorder = kgpeople?.PersonWorkOrder;
+            var teamWorker = Workers.FirstOrDefault(w=>w.PersonWorkOrder.IsTeam);
+            var teamPersonWorkOrder = teamWorker?.PersonWorkOrder;
             // The first team amount on an order creates the team row in storage right away, unlike
             // the other edits, and then reads it back. The row spans the full order time.
-            if (workorder==null)
+            if (teamPersonWorkOrder==null)
             {
                 await workOrderPersonHandler.AddTeamPerson(reg.WorkOrderId);
-                workorder = (await workOrderPersonHandler.GetByWorkOrder(reg.WorkOrderId)).Response.FirstOrDefault(w=>w.IsTeam);
-                workorder.Start=editPayload.EditItem.Item.Started;
-                workorder.End=editPayload.EditItem.Item.Stopped;
+                teamPersonWorkOrder = (await workOrderPersonHandler.GetByWorkOrder(reg.WorkOrderId)).Response.FirstOrDefault(w=>w.IsTeam);
+                teamPersonWorkOrder.Start=editPayload.EditItem.Item.Started;
+                teamPersonWorkOrder.End=editPayload.EditItem.Item.Stopped;
                 editPayload.EditpersonWorks.Add(new ItemEditWrapper<PersonWorkOrder>()
                 {
-                    Item = workorder,IsEdited = true
+                    Item = teamPersonWorkOrder,IsEdited = true
                 });
             }
 
-            if (workorder != null)
+            if (teamPersonWorkOrder != null)
             {
-                reg.PersonWorkOrderId = workorder.Id;
-                reg.PersonId = workorder.PersonId;
+                reg.PersonWorkOrderId = teamPersonWorkOrder.Id;
+                reg.PersonId = teamPersonWorkOrder.PersonId;
                 reg.Date=editPayload.EditItem.Item.Date;
                 // On a closed order, an open team row is ended at the order stop, so the
                 // registration time below is the stop time.
-                if (!workorder.Ended && !editPayload.EditItem.Item.Open)
+                if (!teamPersonWorkOrder.Ended && !editPayload.EditItem.Item.Open)
                 {
-                    workorder.End=editPayload.EditItem.Item.Stopped;
+                    teamPersonWorkOrder.End=editPayload.EditItem.Item.Stopped;
                     editPayload.EditpersonWorks.Add(new ItemEditWrapper<PersonWorkOrder>()
                     {
-                        Item = workorder,IsEdited = true
+                        Item = teamPersonWorkOrder,IsEdited = true
                     });
                 }
                 // Team registrations are timestamped with the team row's end.
-                reg.Time=workorder.End;
+                reg.Time=teamPersonWorkOrder.End;
                 editPayload.Editregistrations.Add(new ItemEditWrapper<Registration>()
                 {
                     Item = reg,
