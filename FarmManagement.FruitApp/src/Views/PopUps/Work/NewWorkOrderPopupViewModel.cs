@@ -266,14 +266,14 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
 
         if (sectors.Success)
         {
-            var dest = sectors.Response!;
+            var locationSectors = sectors.Response!;
             // Never true here, since a null cropId already returned above.
             if (cropId == null) return true;
 
             var result = allActiveCropCycles.Any(c =>
                 c.CropId == cropId &&
                 c.CropVarietyId == varietyId &&
-                dest.Any(ls => ls.Id == c.SectorId));
+                locationSectors.Any(ls => ls.Id == c.SectorId));
 
             // Falls back to the crop stored on the sector itself when no active cycle matches.
             if (!result)
@@ -293,7 +293,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         {
             // The label's index in RegistrationTypes is cast back to the enum, so this relies on
             // the labels following Enum.GetValues order; an unknown label gives -1.
-            var rt = (RegistrationType)RegistrationTypes.IndexOf(UISelectedRegistrationType.Value);
+            var selectedRegistrationType = (RegistrationType)RegistrationTypes.IndexOf(UISelectedRegistrationType.Value);
 
             // Disabled while saving so a second tap cannot store the same order twice; re-enabled
             // only after both awaits complete.
@@ -307,7 +307,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
                 Created = DateTime.UtcNow,
                 AssignedLeaderId = TeamLeaderId ?? SelectedTeamLeader!.AccountId,
                 AssignedLeaderPersonId = SelectedTeamLeader?.PersonId,
-                RegistrationType = rt,
+                RegistrationType = selectedRegistrationType,
                 BoxId = BoxId,
                 CropCycleId = SelectedSector!.CropCycleId
             };
