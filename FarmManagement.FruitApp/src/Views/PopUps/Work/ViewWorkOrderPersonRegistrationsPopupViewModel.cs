@@ -137,8 +137,8 @@ public class ViewWorkOrderPersonRegistrationsPopupViewModel(
         workOrder = workorderResponse.Response;
         var registrationType = workOrder.RegistrationType;
 
-        var hourvestReponse = await harvestOrderHandler.Get(workOrder.HarvestOrderId);
-        harvestOrder = hourvestReponse.Response;
+        var harvestOrderResponse = await harvestOrderHandler.Get(workOrder.HarvestOrderId);
+        harvestOrder = harvestOrderResponse.Response;
         // The harvest order's registration type takes precedence over the work order's, and so
         // does the amount label derived from it.
         if (harvestOrder != null) registrationType = harvestOrder.RegistrationType;
