@@ -57,12 +57,12 @@ public partial class ViewWorkOrderPersonRegistrationsPopup : AwaitablePopupPage
     private async void Button_ChangeSector(object sender, EventArgs e)
     {
         ListPickerPopup listPopup = popupHandler.CreatePopup<ListPickerPopup>();
-        IEnumerable<KeyValuePair<string, string>> sectors = await model.GetPossibleWorkOrders();
+        IEnumerable<KeyValuePair<string, string>> possibleWorkOrders = await model.GetPossibleWorkOrders();
         int selectedRegistrationCount = model.Registrations.Count(r => r.Selected);
-        listPopup.Initialize(string.Format(Strings.WorkRegistration_MoveNumberOfRegistrationsWithFormat, selectedRegistrationCount), sectors);
-        var selectedSector = await listPopup.ShowAsync<string>();
+        listPopup.Initialize(string.Format(Strings.WorkRegistration_MoveNumberOfRegistrationsWithFormat, selectedRegistrationCount), possibleWorkOrders);
+        var targetWorkOrderId = await listPopup.ShowAsync<string>();
 
-        await model.MoveSelectionToOrder(selectedSector);
+        await model.MoveSelectionToOrder(targetWorkOrderId);
 
     }
 
