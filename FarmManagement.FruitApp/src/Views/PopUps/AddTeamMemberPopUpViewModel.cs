@@ -78,9 +78,9 @@ public class AddTeamMemberPopUpViewModel : BasicViewModel
         {
             // A purely numeric search matches one person exactly by employee number or unique id,
             // and yields an empty list when nothing matches.
-            if (int.TryParse(text, out var empoyeeId))
+            if (int.TryParse(text, out var employeeNumber))
             {
-                var employee = result.FirstOrDefault(p => p.Item.EmployeeNumber == empoyeeId || p.Item.UniqueId == text);
+                var employee = result.FirstOrDefault(p => p.Item.EmployeeNumber == employeeNumber || p.Item.UniqueId == text);
                 result = employee != null ? [employee] : [];
             }
             else
