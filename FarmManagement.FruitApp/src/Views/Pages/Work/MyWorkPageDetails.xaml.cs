@@ -139,11 +139,11 @@ public partial class MyWorkPageDetails : AwaitablePopupPage
 		{
 			var popup = popupHandler.CreatePopup<EmployeeVacationPopup>();
 			popup.PersonDescription = e.personWorkOrder.Description;
-			var result = await popup.ShowAsync<(DateTime date, int minutes)>();
+			var result = await popup.ShowAsync<(DateTime date, int days)>();
 			// DateTime.MinValue means the leave popup was cancelled; nothing is set then.
 			if(result.date > DateTime.MinValue)
 			{
-				await model.SetVacation(e.personWorkOrder.PersonId, result.date, result.minutes);
+				await model.SetVacation(e.personWorkOrder.PersonId, result.date, result.days);
 				// Compared against the UTC date, so near midnight local time the leave may or may not
 				// count as today.
 				if(result.date.Date == DateTime.UtcNow.Date)
