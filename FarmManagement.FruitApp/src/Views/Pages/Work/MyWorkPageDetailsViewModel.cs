@@ -230,12 +230,12 @@ namespace FarmManagement.Views.Pages.Work
             // An order without its own box takes the box from its harvest order.
             if (string.IsNullOrEmpty(orderModel.BoxId))
             {
-                BusinessLayerResponse<HarvestOrder> sectorModel = await harvestOrderHandler.Get(orderModel.HarvestOrderId);
-                if (sectorModel.Response == null)
+                BusinessLayerResponse<HarvestOrder> harvestOrderResponse = await harvestOrderHandler.Get(orderModel.HarvestOrderId);
+                if (harvestOrderResponse.Response == null)
                 {
                     return null;
                 }
-                box = (await boxHandler.Get(sectorModel.Response.BoxId)).Response;
+                box = (await boxHandler.Get(harvestOrderResponse.Response.BoxId)).Response;
             }
             else
             {
@@ -1134,8 +1134,8 @@ namespace FarmManagement.Views.Pages.Work
         /// </summary>
         internal async Task<bool> CheckForChangesInActiveWork(IEnumerable<string> workOrderIds)
         {
-            List<FruitApp.ViewModels.WorkOrderReadView> toNotUp = WorkOrders.ToArray().Where(o => workOrderIds.Contains(o.Id)).ToList();
-            if (toNotUp.Any())
+            List<FruitApp.ViewModels.WorkOrderReadView> changedOrders = WorkOrders.ToArray().Where(o => workOrderIds.Contains(o.Id)).ToList();
+            if (changedOrders.Any())
             {
                 notificationCenter.Message("Work changes, Make sure to check the boxes and amount", MessageDuration.Long);
                 return true;
