@@ -230,12 +230,12 @@ namespace FarmManagement.Views.Pages.Work
             // An order without its own box takes the box from its harvest order.
             if (string.IsNullOrEmpty(orderModel.BoxId))
             {
-                BusinessLayerResponse<HarvestOrder> sectorModel = await harvestOrderHandler.Get(orderModel.HarvestOrderId);
-                if (sectorModel.Response == null)
+                BusinessLayerResponse<HarvestOrder> harvestOrderResponse = await harvestOrderHandler.Get(orderModel.HarvestOrderId);
+                if (harvestOrderResponse.Response == null)
                 {
                     return null;
                 }
-                box = (await boxHandler.Get(sectorModel.Response.BoxId)).Response;
+                box = (await boxHandler.Get(harvestOrderResponse.Response.BoxId)).Response;
             }
             else
             {
@@ -506,7 +506,7 @@ namespace FarmManagement.Views.Pages.Work
                         // The timer fires at the break end so the screen can refresh. When the end
                         // has already passed, it retries every 2 seconds, so the refreshes repeat
                         // until no break is active.
-                        breakTimer.Interval = (double)(activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds < 1 ? TimeSpan.FromSeconds(2).TotalMilliseconds : (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds;
+                        breakTimer.Interval = (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds < 1 ? TimeSpan.FromSeconds(2).TotalMilliseconds : (activeBreak.End - DateTime.Now.TimeOfDay).TotalMilliseconds;
                         breakTimer.Enabled = true;
                     }
                     catch (Exception)
@@ -1113,7 +1113,7 @@ namespace FarmManagement.Views.Pages.Work
             {
                 if (order != null)
                 {
-                    double amount = (double)order.Amount;
+                    double amount = order.Amount;
                     amount += registration.Amount;
                     order.Amount.Value = Math.Round(amount, 2);
                 }
@@ -1134,8 +1134,8 @@ namespace FarmManagement.Views.Pages.Work
         /// </summary>
         internal async Task<bool> CheckForChangesInActiveWork(IEnumerable<string> workOrderIds)
         {
-            List<FruitApp.ViewModels.WorkOrderReadView> toNotUp = WorkOrders.ToArray().Where(o => workOrderIds.Contains(o.Id)).ToList();
-            if (toNotUp.Any())
+            List<FruitApp.ViewModels.WorkOrderReadView> changedOrders = WorkOrders.ToArray().Where(o => workOrderIds.Contains(o.Id)).ToList();
+            if (changedOrders.Any())
             {
                 notificationCenter.Message("Work changes, Make sure to check the boxes and amount", MessageDuration.Long);
                 return true;
@@ -1347,8 +1347,7 @@ namespace FarmManagement.Views.Pages.Work
             popup.Model.RegistrationTypeAllowsComma = CurrentWorkOrder.RegistrationType == RegistrationType.Kilogram;
             popup.Model.AmountIndicatorLabel = RegistrationTypeLabelHelper.RegistrationTypeLabel(CurrentWorkOrder.RegistrationType);
 
-            var result = await popup.ShowAsync<Registration>();
-            Registration registration = result;
+            Registration registration = await popup.ShowAsync<Registration>();
             if (registration != null)
             {
                 await EnsureWorkIsStarted();

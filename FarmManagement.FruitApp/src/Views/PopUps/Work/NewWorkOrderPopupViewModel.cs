@@ -146,7 +146,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         UISelectedRegistrationType.Value = RegistrationTypeLabelHelper.RegistrationTypeName(registrationType ?? RegistrationType.Amount);
 
         // The three loads run concurrently; LoadSectors usually sees no location yet, so sectors
-        // are filled later through ReloadSections once a location is picked.
+        // are filled later through ReloadSectors once a location is picked.
         await Task.WhenAll(LoadLocations(), LoadSectors(), LoadTeamLeaders());
     }
 
@@ -253,8 +253,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         }
 
         // Very expensive, but at the moment we have only a few location.
-        var sectorResponse = await harvestSectorHandler.GetByLocationId(location.Id);
-        var sectors = sectorResponse;
+        var sectors = await harvestSectorHandler.GetByLocationId(location.Id);
 
         // Active cycles are fetched once and cached across locations; only cycles with a start and
         // no end are kept.
@@ -267,14 +266,14 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
 
         if (sectors.Success)
         {
-            var dest = sectors.Response!;
+            var locationSectors = sectors.Response!;
             // Never true here, since a null cropId already returned above.
             if (cropId == null) return true;
 
             var result = allActiveCropCycles.Any(c =>
                 c.CropId == cropId &&
                 c.CropVarietyId == varietyId &&
-                dest.Any(ls => ls.Id == c.SectorId));
+                locationSectors.Any(ls => ls.Id == c.SectorId));
 
             // Falls back to the crop stored on the sector itself when no active cycle matches.
             if (!result)
@@ -294,7 +293,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
         {
             // The label's index in RegistrationTypes is cast back to the enum, so this relies on
             // the labels following Enum.GetValues order; an unknown label gives -1.
-            var rt = (RegistrationType)RegistrationTypes.IndexOf(UISelectedRegistrationType.Value);
+            var selectedRegistrationType = (RegistrationType)RegistrationTypes.IndexOf(UISelectedRegistrationType.Value);
 
             // Disabled while saving so a second tap cannot store the same order twice; re-enabled
             // only after both awaits complete.
@@ -308,7 +307,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
                 Created = DateTime.UtcNow,
                 AssignedLeaderId = TeamLeaderId ?? SelectedTeamLeader!.AccountId,
                 AssignedLeaderPersonId = SelectedTeamLeader?.PersonId,
-                RegistrationType = rt,
+                RegistrationType = selectedRegistrationType,
                 BoxId = BoxId,
                 CropCycleId = SelectedSector!.CropCycleId
             };
@@ -338,7 +337,7 @@ public class NewWorkOrderPopupViewModel(ApplicationViewState applicationViewStat
     /// async void so it can be fired from a selection handler; exceptions from LoadSectors are not
     /// returned to the caller.
     /// </summary>
-    internal async void ReloadSections()
+    internal async void ReloadSectors()
     {
         await LoadSectors();
     }
