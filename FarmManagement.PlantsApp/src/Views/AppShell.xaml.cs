@@ -15,7 +15,7 @@ public partial class AppShell : Shell
     private readonly IPopupHandler popupHandler;
     private Dictionary<Type, ContentPage> switchablePages = [];
 
-    public AppShell(AuthenticationEngine authenticationEngine, IBackgroundSyncScheduler backgroundSyncScheduler, IPopupHandler popupHandler, PlantPlanting plantCutting, PlantStockSelectionPage plantStockSelection, ShippingPage shippingPage, AccessControl pageSecurity, MainPage mainPage)
+    public AppShell(AuthenticationEngine authenticationEngine, IBackgroundSyncScheduler backgroundSyncScheduler, IPopupHandler popupHandler, PlantPlanting plantPlanting, PlantStockSelectionPage plantStockSelection, ShippingPage shippingPage, AccessControl pageSecurity, MainPage mainPage)
     {
         InitializeComponent();
         this.authenticationEngine = authenticationEngine;
@@ -23,7 +23,7 @@ public partial class AppShell : Shell
         this.popupHandler = popupHandler;
 
         switchablePages.Add(typeof(MainPage), mainPage);
-        switchablePages.Add(typeof(PlantPlanting), plantCutting);
+        switchablePages.Add(typeof(PlantPlanting), plantPlanting);
         switchablePages.Add(typeof(PlantStockSelectionPage), plantStockSelection);
         switchablePages.Add(typeof(ShippingPage), shippingPage);
 

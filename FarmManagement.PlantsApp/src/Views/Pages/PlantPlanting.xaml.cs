@@ -12,12 +12,12 @@ public partial class PlantPlanting : ContentPage, INavigatedComponent, IMauiResu
     private readonly PlantPlantingViewModel plantPlantingViewModel;
     public string Url => Path;
 
-    public PlantPlanting(PlantPlantingViewModel plantSourcesViewModel)
+    public PlantPlanting(PlantPlantingViewModel viewModel)
     {
         InitializeComponent();
-        plantPlantingViewModel = plantSourcesViewModel;
+        plantPlantingViewModel = viewModel;
 
-        BindingContext = plantSourcesViewModel;
+        BindingContext = viewModel;
         datePicker.DaySelected += DatePicker_DaySelected;
         datePicker.Initialize();
     }

@@ -14,14 +14,14 @@ public partial class PlantStockSelectionPage : ContentPage, INavigatedComponent,
     public const string Path = "PlantStock/page";
     public string Url => Path;
     
-    private readonly PlantStockSelectionPageViewModel plantPlantingViewModel;
-    public PlantStockSelectionPage(PlantStockSelectionPageViewModel plantSourcesViewModel)
+    private readonly PlantStockSelectionPageViewModel viewModel;
+    public PlantStockSelectionPage(PlantStockSelectionPageViewModel viewModel)
     {
         InitializeComponent();
 
-        plantPlantingViewModel = plantSourcesViewModel;
+        this.viewModel = viewModel;
 
-        BindingContext = plantSourcesViewModel;
+        BindingContext = viewModel;
 
         datePicker.DaySelected += DatePicker_DaySelected;
         datePicker.Initialize();      
@@ -40,7 +40,7 @@ public partial class PlantStockSelectionPage : ContentPage, INavigatedComponent,
 
     private void DatePicker_DaySelected(object? sender, DateTime e)
     {        
-        plantPlantingViewModel.Initialize();
+        viewModel.Initialize();
     }
 
     
@@ -57,12 +57,12 @@ public partial class PlantStockSelectionPage : ContentPage, INavigatedComponent,
     public async Task Navigated()
     {
         datePicker.Initialize();
-        await plantPlantingViewModel.Initialize();
+        await viewModel.Initialize();
     }
 
     private async void Button_Clicked(object sender, EventArgs e)
     {
-        await plantPlantingViewModel.Save();
+        await viewModel.Save();
     }
 
     
@@ -73,21 +73,21 @@ public partial class PlantStockSelectionPage : ContentPage, INavigatedComponent,
 
     private void button_addNew_Clicked(object sender, EventArgs e)
     {
-        var date = new StockActionViewModel();
-        plantPlantingViewModel.Edit(date);
+        var vm = new StockActionViewModel();
+        viewModel.Edit(vm);
     }
 
     private void delete_clicked(object? sender, EventArgs e)
     {
         var vm = (sender as Button)?.BindingContext as StockActionViewModel;
 
-        plantPlantingViewModel.Delete(vm);
+        viewModel.Delete(vm);
     }
 
     private void edit_clicked(object? sender, EventArgs e)
     {
         var vm = (sender as Button)?.BindingContext as StockActionViewModel;
 
-        plantPlantingViewModel.Edit(vm);
+        viewModel.Edit(vm);
     }
 }
