@@ -20,9 +20,9 @@ public partial class EditRelationPopup : AwaitablePopupPage
 
     }
 
-    public async Task Initialize(RelationViewModel pallet)
+    public async Task Initialize(RelationViewModel relation)
     {
-        await model.Initialize(pallet);
+        await model.Initialize(relation);
     }
 
     private async void Save_new_clicked(object sender, EventArgs e)

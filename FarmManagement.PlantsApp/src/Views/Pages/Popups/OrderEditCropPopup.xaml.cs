@@ -22,9 +22,9 @@ public partial class OrderEditCropPopup : AwaitablePopupPage
 	{
 	}
 
-	public async Task Initialize(PlantOrderCropViewModel plantSource)
+	public async Task Initialize(PlantOrderCropViewModel orderCrop)
 	{
-		await model.Initialize(plantSource);
+		await model.Initialize(orderCrop);
 	}
 
 	private async void Save_Clicked(object sender, EventArgs e)

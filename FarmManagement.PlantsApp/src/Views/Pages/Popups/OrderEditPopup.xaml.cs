@@ -24,9 +24,9 @@ public partial class OrderEditPopup : AwaitablePopupPage
 	{
     }
 
-	public async Task Initialize(PlantOrderViewModel plantSource)
+	public async Task Initialize(PlantOrderViewModel order)
 	{
-		await model.Initialize(plantSource);
+		await model.Initialize(order);
 	}
 
     #region Events

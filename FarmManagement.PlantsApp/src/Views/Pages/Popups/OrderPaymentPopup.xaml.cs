@@ -27,20 +27,20 @@ public partial class OrderPaymentPopup : AwaitablePopupPage
 
     void edit_clicked(object sender, EventArgs e)
     {
-        var t = (PaymentViewModel)(sender as Button).BindingContext;
-        model.Edit(t);
+        var payment = (PaymentViewModel)(sender as Button).BindingContext;
+        model.Edit(payment);
     }
 
     void delete_clicked(object sender, EventArgs e)
     {
-        var t = (PaymentViewModel)(sender as Button).BindingContext;
-        model.Delete(t);
+        var payment = (PaymentViewModel)(sender as Button).BindingContext;
+        model.Delete(payment);
     }
 
     void save_clicked(object sender, EventArgs e)
     {
-        var t = (PaymentViewModel)(sender as Button).BindingContext;
-        model.Save(t);
+        var payment = (PaymentViewModel)(sender as Button).BindingContext;
+        model.Save(payment);
     }
 
     private void Save_new_clicked(object sender, EventArgs e)

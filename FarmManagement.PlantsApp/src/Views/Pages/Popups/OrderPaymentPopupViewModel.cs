@@ -76,9 +76,9 @@ public class OrderPaymentPopupViewModel : BasicViewModel
         this.order.OrderPayments.Remove(ctx);
         this.Payments.Remove(ctx);
         Payment toDelete = this.order.Payments.FirstOrDefault(p => p.Id == ctx.Id);
-        var newAdjustments = this.order.Payments.ToList();
-        newAdjustments.Remove(toDelete);
-        this.order.Payments = newAdjustments.ToArray();
+        var newPayments = this.order.Payments.ToList();
+        newPayments.Remove(toDelete);
+        this.order.Payments = newPayments.ToArray();
         await this.plantOrderHandler.Save(this.order);
         this.CalculateAmount();
     }
