@@ -85,7 +85,7 @@ public class PlantPlantingViewModel : BasicViewModel
                 TodayData.Clear();
                 foreach (var action in response.Response)
                 {
-                    var model = await BuidViewModel(action);
+                    var model = await BuildViewModel(action);
                     TodayData.Add(model);
                 }
 
@@ -105,7 +105,7 @@ public class PlantPlantingViewModel : BasicViewModel
         }
     }
 
-    async Task<PlantingSproutViewModel> BuidViewModel(StockAction d)
+    async Task<PlantingSproutViewModel> BuildViewModel(StockAction d)
     {
         var sectorResponse = await harvestSectorHandler.Get(d.ReferenceId);
         var plantSourceResponse = await plantSourceHandler.Get(d.PlantSourceId);

@@ -40,7 +40,7 @@ public partial class EditPalletPopup : AwaitablePopupPage
 
     private void button_applyCalculation_clicked(object sender, EventArgs e)
     {
-        model.CalulcateAmountFromTray();
+        model.CalculateAmountFromTray();
     }
 
     private void apply_plants_clicked(object sender, EventArgs e)
@@ -50,7 +50,7 @@ public partial class EditPalletPopup : AwaitablePopupPage
 
     private async void Calculate_clicked(object sender, EventArgs e)
     {
-        model.CalulcateAmountFromTray();
+        model.CalculateAmountFromTray();
     }
 
     private async void Apply_edit_clicked(object sender, EventArgs e)

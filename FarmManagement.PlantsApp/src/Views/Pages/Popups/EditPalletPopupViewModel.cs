@@ -160,7 +160,7 @@ public class EditPalletPopupViewModel : BasicViewModel
         await stockActionHandler.Save(PalletStock);
     }
 
-    internal void CalulcateAmountFromTray()
+    internal void CalculateAmountFromTray()
     {
         if (SelectedCalculationTray.Value != null)
         {

@@ -91,8 +91,8 @@ public class PlantSourceEditViewModel : BasicViewModel
     {
         if (!allSources.Any())
         {
-            BusinessLayerResponse<IEnumerable<PlantSource?>>? allSOurcesResponse = await plantSourceHandler.Get();
-            IEnumerable<PlantSource> allSourcesIt = allSOurcesResponse.Response;
+            BusinessLayerResponse<IEnumerable<PlantSource?>>? allSourcesResponse = await plantSourceHandler.Get();
+            IEnumerable<PlantSource> allSourcesIt = allSourcesResponse.Response;
 
             if (allSourcesIt != null)
             {

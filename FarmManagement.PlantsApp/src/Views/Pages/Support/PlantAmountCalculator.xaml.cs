@@ -68,7 +68,7 @@ public partial class PlantAmountCalculator : ContentView
         }
     }
 
-    private void CalulcateAmountFromTray()
+    private void CalculateAmountFromTray()
     {
         if (trayPicker.SelectedIndex >= 0)
         {
@@ -93,6 +93,6 @@ public partial class PlantAmountCalculator : ContentView
 
     private void button_applyCalculation_clicked(object sender, EventArgs e)
     {
-        CalulcateAmountFromTray();
+        CalculateAmountFromTray();
     }
 }
