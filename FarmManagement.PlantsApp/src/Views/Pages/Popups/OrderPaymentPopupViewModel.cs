@@ -44,8 +44,8 @@ public class OrderPaymentPopupViewModel : BasicViewModel
     }
     private void CalculateAmount()
     {
-        this.Total.Value = (double)this.order.TotalPrice;
-        this.Remaining.Value = (double)this.order.TotalPrice;
+        this.Total.Value = this.order.TotalPrice;
+        this.Remaining.Value = this.order.TotalPrice;
         foreach (var payment in this.Payments)
         {
             double.TryParse((string)payment.Amount, out double amount);
