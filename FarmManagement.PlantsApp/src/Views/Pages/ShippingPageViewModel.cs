@@ -83,16 +83,16 @@ public class ShippingPageViewModel :BasicViewModel
 
         Pallets.Clear();
 
-        var res = await Task.WhenAll(pallets.Response.Select(async p => await viewModelBuilder.BuildViewModel<OrderPalletViewModel, OrderPallet>(p)).ToList());
-        allPallets = res;
-        Pallets.AddRange(res.Where(p => p.ShipmentId == null));
+        var palletViewModels = await Task.WhenAll(pallets.Response.Select(async p => await viewModelBuilder.BuildViewModel<OrderPalletViewModel, OrderPallet>(p)).ToList());
+        allPallets = palletViewModels;
+        Pallets.AddRange(palletViewModels.Where(p => p.ShipmentId == null));
 
         Relations.Clear();
         Relations.AddRange(relations.Response);
 
         Shipments.Clear();
-        var res2 = await Task.WhenAll(shipments.Response.Select(async p => await viewModelBuilder.BuildViewModel<PlantShippingActionViewModel, PlantShippingAction>(p)).ToList());
-        Shipments.AddRange(res2);
+        var shipmentViewModels = await Task.WhenAll(shipments.Response.Select(async p => await viewModelBuilder.BuildViewModel<PlantShippingActionViewModel, PlantShippingAction>(p)).ToList());
+        Shipments.AddRange(shipmentViewModels);
     }
 
     PlantShippingAction editItem;
