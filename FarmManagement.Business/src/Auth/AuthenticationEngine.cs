@@ -150,9 +150,9 @@ namespace FarmManagement.Business.Auth
                 if (accountBLResponse.Response == null)
                 {
                     // check online
-                    var cancellationToken = new CancellationTokenSource();
+                    var cancellationTokenSource = new CancellationTokenSource();
 
-                    await accountDataHandler.GetChangesFromCloud(cancellationToken.Token, this.applicationViewState.Session.SychronizedTime, DateTime.Now.AddDays(1), null, null);
+                    await accountDataHandler.GetChangesFromCloud(cancellationTokenSource.Token, this.applicationViewState.Session.SychronizedTime, DateTime.Now.AddDays(1), null, null);
                     accountBLResponse = await accountDataHandler.GetByAuthId(this.applicationViewState.Session.AuthId);
 
                     if (accountBLResponse.Response == null)

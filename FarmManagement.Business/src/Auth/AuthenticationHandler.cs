@@ -53,9 +53,9 @@ namespace FarmManagement.Business.Auth
 
                 if (response.IsSuccess && response.AuthToken == null)
                 {
-                    var refreshResponse = await this.ReLogin();
+                    var reLoginResponse = await this.ReLogin();
 
-                    if (!refreshResponse.Ok)
+                    if (!reLoginResponse.Ok)
                     {
                         return false;
                     }

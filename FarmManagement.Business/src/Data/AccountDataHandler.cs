@@ -62,8 +62,8 @@ public class AccountDataHandler : BaseDataHandler<Account>
 		var result = new BusinessLayerResponse<IEnumerable<Account>>();
 		try
 		{
-			var account = await accountDataService.GetPickerTeamLeaders();
-			result.Response = account;
+			var accounts = await accountDataService.GetPickerTeamLeaders();
+			result.Response = accounts;
 		}
 		catch (Exception e)
 		{

@@ -78,10 +78,10 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var entries = await this.localDataService.GetFirstOrDefault();
+            var entry = await this.localDataService.GetFirstOrDefault();
             return new BusinessLayerResponse<T>()
             {
-                Response = entries
+                Response = entry
             };
         }
         catch (Exception ex)
@@ -97,10 +97,10 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var user = await this.localDataService.Get(id);
+            var entry = await this.localDataService.Get(id);
             return new BusinessLayerResponse<T>()
             {
-                Response = user
+                Response = entry
             };
         }
         catch (Exception ex)

@@ -74,13 +74,13 @@ public partial class HarvestOrderHandler
     {
         try
         {
-            var boxType = await harvestOrderDataService.Get(harvestOrderId);
-            if (boxType != null &&  boxType.State == OrderState.Deleted)
-                boxType = null;
+            var harvestOrder = await harvestOrderDataService.Get(harvestOrderId);
+            if (harvestOrder != null &&  harvestOrder.State == OrderState.Deleted)
+                harvestOrder = null;
             
             return new BusinessLayerResponse<HarvestOrder>
             {
-                Response =  boxType,
+                Response =  harvestOrder,
             };
         }
         catch (Exception e)
@@ -129,25 +129,25 @@ public partial class HarvestOrderHandler
     {
         var hasData = false;
 
-        var boxTypeList = await GetNew(start, end); // update from server
-        if (boxTypeList.Success && boxTypeList.Response.Any())
+        var onlineChanges = await GetNew(start, end); // update from server
+        if (onlineChanges.Success && onlineChanges.Response.Any())
         {
             hasData = true;
             actionCallback(Strings.Sync_HarvestOrdersChanges);
             cancellationToken.ThrowIfCancellationRequested();
-            await harvestOrderDataService.Save(boxTypeList.Response, sync: true);
+            await harvestOrderDataService.Save(onlineChanges.Response, sync: true);
         }
 
         // upload orders 
-        var unSynhronized = await GetUnSynchronized();
-        if (unSynhronized.Any())
+        var unSynchronized = await GetUnSynchronized();
+        if (unSynchronized.Any())
         {
             hasData = true;
-            actionCallback(string.Format(Strings.Sync_UploadingHarvestOrdersChangesFormat, unSynhronized.Count()));
-            foreach (var account in unSynhronized)
+            actionCallback(string.Format(Strings.Sync_UploadingHarvestOrdersChangesFormat, unSynchronized.Count()));
+            foreach (var order in unSynchronized)
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                await Upload(account);
+                await Upload(order);
             }
         }
 

@@ -31,12 +31,12 @@ public class HarvestSectorHandler: BaseDataHandler<HarvestSector>
     {
         try
         {
-            var boxTypes = await sectorDataService.GetByLocationId(locationId);
-            boxTypes = boxTypes.OrderBy(x => x.SortOrder).ThenByDescending(x => x.Name);
+            var sectors = await sectorDataService.GetByLocationId(locationId);
+            sectors = sectors.OrderBy(x => x.SortOrder).ThenByDescending(x => x.Name);
             
             return new BusinessLayerResponse<IEnumerable<HarvestSector>>
             {
-                Response = boxTypes,
+                Response = sectors,
             };
         }
         catch (Exception e)

@@ -27,9 +27,9 @@ namespace FarmManagement.Business.Data.Plants
         {
             try
             {
-                var parents = await plantSourceDataService.GetByParent(parentId);
+                var children = await plantSourceDataService.GetByParent(parentId);
 
-                return new BusinessLayerResponse<IEnumerable<PlantSource>> {  Response = parents };
+                return new BusinessLayerResponse<IEnumerable<PlantSource>> {  Response = children };
             }
             catch (Exception ex)
             {
