@@ -19,7 +19,7 @@ public class AccountDataHandler : BaseDataHandler<Account>
 	private readonly IAccountDataService accountDataService;
 	private readonly ApplicationViewState applicationViewState;
 
-	public AccountDataHandler(IAccountOnlineService onlineServer, IAccountDataService accountDataService, INotificationCenter notificationCenter, IAuthenticationHandler authenticationEngine, ApplicationViewState viewState, AccessControl accessControl, INetworkState networkState) : base(viewState, accountDataService, onlineServer, authenticationEngine, Strings.Word_Accounts)
+	public AccountDataHandler(IAccountOnlineService service, IAccountDataService accountDataService, INotificationCenter notificationCenter, IAuthenticationHandler authenticationHandler, ApplicationViewState viewState, AccessControl accessControl, INetworkState networkState) : base(viewState, accountDataService, service, authenticationHandler, Strings.Word_Accounts)
 	{
 		this.accountDataService = accountDataService;
 		this.applicationViewState = viewState;

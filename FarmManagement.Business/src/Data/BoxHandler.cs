@@ -15,8 +15,8 @@ public class BoxHandler : BaseDataHandler<BoxType>
         IBoxDataService boxService,
         ApplicationViewState applicationViewState,
         AccessControl accessControl,
-        IAuthenticationHandler authenticationEngine
-        ) : base(applicationViewState, boxService, service, authenticationEngine, Strings.Word_BoxType)
+        IAuthenticationHandler authenticationHandler
+        ) : base(applicationViewState, boxService, service, authenticationHandler, Strings.Word_BoxType)
     {
     }
 }

@@ -9,11 +9,11 @@ namespace FarmManagement.Business.Data;
 
 public class HarvestLocationHandler : BaseDataHandler<HarvestLocation>
 {
-    public HarvestLocationHandler(IHarvestLocationOnlineService businessSettingsService,
+    public HarvestLocationHandler(IHarvestLocationOnlineService service,
         IHarvestLocationDataService harvestLocationDataService,
         ApplicationViewState applicationViewState,
         IAuthenticationHandler authenticationHandler
-        ) : base(applicationViewState, harvestLocationDataService, businessSettingsService, authenticationHandler, Strings.Location)
+        ) : base(applicationViewState, harvestLocationDataService, service, authenticationHandler, Strings.Location)
     {
     }
 }

@@ -14,7 +14,7 @@ public class PersonDataHandler: BaseDataHandler<Person>
     private readonly IPersonDataService personDataService;
     private readonly IPersonVacationDataService personVacationDataService;
 
-    public PersonDataHandler(IPersonOnlineService businessSettingsService, IPersonDataService personDataService, IPersonVacationDataService personVacationDataService, IAuthenticationHandler authenticationHandler , ApplicationViewState applicationViewState, AccessControl accessControl): base(applicationViewState, personDataService, businessSettingsService, authenticationHandler, Strings.Employee)
+    public PersonDataHandler(IPersonOnlineService service, IPersonDataService personDataService, IPersonVacationDataService personVacationDataService, IAuthenticationHandler authenticationHandler , ApplicationViewState applicationViewState, AccessControl accessControl): base(applicationViewState, personDataService, service, authenticationHandler, Strings.Employee)
     {
         this.personDataService = personDataService;
         this.personVacationDataService = personVacationDataService;
@@ -30,11 +30,11 @@ public class PersonDataHandler: BaseDataHandler<Person>
         await personVacationDataService.Save(vacation, false);
     }
 
-    public async Task<BusinessLayerResponse<Person>> GetByEmployeeNumber(int empoyeeId)
+    public async Task<BusinessLayerResponse<Person>> GetByEmployeeNumber(int employeeNumber)
     {
         try
         {
-            var data = await personDataService.GetByEmployeeNumber(empoyeeId);
+            var data = await personDataService.GetByEmployeeNumber(employeeNumber);
             return new BusinessLayerResponse<Person>
             {
                 Response = data,

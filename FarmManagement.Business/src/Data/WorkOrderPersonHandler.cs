@@ -83,26 +83,26 @@ namespace FarmManagement.Business.Data
             }
         }
 
-        public async Task<Model.BusinessLayerResponse<Models.PersonWorkOrder>> FinishPersonsWork(Models.PersonWorkOrder workOrder, ActionTimeContainer finishTime)
+        public async Task<Model.BusinessLayerResponse<Models.PersonWorkOrder>> FinishPersonsWork(Models.PersonWorkOrder personWorkOrder, ActionTimeContainer finishTime)
         {
             try
             {
                 // Fix fra migration, workOrder sendes med fra view, men de andre står til null ...
-                workOrder = (await Get(workOrder.Id)).Response;
+                personWorkOrder = (await Get(personWorkOrder.Id)).Response;
 
-                if (workOrder.Start == TimeSpan.Zero)
+                if (personWorkOrder.Start == TimeSpan.Zero)
                 {
-                    await workOrderPersonDataService.Delete(workOrder);
-                    workOrder.IsDeleted = true;
+                    await workOrderPersonDataService.Delete(personWorkOrder);
+                    personWorkOrder.IsDeleted = true;
                 }
                 else if (
-                    workOrder.End == TimeSpan.Zero)
+                    personWorkOrder.End == TimeSpan.Zero)
                 {
-                    workOrder.End = finishTime.Time.Value;
-                    await workOrderPersonDataService.Save(workOrder);
+                    personWorkOrder.End = finishTime.Time.Value;
+                    await workOrderPersonDataService.Save(personWorkOrder);
                 }
 
-                return new Model.BusinessLayerResponse<Models.PersonWorkOrder>() { Response = workOrder };
+                return new Model.BusinessLayerResponse<Models.PersonWorkOrder>() { Response = personWorkOrder };
             }
             catch (Exception ex)
             {
@@ -110,23 +110,23 @@ namespace FarmManagement.Business.Data
             }
         }
 
-        public async Task<Model.BusinessLayerResponse<Models.PersonWorkOrder>> FinishWork(Models.PersonWorkOrder workOrder, TimeSpan finishTime)
+        public async Task<Model.BusinessLayerResponse<Models.PersonWorkOrder>> FinishWork(Models.PersonWorkOrder personWorkOrder, TimeSpan finishTime)
         {
             try
             {
-                if (workOrder.Start == TimeSpan.Zero)
+                if (personWorkOrder.Start == TimeSpan.Zero)
                 {
-                    await workOrderPersonDataService.Delete(workOrder);
-                    workOrder.IsDeleted = true;
+                    await workOrderPersonDataService.Delete(personWorkOrder);
+                    personWorkOrder.IsDeleted = true;
                 }
                 else if (
-                    workOrder.End == TimeSpan.Zero)
+                    personWorkOrder.End == TimeSpan.Zero)
                 {
-                    workOrder.End = finishTime;
-                    await workOrderPersonDataService.Save(workOrder);
+                    personWorkOrder.End = finishTime;
+                    await workOrderPersonDataService.Save(personWorkOrder);
                 }
 
-                return new Model.BusinessLayerResponse<Models.PersonWorkOrder>() { Response = workOrder };
+                return new Model.BusinessLayerResponse<Models.PersonWorkOrder>() { Response = personWorkOrder };
             }
             catch (Exception ex)
             {

@@ -47,11 +47,11 @@ namespace FarmManagement.Business.Data
             }
         }
 
-        public async Task<Model.BusinessLayerResponse<double>> GetKgForOrder(string harvestOrderIid)
+        public async Task<Model.BusinessLayerResponse<double>> GetKgForOrder(string harvestOrderId)
         {
             try
             {
-                double result = await workOrderRegistrationDataService.GetKgForOrder(harvestOrderIid);
+                double result = await workOrderRegistrationDataService.GetKgForOrder(harvestOrderId);
 
                 return new Model.BusinessLayerResponse<double>() { Response = result };
             }

@@ -10,8 +10,8 @@ namespace FarmManagement.Business.Data.Plants
 {
     public class PlantShippingHandler : BaseDataHandler<PlantShippingAction>
     {
-        public PlantShippingHandler(ApplicationViewState applicationViewState, AccessControl accessControl, IPlantShippingActionDataService plantPlantShippingActionDataService, IAuthenticationHandler authenticationHandler, IPlantShippingActionOnlineService plantShippingActionOnlineService) : 
-            base(applicationViewState, plantPlantShippingActionDataService, plantShippingActionOnlineService, authenticationHandler, Strings.Word_PlantShipment)
+        public PlantShippingHandler(ApplicationViewState applicationViewState, AccessControl accessControl, IPlantShippingActionDataService plantShippingActionDataService, IAuthenticationHandler authenticationHandler, IPlantShippingActionOnlineService plantShippingActionOnlineService) : 
+            base(applicationViewState, plantShippingActionDataService, plantShippingActionOnlineService, authenticationHandler, Strings.Word_PlantShipment)
         {
         }
     }
