@@ -16,12 +16,12 @@ namespace FarmManagement.Business
     {
         private readonly AuthenticationEngine authenticationEngine;
         private readonly ErrorLogHandler errorLogHandler;
-        private readonly FruitDataSynchronizationHandler dataSynchronizationEngine;
-        public FruitSynchronizationHandler(AuthenticationEngine authenticationEngine, ErrorLogHandler errorLogHandler, FruitDataSynchronizationHandler dataSynchronizationEngine) : base(authenticationEngine, dataSynchronizationEngine, errorLogHandler)
+        private readonly FruitDataSynchronizationHandler dataSynchronizationHandler;
+        public FruitSynchronizationHandler(AuthenticationEngine authenticationEngine, ErrorLogHandler errorLogHandler, FruitDataSynchronizationHandler dataSynchronizationHandler) : base(authenticationEngine, dataSynchronizationHandler, errorLogHandler)
         {
             this.authenticationEngine = authenticationEngine;
             this.errorLogHandler = errorLogHandler;
-            this.dataSynchronizationEngine = dataSynchronizationEngine;
+            this.dataSynchronizationHandler = dataSynchronizationHandler;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace FarmManagement.Business
         /// </summary>
         public override async Task PrepData()
         {
-            await dataSynchronizationEngine.PrepData();
+            await dataSynchronizationHandler.PrepData();
         }
 
         public async Task SynchronizeFullData(DateTime currentTime, Action<string>? callback = null)
@@ -44,7 +44,7 @@ namespace FarmManagement.Business
                 if (callback == null) callback = (msg) => { };
                 try
                 {
-                    await dataSynchronizationEngine.SynchronizeFullData(token, callback);
+                    await dataSynchronizationHandler.SynchronizeFullData(token, callback);
                 }
                 catch (Exception ex)
                 {
@@ -61,7 +61,7 @@ namespace FarmManagement.Business
         /// </summary>
         public async Task UploadDataOnly()
         {
-            await dataSynchronizationEngine.UploadDataOnly();
+            await dataSynchronizationHandler.UploadDataOnly();
         }
     }
 }

@@ -14,11 +14,11 @@ namespace FarmManagement.Business
 {
     public class PlantSynchronizationHandler : BaseSynchronizationHandler, IApplicationPartSynchronizationHandler
     {
-        private readonly PlantDataSynchronizationHandler dataSynchronizationEngine;
+        private readonly PlantDataSynchronizationHandler dataSynchronizationHandler;
 
-        public PlantSynchronizationHandler(AuthenticationEngine authenticationEngine, PlantDataSynchronizationHandler dataSynchronizationEngine, ErrorLogHandler errorLogHandler, IApplicationControl applicationControl, INetworkState networkState) : base(authenticationEngine, dataSynchronizationEngine, errorLogHandler)
+        public PlantSynchronizationHandler(AuthenticationEngine authenticationEngine, PlantDataSynchronizationHandler dataSynchronizationHandler, ErrorLogHandler errorLogHandler, IApplicationControl applicationControl, INetworkState networkState) : base(authenticationEngine, dataSynchronizationHandler, errorLogHandler)
         {
-            this.dataSynchronizationEngine = dataSynchronizationEngine;
+            this.dataSynchronizationHandler = dataSynchronizationHandler;
         }
 
         public async Task SynchronizeFullData(DateTime currentTime, Action<string>? callback = null)
@@ -40,7 +40,7 @@ namespace FarmManagement.Business
         public async Task UploadDataOnly()
         {
             // Bypasses the single-run guard, so it neither checks nor sets the busy state.
-            await dataSynchronizationEngine.UploadDataOnly();
+            await dataSynchronizationHandler.UploadDataOnly();
         }
     }
 }

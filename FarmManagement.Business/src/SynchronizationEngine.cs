@@ -52,7 +52,7 @@ namespace FarmManagement.Business
         /// Handles the bulk data part of syncing (incremental and full data, data prep, upload-only
         /// and its own busy state); this class only forwards to it.
         /// </summary>
-        private readonly IApplicationPartSynchronizationHandler applicationPartSyncEngine;
+        private readonly IApplicationPartSynchronizationHandler applicationPartSyncHandler;
         /// <summary>
         /// Non-null while a sync started here is running, so it doubles as the busy flag checked by
         /// HasCancelationToken and IsBusy; each entry point clears it when done.
@@ -74,7 +74,7 @@ namespace FarmManagement.Business
             AccountDataHandler accountDataHandler, PlantSourceHandler plantSourceHandler, PersonDataHandler personDataHandler,
             INotificationCenter notificationCenter, ISessionDataService sessionDataService, CropHandler cropHandler, CropCycleHandler cropCycleHandler,
             ErrorLogHandler errorLogHandler, HarvestLocationHandler harvestLocationHandler, HarvestSectorHandler harvestSectorHandler, ApplicationViewState viewState,
-            IOnlineVersionLoader onlineVersionLoader, IApplicationControl applicationControl, INetworkState networkState, IApplicationPartSynchronizationHandler applicationPartSyncEngine)
+            IOnlineVersionLoader onlineVersionLoader, IApplicationControl applicationControl, INetworkState networkState, IApplicationPartSynchronizationHandler applicationPartSyncHandler)
         {
             this.businessSettings = businessSettings;
             this.authenticationEngine = authenticationEngine;
@@ -95,7 +95,7 @@ namespace FarmManagement.Business
             this.onlineVersionLoader = onlineVersionLoader;
             this.applicationControl = applicationControl;
             this.networkState = networkState;
-            this.applicationPartSyncEngine = applicationPartSyncEngine;
+            this.applicationPartSyncHandler = applicationPartSyncHandler;
         }
 
         private bool HasCancelationToken()
@@ -111,13 +111,13 @@ namespace FarmManagement.Business
         public async Task<DateTime?> SynchronizeData(DateTime currentTime,
             DateTime? startAt = null, Action<string, DateTime>? callback = null)
         {
-            return await this.applicationPartSyncEngine.SynchronizeData(currentTime, startAt, callback);
+            return await this.applicationPartSyncHandler.SynchronizeData(currentTime, startAt, callback);
         }
 
         public async Task SynchronizeFullData(DateTime currentTime,
             Action<string>? callback = null)
         {
-            await this.applicationPartSyncEngine.SynchronizeFullData(currentTime, callback);
+            await this.applicationPartSyncHandler.SynchronizeFullData(currentTime, callback);
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace FarmManagement.Business
         /// </summary>
         internal bool IsBusy()
         {
-            return HasCancelationToken() || this.applicationPartSyncEngine.IsBusy();
+            return HasCancelationToken() || this.applicationPartSyncHandler.IsBusy();
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace FarmManagement.Business
             try
             {
                 // PrepData runs before server time is read.
-                await this.applicationPartSyncEngine.PrepData();
+                await this.applicationPartSyncHandler.PrepData();
                 var currentTime = await this.serverTimeHandler.GetServerTime();
                 if (currentTime != null)
                 {
@@ -435,7 +435,7 @@ namespace FarmManagement.Business
             currentCancelationToken = cancellationTokenSource.Token;
             try
             {
-                await applicationPartSyncEngine.PrepData();
+                await applicationPartSyncHandler.PrepData();
                 var currentTime = await this.serverTimeHandler.GetServerTime();
                 if (currentTime != null)
                 {
@@ -519,7 +519,7 @@ namespace FarmManagement.Business
         /// </summary>
         public async Task UploadDataOnly()
         {
-            await this.applicationPartSyncEngine.UploadDataOnly();
+            await this.applicationPartSyncHandler.UploadDataOnly();
         }
     }
 }
