@@ -116,8 +116,7 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var response = await this.localDataService.GetTimeStamp(id);
-            return response;
+            return await this.localDataService.GetTimeStamp(id);
         }
         catch (Exception ex)
         {
@@ -212,8 +211,7 @@ public abstract class BaseDataHandler<T>
 
     public virtual async Task<IEnumerable<T>> GetUnSynchronized()
     {
-        var data = await this.localDataService.GetUnSynchronised();
-        return data;
+        return await this.localDataService.GetUnSynchronised();
     }
 
     public virtual async Task<IEnumerable<T>> AfterLoadProcessData(IEnumerable<T> data)

@@ -58,8 +58,7 @@ namespace FarmManagement.Business.Data
             {
                 // Work order sync with batches
                 actionCallback(FarmManagement.Core.Language.Strings.LoadingData + " " + FarmManagement.Core.Language.Strings.Word_WorkOrder);
-                var workorders = await service.GetRaw();
-                var allWorkorders = workorders;
+                var allWorkorders = await service.GetRaw();
 
                 if (applicationViewState.IsFieldTeamLeaderOnly())
                 {
@@ -75,8 +74,7 @@ namespace FarmManagement.Business.Data
                 // Worker sync with batches
                 
                 actionCallback(FarmManagement.Core.Language.Strings.LoadingData + " " + FarmManagement.Core.Language.Strings.Word_PersonWork);
-                var workers = await workOrderPersonOnlineService.GetRaw();
-                var allWorkers = workers;
+                var allWorkers = await workOrderPersonOnlineService.GetRaw();
                 if (applicationViewState.IsFieldTeamLeaderOnly())
                 {
                     allWorkers = allWorkers.Where(o => allWorkorders.Any(w => w.Id == o.WorkOrderId));
@@ -93,8 +91,7 @@ namespace FarmManagement.Business.Data
 
                 // Registration sync with batches
                 actionCallback(FarmManagement.Core.Language.Strings.LoadingData + " " + FarmManagement.Core.Language.Strings.Word_Registrations);
-                var registrations = await workOrderRegistrationOnlineService.GetRaw();
-                var allRegistrations = registrations;
+                var allRegistrations = await workOrderRegistrationOnlineService.GetRaw();
 
                 if (applicationViewState.IsFieldTeamLeaderOnly())
                 {

@@ -51,12 +51,11 @@ public class WorkOrderStatisticsBuilder
 		foreach (var workGroup in workGroups)
 		{
 			var stat = new WorkStatistic();
-			foreach (var workWorkGroup in workGroup)
+			foreach (var personWorkOrder in workGroup)
 			{
-				var workStat = workWorkGroup;
-				if (await BuildWorkStatistic(workStat, order, stat))
+				if (await BuildWorkStatistic(personWorkOrder, order, stat))
 				{
-					await workOrderPersonHandler.Save(workStat, sync);
+					await workOrderPersonHandler.Save(personWorkOrder, sync);
 				}
 			}
 			statistics.Add(stat);
@@ -65,14 +64,13 @@ public class WorkOrderStatisticsBuilder
 		var teamWork = teamWorkGroup.FirstOrDefault();
 		if (teamWork != null)
 		{
-			foreach (var workWorkGroup in teamWork)
+			foreach (var personWorkOrder in teamWork)
 			{
-				var workStat = workWorkGroup;
-				if (await BuildWorkStatistic(workStat, order, teamStatistic))
+				if (await BuildWorkStatistic(personWorkOrder, order, teamStatistic))
 				{
 					if (!teamStatistic.BadRegistration)
 					{
-						await workOrderPersonHandler.Save(workStat, sync);
+						await workOrderPersonHandler.Save(personWorkOrder, sync);
 					}
 				}
 			}
@@ -200,15 +198,13 @@ public class WorkOrderStatisticsBuilder
 
 	private static TimeSpan CalculateBreakTimeCorrection(TimeSpan last, WorkOrderBreak workBreak)
 	{
-		var timeAfterBreak = last;
 		var b = workBreak.Start;
 		var e = workBreak.End;
-		if (e == TimeSpan.Zero || e > timeAfterBreak)
+		if (e == TimeSpan.Zero || e > last)
 		{
-			e = timeAfterBreak;
+			e = last;
 		}
 
-		var pauzeTime = e - b;
-		return pauzeTime;
+		return e - b;
 	}
 }
