@@ -2,10 +2,10 @@ namespace FarmManagement.Business.Helpers;
 
 public class SectorDataExportFormatter
 {
-	public static string Format(string id, int weeknumber, string sectorName, string locationName, string locationId, DateTime? Date, double waste, double kg)
+	public static string Format(string id, int weeknumber, string sectorName, string locationName, string locationId, DateTime? date, double waste, double kg)
 	{
-		var CreatedFormattedText = Date.HasValue ? Date.Value.ToString("dd-MM-yyyy") : "";
-		return $"\"{id}\", \"{weeknumber}\",\"{sectorName}\", \"{locationName}\", \"{locationId}\",\"{CreatedFormattedText}\", \"{waste}\", \"{kg}\"";
+		var formattedDate = date.HasValue ? date.Value.ToString("dd-MM-yyyy") : "";
+		return $"\"{id}\", \"{weeknumber}\",\"{sectorName}\", \"{locationName}\", \"{locationId}\",\"{formattedDate}\", \"{waste}\", \"{kg}\"";
 	}
 
 	private const string CsvHeader = "SectorId, Week, SectorName, Location, LocationId, Date, Waste, Kg";

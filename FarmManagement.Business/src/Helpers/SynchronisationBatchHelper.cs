@@ -6,7 +6,7 @@ namespace FarmManagement.Business.Helpers;
 
 internal static class SynchronisationBatchHelper
 {
-	private const int batchCount = 10000;
+	private const int batchSize = 10000;
 
 	internal static async Task<bool> ProcessBatch<T>(IReadOnlyCollection<T> todoList, Action<DateTime> storeSyncDateTime, Action<string> actionCallback, Func<IReadOnlyCollection<T>, Task<BusinessLayerResponse<bool>>> saveCallback, DateTime startAtDate) where T : CanBeSyncronized
 	{
@@ -15,9 +15,9 @@ internal static class SynchronisationBatchHelper
 			.Where(i => i.Timestamp > startDateOffset.ToUnixTimeMilliseconds())
 			.OrderBy(i => i.Timestamp)
 			.ToList();
-		if (orderedItems.Count() > batchCount)
+		if (orderedItems.Count() > batchSize)
 		{
-			var batch = orderedItems.Take(batchCount).ToList();
+			var batch = orderedItems.Take(batchSize).ToList();
 			var cursor = 0;
 			bool success = true;
 			while (batch.Any())
@@ -32,7 +32,7 @@ internal static class SynchronisationBatchHelper
 				}
 
 				storeSyncDateTime(DateTimeOffset.FromUnixTimeMilliseconds(batch.Last().Timestamp).DateTime);
-				batch = orderedItems.Skip(cursor).Take(batchCount).ToList();
+				batch = orderedItems.Skip(cursor).Take(batchSize).ToList();
 			}
 
 			return success;

@@ -81,7 +81,7 @@ public class WorkOrderStatisticsBuilder
 		{
 			if (!badRegistration)
 			{
-				var maxSpeed = personwork.Response.Where(on => !on.IsTeam).Max(or => or.Kg / or.HoursWorked);
+				var maxSpeed = personwork.Response.Where(p => !p.IsTeam).Max(p => p.Kg / p.HoursWorked);
 				if (maxSpeed > 0)
 				{
 					foreach (var person in personwork!.Response)
@@ -196,15 +196,15 @@ public class WorkOrderStatisticsBuilder
 		return false;
 	}
 
-	private static TimeSpan CalculateBreakTimeCorrection(TimeSpan last, WorkOrderBreak workBreak)
+	private static TimeSpan CalculateBreakTimeCorrection(TimeSpan endTime, WorkOrderBreak workBreak)
 	{
-		var b = workBreak.Start;
-		var e = workBreak.End;
-		if (e == TimeSpan.Zero || e > last)
+		var breakStart = workBreak.Start;
+		var breakEnd = workBreak.End;
+		if (breakEnd == TimeSpan.Zero || breakEnd > endTime)
 		{
-			e = last;
+			breakEnd = endTime;
 		}
 
-		return e - b;
+		return breakEnd - breakStart;
 	}
 }
