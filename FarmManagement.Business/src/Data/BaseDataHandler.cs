@@ -78,10 +78,10 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var entries = await this.localDataService.GetFirstOrDefault();
+            var entry = await this.localDataService.GetFirstOrDefault();
             return new BusinessLayerResponse<T>()
             {
-                Response = entries
+                Response = entry
             };
         }
         catch (Exception ex)
@@ -97,10 +97,10 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var user = await this.localDataService.Get(id);
+            var entry = await this.localDataService.Get(id);
             return new BusinessLayerResponse<T>()
             {
-                Response = user
+                Response = entry
             };
         }
         catch (Exception ex)
@@ -116,8 +116,7 @@ public abstract class BaseDataHandler<T>
     {
         try
         {
-            var response = await this.localDataService.GetTimeStamp(id);
-            return response;
+            return await this.localDataService.GetTimeStamp(id);
         }
         catch (Exception ex)
         {
@@ -212,8 +211,7 @@ public abstract class BaseDataHandler<T>
 
     public virtual async Task<IEnumerable<T>> GetUnSynchronized()
     {
-        var data = await this.localDataService.GetUnSynchronised();
-        return data;
+        return await this.localDataService.GetUnSynchronised();
     }
 
     public virtual async Task<IEnumerable<T>> AfterLoadProcessData(IEnumerable<T> data)

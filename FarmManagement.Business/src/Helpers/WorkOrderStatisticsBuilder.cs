@@ -51,12 +51,11 @@ public class WorkOrderStatisticsBuilder
 		foreach (var workGroup in workGroups)
 		{
 			var stat = new WorkStatistic();
-			foreach (var workWorkGroup in workGroup)
+			foreach (var personWorkOrder in workGroup)
 			{
-				var workStat = workWorkGroup;
-				if (await BuildWorkStatistic(workStat, order, stat))
+				if (await BuildWorkStatistic(personWorkOrder, order, stat))
 				{
-					await workOrderPersonHandler.Save(workStat, sync);
+					await workOrderPersonHandler.Save(personWorkOrder, sync);
 				}
 			}
 			statistics.Add(stat);
@@ -65,14 +64,13 @@ public class WorkOrderStatisticsBuilder
 		var teamWork = teamWorkGroup.FirstOrDefault();
 		if (teamWork != null)
 		{
-			foreach (var workWorkGroup in teamWork)
+			foreach (var personWorkOrder in teamWork)
 			{
-				var workStat = workWorkGroup;
-				if (await BuildWorkStatistic(workStat, order, teamStatistic))
+				if (await BuildWorkStatistic(personWorkOrder, order, teamStatistic))
 				{
 					if (!teamStatistic.BadRegistration)
 					{
-						await workOrderPersonHandler.Save(workStat, sync);
+						await workOrderPersonHandler.Save(personWorkOrder, sync);
 					}
 				}
 			}
@@ -83,7 +81,7 @@ public class WorkOrderStatisticsBuilder
 		{
 			if (!badRegistration)
 			{
-				var maxSpeed = personwork.Response.Where(on => !on.IsTeam).Max(or => or.Kg / or.HoursWorked);
+				var maxSpeed = personwork.Response.Where(p => !p.IsTeam).Max(p => p.Kg / p.HoursWorked);
 				if (maxSpeed > 0)
 				{
 					foreach (var person in personwork!.Response)
@@ -198,17 +196,15 @@ public class WorkOrderStatisticsBuilder
 		return false;
 	}
 
-	private static TimeSpan CalculateBreakTimeCorrection(TimeSpan last, WorkOrderBreak workBreak)
+	private static TimeSpan CalculateBreakTimeCorrection(TimeSpan endTime, WorkOrderBreak workBreak)
 	{
-		var timeAfterBreak = last;
-		var b = workBreak.Start;
-		var e = workBreak.End;
-		if (e == TimeSpan.Zero || e > timeAfterBreak)
+		var breakStart = workBreak.Start;
+		var breakEnd = workBreak.End;
+		if (breakEnd == TimeSpan.Zero || breakEnd > endTime)
 		{
-			e = timeAfterBreak;
+			breakEnd = endTime;
 		}
 
-		var pauzeTime = e - b;
-		return pauzeTime;
+		return breakEnd - breakStart;
 	}
 }
