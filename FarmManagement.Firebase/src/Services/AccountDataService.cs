@@ -27,15 +27,15 @@ public class AccountDataService : BasicDataservice<Account, Models.Account>, IAc
     public async Task<Models.Account?> GetByAuthIdAsync(string authId)
     {
         // Filters by the AuthId child; if several accounts match, only the first is used.
-        var auth = await (await OpenDb())
+        var accounts = await (await OpenDb())
             .OrderBy("AuthId").EqualTo(authId)
             .OnceAsync<Account>();
 
         // No match gives null; otherwise the stored record is turned into a Models.Account by
         // GetModel.
-        return auth.FirstOrDefault() == null
+        return accounts.FirstOrDefault() == null
             ? null
-            : await GetModel(auth.FirstOrDefault()!.Object);
+            : await GetModel(accounts.FirstOrDefault()!.Object);
     }
 
     protected override async Task<ChildQuery> OpenDb(Models.Account? item = null)
@@ -46,7 +46,7 @@ public class AccountDataService : BasicDataservice<Account, Models.Account>, IAc
     protected override async Task AfterSave(Account model)
     {
         // Keyed only by AuthId, so accounts sharing an AuthId share one security entry.
-        var accounts = await GetSecurityDb(model);
+        var securityDb = await GetSecurityDb(model);
         var sec = new Security
         {
             Version = VersionNumberHelper.GetVersionText(),
@@ -58,13 +58,13 @@ public class AccountDataService : BasicDataservice<Account, Models.Account>, IAc
             PersonId = model.PersonId
         };
         // PutAsync replaces the whole entry rather than merging fields.
-        await accounts.PutAsync(sec);
+        await securityDb.PutAsync(sec);
     }
 
     protected override async Task AfterDelete(Account model)
     {
-        var accounts = await GetSecurityDb(model);
-        await accounts.DeleteAsync();
+        var securityDb = await GetSecurityDb(model);
+        await securityDb.DeleteAsync();
     }
 
     private async Task<ChildQuery> GetSecurityDb(Account model)

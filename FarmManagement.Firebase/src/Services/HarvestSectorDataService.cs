@@ -29,14 +29,14 @@ namespace FarmManagement.Firebase.Services
         public async Task<IEnumerable<Models.HarvestSector>> GetByLocationId(string locationId)
         {
             var db = await this.OpenDb();
-            var tasks = await db.OrderBy("LocationId").EqualTo(locationId).OnceAsync<DbModels.HarvestSector>();
-            var y = tasks.Select(d => 
+            var sectors = await db.OrderBy("LocationId").EqualTo(locationId).OnceAsync<DbModels.HarvestSector>();
+            var modelTasks = sectors.Select(d => 
             {
                 d.Object.Id = d.Key;
                 return GetModel(d.Object);
             });
             
-            return await Task.WhenAll(y);
+            return await Task.WhenAll(modelTasks);
         }
     }
 }

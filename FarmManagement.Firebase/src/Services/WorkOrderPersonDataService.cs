@@ -80,11 +80,11 @@ namespace FarmManagement.Firebase.Services
                 {
                     // The outer keys are the work order ids used by GetDbPath. Each value at both
                     // levels must be a JSON object, otherwise AsObject throws.
-                    foreach (var wokeys in node.AsObject())
+                    foreach (var workOrderEntry in node.AsObject())
                     {
-                        foreach (var wopers in wokeys.Value.AsObject())
+                        foreach (var personWorkOrderEntry in workOrderEntry.Value.AsObject())
                         {
-                            PersonWorkOrderDbModel dbModel = System.Text.Json.JsonSerializer.Deserialize<PersonWorkOrderDbModel>(wopers.Value.AsObject());
+                            PersonWorkOrderDbModel dbModel = System.Text.Json.JsonSerializer.Deserialize<PersonWorkOrderDbModel>(personWorkOrderEntry.Value.AsObject());
                             // Records are converted one at a time, each awaited before the next,
                             // so the result follows the tree's order.
                             result.Add(await GetModel(dbModel));
