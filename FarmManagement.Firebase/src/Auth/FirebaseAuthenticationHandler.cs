@@ -89,8 +89,7 @@ namespace FarmManagement.Firebase.Auth
         {
 
             var config = GetAuthConfig();
-            var client = new FirebaseAuthClient(config);
-            return client;
+            return new FirebaseAuthClient(config);
         }
 
         public  AuthenticationResponse FormatForCurrentUser()

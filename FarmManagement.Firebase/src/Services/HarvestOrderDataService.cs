@@ -32,8 +32,7 @@ namespace FarmManagement.Firebase.Services
 
         protected async override Task<ChildQuery> OpenDb(HarvestOrder item = null)
         {
-            var path = await firebaseDatabaseClient.OpenDb("harvestorders");
-            return path;
+            return await firebaseDatabaseClient.OpenDb("harvestorders");
         }
 
         public async Task<IReadOnlyCollection<HarvestOrder>> GetRaw()

@@ -23,8 +23,7 @@ namespace FarmManagement.Firebase.Services
 
         protected async override Task<ChildQuery> OpenDb(Models.HarvestSector item = null)
         {
-            var path = await this.firebaseDatabaseClient.OpenDb("sectors");
-            return path;
+            return await this.firebaseDatabaseClient.OpenDb("sectors");
         }
         public async Task<IEnumerable<Models.HarvestSector>> GetByLocationId(string locationId)
         {

@@ -19,8 +19,7 @@ namespace FarmManagement.Firebase.Services
 
         protected async override Task<ChildQuery> OpenDb(SectorStatistics item = null)
         {
-            var path = await this.firebaseDatabaseClient.OpenDb("sectorStatistics");
-            return path;
+            return await this.firebaseDatabaseClient.OpenDb("sectorStatistics");
         }
     }
 }

@@ -22,8 +22,7 @@ namespace FarmManagement.Firebase.Services
 
         protected async override Task<ChildQuery> OpenDb(CanBeSyncronized item = null)
         {
-            var path = await firebaseDatabaseClient.OpenDb("syncState");
-            return path;
+            return await firebaseDatabaseClient.OpenDb("syncState");
         }
 
         public async Task<CanBeSyncronized> GetState()

@@ -37,13 +37,11 @@ namespace FarmManagement.Firebase.Services
         private async Task<ChildQuery> GetDbPath(string workOrderId)
         {
             var path = await this.GetRootPath();
-            var workOrderPath = path.Child(workOrderId);
-            return workOrderPath;
+            return path.Child(workOrderId);
         }
         private async Task<ChildQuery> GetRootPath()
         {
-            var path = await this.firebaseDatabaseClient.OpenDb("workorderregistrations");
-            return path;
+            return await this.firebaseDatabaseClient.OpenDb("workorderregistrations");
 
         }
         public async Task<IEnumerable<Registration>> GetChanged(string workOrderId)
