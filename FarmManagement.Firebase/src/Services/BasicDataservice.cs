@@ -233,7 +233,7 @@ public abstract class BasicDataservice<DbT, ModelT> where DbT : FirebaseModel wh
     {
         try
         {
-            ((ApplicationVersionDbModel)dbModel).Version = VersionNumberHelper.GetVersionText();
+            dbModel.Version = VersionNumberHelper.GetVersionText();
             dbModel.ChangedBy = this.firebaseDatabaseClient.GetCurrentUserId();
 
             if (!keepChangeDate)
