@@ -11,15 +11,15 @@ public class SectorStatisticsDbModel : FirebaseModel
 
     public string SectorId { get; set; }
 
-    internal static SectorStatisticsDbModel FromModel(SectorStatistics order)
+    internal static SectorStatisticsDbModel FromModel(SectorStatistics statistics)
     {
         var model = new SectorStatisticsDbModel
         {
-            Day = order.Day.ToString("yyyy-MM-dd"),
-            SectorId = order.SectorId,
-            HourlyAverage = order.HourlyAverage,
+            Day = statistics.Day.ToString("yyyy-MM-dd"),
+            SectorId = statistics.SectorId,
+            HourlyAverage = statistics.HourlyAverage,
         };
-        model.LoadFromModel(order);
+        model.LoadFromModel(statistics);
         return model;
     }
 

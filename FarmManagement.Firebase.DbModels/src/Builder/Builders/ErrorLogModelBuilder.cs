@@ -29,9 +29,9 @@ namespace FarmManagement.Firebase.DbModels.Builder.Builders
             };
 
             if (model.Timestamp != null) {
-                if (model.Timestamp is long cp)
+                if (model.Timestamp is long timestamp)
                 {
-                    result.Timestamp = cp;
+                    result.Timestamp = timestamp;
                 }
             };
 

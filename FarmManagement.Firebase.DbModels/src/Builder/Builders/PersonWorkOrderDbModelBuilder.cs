@@ -28,22 +28,22 @@ namespace FarmManagement.Firebase.DbModels.Builder.Builders
             return Task.FromResult(result);
         }
 
-        public Task<PersonWorkOrderDbModel> BuildViewModel(PersonWorkOrder dbModel)
+        public Task<PersonWorkOrderDbModel> BuildViewModel(PersonWorkOrder model)
         {
             var result = new PersonWorkOrderDbModel
             {
-                Date = dbModel.Date,
-                End = dbModel.End,
-                HoursWorked = dbModel.HoursWorked,
-                IsTeam = dbModel.IsTeam,
-                Kg = dbModel.Kg,
-                PersonId = dbModel.PersonId,
-                Score = dbModel.Score,
-                Start = dbModel.Start,
-                WorkOrderId = dbModel.WorkOrderId
+                Date = model.Date,
+                End = model.End,
+                HoursWorked = model.HoursWorked,
+                IsTeam = model.IsTeam,
+                Kg = model.Kg,
+                PersonId = model.PersonId,
+                Score = model.Score,
+                Start = model.Start,
+                WorkOrderId = model.WorkOrderId
             };
 
-            result.LoadFromModel(dbModel);
+            result.LoadFromModel(model);
 
             return Task.FromResult(result);
         }
