@@ -71,9 +71,9 @@ namespace FarmManagement.LocalDb.Services
                     // Reached when no builder was supplied or the builder returned null.
                     if (dbModel == null)
                     {
-                        var c = new MapperConfiguration(cfg => cfg.CreateMap<ModelT, DbT>());
-                        IMapper iMapper = c.CreateMapper();
-                        dbModel = iMapper.Map<DbT>(model);
+                        var config = new MapperConfiguration(cfg => cfg.CreateMap<ModelT, DbT>());
+                        IMapper mapper = config.CreateMapper();
+                        dbModel = mapper.Map<DbT>(model);
                     }
                 }
                 catch (Exception ex)
@@ -116,8 +116,8 @@ namespace FarmManagement.LocalDb.Services
                 // list holds that one first and then the two converted rows.
                 if (dbModels.Count() != models.Count())
                 {
-                    var arr = await Task.WhenAll(models.Where(m => m is not DbT).Select(GetDbModel));
-                    dbModels.AddRange(arr);
+                    var convertedModels = await Task.WhenAll(models.Where(m => m is not DbT).Select(GetDbModel));
+                    dbModels.AddRange(convertedModels);
                 }
                 int count = await Database.CreateOrReplaceAll(dbModels, sync);
 
@@ -195,8 +195,8 @@ namespace FarmManagement.LocalDb.Services
         /// </summary>
         internal async Task<ModelT> Get(Expression<Func<DbT, bool>> predicate)
         {
-            var m = await (await Database.Table()).FirstOrDefaultAsync(predicate);
-            return await GetModel(m);
+            var item = await (await Database.Table()).FirstOrDefaultAsync(predicate);
+            return await GetModel(item);
         }
         public async Task<ModelT> GetFirstOrDefault()
         {

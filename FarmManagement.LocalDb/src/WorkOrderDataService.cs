@@ -42,11 +42,11 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Models.WorkOrder>> GetWithDate(DateTime dateTime)
         {
-            var lockObject = await Database.Table();
+            var table = await Database.Table();
             // A time of 14:30 on a day gives a window from that day's midnight up to, but not
             // including, the next midnight.
             var highLimit = dateTime.Date.AddDays(1D);
-            var items = await lockObject.Where(o => (o.Date >= dateTime.Date)
+            var items = await table.Where(o => (o.Date >= dateTime.Date)
                     && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
 
@@ -58,14 +58,14 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Models.WorkOrder>> GetWithDate(DateTime startDate, DateTime? endDate)
         {
-            var lockObject = await Database.Table();
+            var table = await Database.Table();
             // Without an end date, the upper bound comes from the EndOfDay extension on the start
             // day's midnight, and it is exclusive.
             var highLimit = startDate.Date.EndOfDay();
             if (endDate.HasValue)
                 highLimit = endDate.Value;
             // Here startDate is compared with its time part kept, unlike the other date queries.
-            var items = await lockObject.Where(o => (o.Date >= startDate)
+            var items = await table.Where(o => (o.Date >= startDate)
                     && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
 
@@ -75,13 +75,13 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Models.WorkOrder>> GetWithDateForSector(DateTime startDay, DateTime? endDay, string sectorId)
         {
-            var lockObject = await Database.Table();
+            var table = await Database.Table();
             // When endDay is given, the whole of that day is included up to EndOfDay, and that
             // bound is exclusive.
             var highLimit = startDay.Date.AddDays(1D);
             if (endDay.HasValue)
                 highLimit = endDay.Value.EndOfDay();
-            var items = await lockObject.Where(o => (o.SectorId == sectorId)
+            var items = await table.Where(o => (o.SectorId == sectorId)
                     && (o.Date >= startDay.Date)
                     && (o.Date < highLimit) && o.IsDeleted == false)
                 .ToListAsync();
@@ -92,9 +92,9 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<IEnumerable<Models.WorkOrder>> GetLatest(string sectorId)
         {
-            var lockObject = await Database.Table();
+            var table = await Database.Table();
             var items =
-                await lockObject.Where(w => w.SectorFeedback != null && w.SectorId == sectorId && w.IsDeleted == false)
+                await table.Where(w => w.SectorFeedback != null && w.SectorId == sectorId && w.IsDeleted == false)
                     .OrderByDescending(w => w.Date)
                     .Take(5)
                     .ToListAsync();
@@ -106,21 +106,21 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<Models.WorkOrder> GetLastChangedForLeader(Models.Account leader)
         {
-            var lockObject = await Database.Table();
+            var table = await Database.Table();
             // A match on either the leader's PersonId or Id is enough.
-            var m = await lockObject.Where(o => o.Timestamp > 0 && (o.AssignedLeaderPersonId == leader.PersonId || o.AssignedLeaderId == leader.Id))
+            var workOrder = await table.Where(o => o.Timestamp > 0 && (o.AssignedLeaderPersonId == leader.PersonId || o.AssignedLeaderId == leader.Id))
                 .OrderByDescending(o => o.Timestamp)
                 .FirstOrDefaultAsync();
             
-            if(m == null || m.Timestamp == 0)
+            if(workOrder == null || workOrder.Timestamp == 0)
             {
                 // This fallback drops the Timestamp filter, so it returns the leader's top order
                 // even when no order has a positive Timestamp.
-                m = await lockObject.Where(o => (o.AssignedLeaderPersonId == leader.PersonId || o.AssignedLeaderId == leader.Id))
+                workOrder = await table.Where(o => (o.AssignedLeaderPersonId == leader.PersonId || o.AssignedLeaderId == leader.Id))
                     .OrderByDescending(o => o.Timestamp)
                     .FirstOrDefaultAsync();
             }
-            return await GetModel(m);
+            return await GetModel(workOrder);
         }
 
         public async Task<IEnumerable<Models.WorkOrder>> Get(DateTime start, DateTime end, bool includeDeleted = false)

@@ -7,13 +7,13 @@
 using FarmManagement.Models;
 using FarmManagement.Core.DotNetExtensions;
 using FarmManagement.Service.Interfaces.LocalDb;
-using LibG = FarmManagement.DbModels;
+using DbModels = FarmManagement.DbModels;
 using System.Linq.Expressions;
 using FarmManagement.DbModels.Builder;
 
 namespace FarmManagement.LocalDb.Services
 {
-    public class WorkOrderPersonDataService : BasicDataService<LibG.PersonWorkOrder, PersonWorkOrder>, IWorkOrderPersonDataService
+    public class WorkOrderPersonDataService : BasicDataService<DbModels.PersonWorkOrder, PersonWorkOrder>, IWorkOrderPersonDataService
     {
         public WorkOrderPersonDataService(DatabaseConnection connection, SqlLiteViewModelBuilder viewModelBuilder) : base(connection, viewModelBuilder)
         {
@@ -64,14 +64,14 @@ namespace FarmManagement.LocalDb.Services
 
             // This query reads the table directly instead of going through GetByPredicate, so it
             // drops soft-deleted rows itself.
-            var workRecords = await (await Database.Table<LibG.PersonWorkOrder>())
+            var workRecords = await (await Database.Table<DbModels.PersonWorkOrder>())
                 .Where(p => p.PersonId == personId && !p.IsDeleted && p.Date > startLimit && p.Date <= endLimit)
                 .ToListAsync();
 
-            var lisTasks = workRecords.Select(_ => GetModel(_)).ToList();
+            var modelTasks = workRecords.Select(_ => GetModel(_)).ToList();
 
             // The conversions run concurrently, and the results come back in input order.
-            var workOrderPersons = await Task.WhenAll(lisTasks);
+            var workOrderPersons = await Task.WhenAll(modelTasks);
             
             // Sorts newest date first, then the latest Ended first within a date. An empty result
             // is returned as the empty array.

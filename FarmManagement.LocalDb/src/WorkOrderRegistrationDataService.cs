@@ -6,13 +6,13 @@
  */
 using FarmManagement.Core.DotNetExtensions;
 using FarmManagement.Service.Interfaces.LocalDb;
-using LibG = FarmManagement.DbModels;
+using DbModels = FarmManagement.DbModels;
 using System.Linq.Expressions;
 using FarmManagement.DbModels.Builder;
 
 namespace FarmManagement.LocalDb.Services
 {
-    public class WorkOrderRegistrationDataService : BasicDataService<LibG.Registration, FarmManagement.Models.Registration>, IRegistrationDataService
+    public class WorkOrderRegistrationDataService : BasicDataService<DbModels.Registration, FarmManagement.Models.Registration>, IRegistrationDataService
     {
         public WorkOrderRegistrationDataService(DatabaseConnection connection, SqlLiteViewModelBuilder viewModelBuilder) : base(connection, viewModelBuilder)
         {
