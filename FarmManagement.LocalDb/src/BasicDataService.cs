@@ -245,7 +245,7 @@ namespace FarmManagement.LocalDb.Services
 
         public async Task<bool> Delete(ModelT model)
         {
-            CanBeSyncronized item = (CanBeSyncronized)(object)model;
+            CanBeSyncronized item = model;
             if (item != null)
             {
                 // Soft delete: the row stays in the table until Destroy or DestroyBefore removes
