@@ -28,7 +28,7 @@ namespace FarmManagement.LocalDb.Services
         /// </summary>
         public override async Task<HarvestOrderDataModel> GetDbModel(HarvestOrder model)
         {
-            var result = new HarvestOrderDataModel()
+            return new HarvestOrderDataModel()
             {
                 BoxId = model.BoxId,
                 CropId = model.CropId,
@@ -41,8 +41,6 @@ namespace FarmManagement.LocalDb.Services
                 TargetAmount = model.TargetAmount,
                 VarietyId = model.VarietyId
             };
-
-            return result;
         }
     }
 }

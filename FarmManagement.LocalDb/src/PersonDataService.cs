@@ -40,7 +40,7 @@ namespace FarmManagement.LocalDb.Services
         /// </summary>
         public override async Task<Person> GetModel(PersonDataModel dbModel)
         {
-            var result = new Person()
+            return new Person()
             {
                 Email = dbModel.Email,
                 FirstName = dbModel.FirstName,
@@ -55,7 +55,6 @@ namespace FarmManagement.LocalDb.Services
                 IsInactive = dbModel.IsInactive,
                 ProfilePicture = dbModel.ProfilePicture
             };
-            return result;
         }
 
         /// <summary>
@@ -64,7 +63,7 @@ namespace FarmManagement.LocalDb.Services
         /// </summary>
         public override async Task<PersonDataModel> GetDbModel(Person model)
         {
-            var result = new PersonDataModel()
+            return new PersonDataModel()
             {
                 Email = model.Email,
                 FirstName = model.FirstName,
@@ -79,7 +78,6 @@ namespace FarmManagement.LocalDb.Services
                 IsInactive = model.IsInactive,
                 ProfilePicture = model.ProfilePicture
             };
-            return result;
         }
 
         /// <summary>
