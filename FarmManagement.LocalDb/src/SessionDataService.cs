@@ -21,14 +21,14 @@ namespace FarmManagement.LocalDb.Services
         {
             UserSession result = await base.GetModel(dbModel);
             // Reading also forces the fixed id, so callers always see the id that saving uses.
-            result.Id = "-N0000000000000G";     //Lock id to a non changable value since another login session should replace this and not create a new
+            result.Id = UserSession.SessionFixedId;     //Lock id to a non changable value since another login session should replace this and not create a new
             return result;
         }
 
         public override async Task<UserSessionDataModel> GetDbModel(UserSession model)
         {
             UserSessionDataModel result = await base.GetDbModel(model);
-            result.Id = "-N0000000000000G";     //Lock id to a non changable value since another login session should replace this and not create a new
+            result.Id = UserSession.SessionFixedId;     //Lock id to a non changable value since another login session should replace this and not create a new
             return result;
         }
     }

@@ -27,7 +27,7 @@ namespace FarmManagement.LocalDb.Services
             var model = await base.GetModel(dbModel);
             // This must come after the base call so it replaces whatever Id the mapping produced;
             // GetDbModel uses the same literal.
-            model.Id = "-N0000000000000G";
+            model.Id = AppModel.UserSession.SessionFixedId;
             return model;
         }
 
@@ -35,7 +35,7 @@ namespace FarmManagement.LocalDb.Services
         {
             var dbModel = await base.GetDbModel(model);
             // Matches the literal in GetModel, so both forms of a session carry one key.
-            dbModel.Id = "-N0000000000000G";
+            dbModel.Id = AppModel.UserSession.SessionFixedId;
             return dbModel;
         }
     }
