@@ -17,9 +17,9 @@ public class HarvestLocation : SyncLocalDbItem
             {
                 try
                 {
-                    var test = new string(Name.Where(char.IsUpper).ToArray());
-                    if (!string.IsNullOrEmpty(test))
-                        return test;
+                    var initials = new string(Name.Where(char.IsUpper).ToArray());
+                    if (!string.IsNullOrEmpty(initials))
+                        return initials;
                 }
                 catch (Exception) { }
             }

@@ -5,31 +5,31 @@ namespace FarmManagement.DbModels.Builder;
 
 public class BusinessSettingsDbViewModelBuilder : DbBaseViewModelBuilder, IViewModelBuilder<BusinessSettings, FarmManagement.Models.BusinessSettings>
 {
-    public async Task<FarmManagement.Models.BusinessSettings> BuildModel(BusinessSettings account)
+    public async Task<FarmManagement.Models.BusinessSettings> BuildModel(BusinessSettings settings)
     {
         return new FarmManagement.Models.BusinessSettings
         {
-            Timestamp = account.Timestamp,
-            ChangedBy = account.ChangedBy,
-            DefaultRegistrationType = account.DefaultRegistrationType,
-            Id = account.Id,
-            IsDeleted = account.IsDeleted,
-            IsSynchronized = account.IsSynchronized,
-            Name = account.Name
+            Timestamp = settings.Timestamp,
+            ChangedBy = settings.ChangedBy,
+            DefaultRegistrationType = settings.DefaultRegistrationType,
+            Id = settings.Id,
+            IsDeleted = settings.IsDeleted,
+            IsSynchronized = settings.IsSynchronized,
+            Name = settings.Name
         };
     }
 
-    public async Task<BusinessSettings> BuildViewModel(FarmManagement.Models.BusinessSettings account)
+    public async Task<BusinessSettings> BuildViewModel(FarmManagement.Models.BusinessSettings settings)
     {
         return new BusinessSettings
         {
-            Timestamp = account.Timestamp,
-            ChangedBy = account.ChangedBy,
-            DefaultRegistrationType = account.DefaultRegistrationType,
-            Id = account.Id,
-            IsDeleted = account.IsDeleted,
-            IsSynchronized = account.IsSynchronized,
-            Name = account.Name
+            Timestamp = settings.Timestamp,
+            ChangedBy = settings.ChangedBy,
+            DefaultRegistrationType = settings.DefaultRegistrationType,
+            Id = settings.Id,
+            IsDeleted = settings.IsDeleted,
+            IsSynchronized = settings.IsSynchronized,
+            Name = settings.Name
         };
     }
 }

@@ -8,7 +8,7 @@ public class PersonWorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 {
     public async Task<Models.PersonWorkOrder> BuildModel(PersonWorkOrder dbModel)
     {
-        var e = new Models.PersonWorkOrder
+        var result = new Models.PersonWorkOrder
         {
             Date = dbModel.Date,
             End = dbModel.End,
@@ -21,14 +21,14 @@ public class PersonWorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             WorkOrderId = dbModel.WorkOrderId
         };
 
-        SetSyncProperties(e, dbModel);
+        SetSyncProperties(result, dbModel);
 
-        return e;
+        return result;
     }
 
     public async Task<PersonWorkOrder> BuildViewModel(Models.PersonWorkOrder model)
     {
-        var e = new PersonWorkOrder
+        var result = new PersonWorkOrder
         {
             Date = model.Date,
             End = model.End,
@@ -41,8 +41,8 @@ public class PersonWorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             WorkOrderId = model.WorkOrderId
         };
 
-        SetDbProperties(e, model);
+        SetDbProperties(result, model);
 
-        return e;
+        return result;
     }
 }

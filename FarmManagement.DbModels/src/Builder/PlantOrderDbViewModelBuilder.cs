@@ -10,7 +10,7 @@ public class PlantOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 {
     public async Task<PlantOrder> BuildModel(LocalPlantOrder d)
     {
-        var e = new PlantOrder
+        var result = new PlantOrder
         {
             IsSynchronized = d.IsSynchronized,
             DeliveryDate = d.DeliveryDate,
@@ -18,11 +18,11 @@ public class PlantOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             RelationId = d.RelationId
         };
 
-        SetSyncProperties(e, d);
+        SetSyncProperties(result, d);
 
         try
         {
-            e.Payments = JsonSerializer.Deserialize<Payment[]>(d.PaymentsJson);
+            result.Payments = JsonSerializer.Deserialize<Payment[]>(d.PaymentsJson);
         }
         catch (Exception)
         {
@@ -30,18 +30,18 @@ public class PlantOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 
         try
         {
-            e.Crops = JsonSerializer.Deserialize<PlantOrderCrop[]>(d.CropsJson);
+            result.Crops = JsonSerializer.Deserialize<PlantOrderCrop[]>(d.CropsJson);
         }
         catch (Exception)
         {
         }
 
-        return e;
+        return result;
     }
 
     public async Task<LocalPlantOrder> BuildViewModel(PlantOrder d)
     {
-        var e = new LocalPlantOrder
+        var result = new LocalPlantOrder
         {
             IsSynchronized = d.IsSynchronized,
             DeliveryDate = d.DeliveryDate,
@@ -49,11 +49,11 @@ public class PlantOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             RelationId = d.RelationId
         };
 
-        SetDbProperties(e, d);
+        SetDbProperties(result, d);
 
         try
         {
-            e.PaymentsJson = JsonSerializer.Serialize(d.Payments);
+            result.PaymentsJson = JsonSerializer.Serialize(d.Payments);
         }
         catch (Exception)
         {
@@ -61,12 +61,12 @@ public class PlantOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 
         try
         {
-            e.CropsJson = JsonSerializer.Serialize(d.Crops);
+            result.CropsJson = JsonSerializer.Serialize(d.Crops);
         }
         catch (Exception)
         {
         }
 
-        return e;
+        return result;
     }
 }

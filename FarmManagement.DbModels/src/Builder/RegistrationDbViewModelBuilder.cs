@@ -8,7 +8,7 @@ public class RegistrationDbViewModelBuilder : DbBaseViewModelBuilder,
 {
     public async Task<Models.Registration> BuildModel(Registration dbModel)
     {
-        var e = new Models.Registration
+        var result = new Models.Registration
         {
             Amount = dbModel.Amount,
             BoxId = dbModel.BoxId,
@@ -23,14 +23,14 @@ public class RegistrationDbViewModelBuilder : DbBaseViewModelBuilder,
             WorkOrderId = dbModel.WorkOrderId
         };
 
-        SetSyncProperties(e, dbModel);
+        SetSyncProperties(result, dbModel);
 
-        return e;
+        return result;
     }
 
     public async Task<Registration> BuildViewModel(Models.Registration model)
     {
-        var e = new Registration
+        var result = new Registration
         {
             Amount = model.Amount,
             BoxId = model.BoxId,
@@ -45,8 +45,8 @@ public class RegistrationDbViewModelBuilder : DbBaseViewModelBuilder,
             WorkOrderId = model.WorkOrderId
         };
 
-        SetDbProperties(e, model);
+        SetDbProperties(result, model);
 
-        return e;
+        return result;
     }
 }

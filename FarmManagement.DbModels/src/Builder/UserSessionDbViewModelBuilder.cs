@@ -5,57 +5,57 @@ namespace FarmManagement.DbModels.Builder;
 public class UserSessionDbViewModelBuilder : DbBaseViewModelBuilder,
     IViewModelBuilder<UserSession, Models.UserSession>
 {
-    public async Task<Models.UserSession> BuildModel(UserSession account)
+    public async Task<Models.UserSession> BuildModel(UserSession session)
     {
         return new Models.UserSession
         {
-            AuthId = account.AuthId,
-            AuthData = account.AuthData,
-            AuthToken = account.AuthToken,
-            ChangedBy = account.ChangedBy,
-            DataSychronizedTime = account.DataSychronizedTime,
-            ExpireTicks = account.ExpireTicks,
-            Id = account.Id,
-            IsDeleted = account.IsDeleted,
-            IsSynchronized = account.IsSynchronized,
-            LastSyncVersion = account.LastSyncVersion,
-            OnlineRequiredVersion = account.OnlineRequiredVersion,
-            RawPersonWorkSyncTime = account.RawPersonWorkSyncTime,
-            RawRegistrationSyncTime = account.RawRegistrationSyncTime,
-            RawWorkOrderSyncTime = account.RawWorkOrderSyncTime,
-            RefreshToken = account.RefreshToken,
-            SychronizedTime = account.SychronizedTime,
-            TenantApiKey = account.TenantApiKey,
-            TenantApiUrl = account.TenantApiUrl,
-            TenantName = account.TenantName,
-            Timestamp = account.Timestamp
+            AuthId = session.AuthId,
+            AuthData = session.AuthData,
+            AuthToken = session.AuthToken,
+            ChangedBy = session.ChangedBy,
+            DataSychronizedTime = session.DataSychronizedTime,
+            ExpireTicks = session.ExpireTicks,
+            Id = session.Id,
+            IsDeleted = session.IsDeleted,
+            IsSynchronized = session.IsSynchronized,
+            LastSyncVersion = session.LastSyncVersion,
+            OnlineRequiredVersion = session.OnlineRequiredVersion,
+            RawPersonWorkSyncTime = session.RawPersonWorkSyncTime,
+            RawRegistrationSyncTime = session.RawRegistrationSyncTime,
+            RawWorkOrderSyncTime = session.RawWorkOrderSyncTime,
+            RefreshToken = session.RefreshToken,
+            SychronizedTime = session.SychronizedTime,
+            TenantApiKey = session.TenantApiKey,
+            TenantApiUrl = session.TenantApiUrl,
+            TenantName = session.TenantName,
+            Timestamp = session.Timestamp
         };
     }
 
-    public async Task<UserSession> BuildViewModel(Models.UserSession account)
+    public async Task<UserSession> BuildViewModel(Models.UserSession session)
     {
         return new UserSession
         {
-            Timestamp = account.Timestamp,
-            AuthId = account.AuthId,
-            AuthData = account.AuthData,
-            AuthToken = account.AuthToken,
-            ChangedBy = account.ChangedBy,
-            DataSychronizedTime = account.DataSychronizedTime,
-            ExpireTicks = account.ExpireTicks,
-            Id = account.Id,
-            IsDeleted = account.IsDeleted,
-            IsSynchronized = account.IsSynchronized,
-            LastSyncVersion = account.LastSyncVersion,
-            OnlineRequiredVersion = account.OnlineRequiredVersion,
-            RawPersonWorkSyncTime = account.RawPersonWorkSyncTime,
-            RawRegistrationSyncTime = account.RawRegistrationSyncTime,
-            RawWorkOrderSyncTime = account.RawWorkOrderSyncTime,
-            RefreshToken = account.RefreshToken,
-            SychronizedTime = account.SychronizedTime,
-            TenantApiKey = account.TenantApiKey,
-            TenantApiUrl = account.TenantApiUrl,
-            TenantName = account.TenantName
+            Timestamp = session.Timestamp,
+            AuthId = session.AuthId,
+            AuthData = session.AuthData,
+            AuthToken = session.AuthToken,
+            ChangedBy = session.ChangedBy,
+            DataSychronizedTime = session.DataSychronizedTime,
+            ExpireTicks = session.ExpireTicks,
+            Id = session.Id,
+            IsDeleted = session.IsDeleted,
+            IsSynchronized = session.IsSynchronized,
+            LastSyncVersion = session.LastSyncVersion,
+            OnlineRequiredVersion = session.OnlineRequiredVersion,
+            RawPersonWorkSyncTime = session.RawPersonWorkSyncTime,
+            RawRegistrationSyncTime = session.RawRegistrationSyncTime,
+            RawWorkOrderSyncTime = session.RawWorkOrderSyncTime,
+            RefreshToken = session.RefreshToken,
+            SychronizedTime = session.SychronizedTime,
+            TenantApiKey = session.TenantApiKey,
+            TenantApiUrl = session.TenantApiUrl,
+            TenantName = session.TenantName
         };
     }
 }

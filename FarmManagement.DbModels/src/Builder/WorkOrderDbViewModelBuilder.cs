@@ -9,7 +9,7 @@ public class WorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 {
     public async Task<Models.WorkOrder> BuildModel(WorkOrder dbModel)
     {
-        var e = new Models.WorkOrder
+        var result = new Models.WorkOrder
         {
             RegistrationType = dbModel.RegistrationType,
             SectorId = dbModel.SectorId,
@@ -27,27 +27,27 @@ public class WorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
 
         if (!string.IsNullOrEmpty(dbModel.SectorFeedback))
         {
-            e.SectorFeedback = JsonSerializer.Deserialize<SectorFeedback>(dbModel.SectorFeedback);
+            result.SectorFeedback = JsonSerializer.Deserialize<SectorFeedback>(dbModel.SectorFeedback);
         }
 
         if (!string.IsNullOrEmpty(dbModel.Statistics))
         {
-            e.Statistics = JsonSerializer.Deserialize<WorkOrderStatistic>(dbModel.Statistics);
+            result.Statistics = JsonSerializer.Deserialize<WorkOrderStatistic>(dbModel.Statistics);
         }
 
         if (!string.IsNullOrEmpty(dbModel.Breaks))
         {
-            e.Breaks = JsonSerializer.Deserialize<List<WorkOrderBreak>>(dbModel.Breaks);
+            result.Breaks = JsonSerializer.Deserialize<List<WorkOrderBreak>>(dbModel.Breaks);
         }
 
-        SetSyncProperties(e, dbModel);
+        SetSyncProperties(result, dbModel);
 
-        return e;
+        return result;
     }
 
     public async Task<WorkOrder> BuildViewModel(Models.WorkOrder model)
     {
-        var e = new WorkOrder
+        var result = new WorkOrder
         {
             RegistrationType = model.RegistrationType,
             CropCycleId = model.CropCycleId,
@@ -68,7 +68,7 @@ public class WorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             var feedback = JsonSerializer.Serialize(model.SectorFeedback);
             if (feedback is not null)
             {
-                e.SectorFeedback = feedback;
+                result.SectorFeedback = feedback;
             }
         }
 
@@ -77,7 +77,7 @@ public class WorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             var stat = JsonSerializer.Serialize(model.Statistics);
             if (stat is not null)
             {
-                e.Statistics = stat;
+                result.Statistics = stat;
             }
         }
 
@@ -86,12 +86,12 @@ public class WorkOrderDbViewModelBuilder : DbBaseViewModelBuilder,
             var breaks = JsonSerializer.Serialize(model.Breaks);
             if (breaks is not null)
             {
-                e.Breaks = breaks;
+                result.Breaks = breaks;
             }
         }
 
-        SetDbProperties(e, model);
+        SetDbProperties(result, model);
 
-        return e;
+        return result;
     }
 }
