@@ -37,7 +37,7 @@ public class BoxType : CanBeSyncronized
     {
         // The overloaded == goes through object.Equals, which settles null cases itself, so this
         // check does not recurse.
-        if (other == (BoxType?)null)
+        if (other == null)
         {
             return false;
         }
@@ -47,7 +47,7 @@ public class BoxType : CanBeSyncronized
     public override bool Equals(object obj)
     {
         var m = obj as BoxType;
-        if (m == (BoxType)null)
+        if (m == null)
         {
             return false;
         }
