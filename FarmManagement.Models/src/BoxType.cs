@@ -46,13 +46,13 @@ public class BoxType : CanBeSyncronized
     }
     public override bool Equals(object obj)
     {
-        var m = obj as BoxType;
-        if (m == null)
+        var box = obj as BoxType;
+        if (box == null)
         {
             return false;
         }
 
-        return this.Id == m.Id;
+        return this.Id == box.Id;
     }
     public override int GetHashCode()
     {
@@ -60,12 +60,12 @@ public class BoxType : CanBeSyncronized
         return Id?.GetHashCode() ?? 0;
     }
 
-    public static bool operator ==(BoxType optionsA, BoxType optionsB)
+    public static bool operator ==(BoxType boxA, BoxType boxB)
     {
-        return object.Equals(optionsA, optionsB);
+        return object.Equals(boxA, boxB);
     }
-    public static bool operator !=(BoxType optionsA, BoxType optionsB)
+    public static bool operator !=(BoxType boxA, BoxType boxB)
     {
-        return !object.Equals(optionsA, optionsB);
+        return !object.Equals(boxA, boxB);
     }
 }
