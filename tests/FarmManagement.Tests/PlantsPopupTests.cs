@@ -92,7 +92,7 @@ public class PlantsPopupTests
 
         Assert.Equal(order.Id, (await app.Get<PlantOrderPalletHandler>().Get(pallet.Id)).Response.OrderId);
         var stock = (await app.Get<StockActionHandler>().GetBySourceId(source.Id, StockType.Sprout)).Response;
-        Assert.Equal(380, StockAction.CalulcateStock(stock));
+        Assert.Equal(380, StockAction.CalculateStock(stock));
         Assert.Equal(120, Assert.Single((await app.Get<StockActionHandler>().GetByReference(pallet.Id)).Response).Amount);
     }
 
@@ -223,7 +223,7 @@ public class PlantsPopupTests
         Assert.Equal(230, (int)vm.StockAmount.Value);
         Call(app, (object)vm, "Delete", ((IEnumerable<StockAction>)vm.StockActions).Last());
         Assert.Equal(250, (int)vm.StockAmount.Value);
-        Assert.Equal(250, StockAction.CalulcateStock((await app.Get<StockActionHandler>().GetBySourceId(source.Id, StockType.MotherBlocks)).Response));
+        Assert.Equal(250, StockAction.CalculateStock((await app.Get<StockActionHandler>().GetBySourceId(source.Id, StockType.MotherBlocks)).Response));
         Call(app, popup, "Button_Clicked");
         await closed;
     }

@@ -12,7 +12,7 @@ namespace FarmManagement.Models.Plants
         public StockActionReferenceType ReferenceType { get; set; }
         public string ReferenceId { get; set; }
 
-        public static int CalulcateStock(IEnumerable<StockAction> actions)
+        public static int CalculateStock(IEnumerable<StockAction> actions)
         {
             var add = actions.Where(s => s.Action == StockActionType.Add).Sum(s => s.Amount);
             var use = actions.Where(s => s.Action != StockActionType.Add).Sum(s => s.Amount);

@@ -46,7 +46,7 @@ public class StockPopupViewModel : BasicViewModel
 
     private async Task LoadStockAmount()
     {
-        StockAmount.Value = StockAction.CalulcateStock(StockActions);
+        StockAmount.Value = StockAction.CalculateStock(StockActions);
     }
 
     internal async Task SaveNew()
@@ -69,7 +69,7 @@ public class StockPopupViewModel : BasicViewModel
         await stockActionHandler.Save(stockAction);
 
         StockActions.Add(stockAction);
-        StockAmount.Value = StockAction.CalulcateStock(StockActions);
+        StockAmount.Value = StockAction.CalculateStock(StockActions);
 
         NewAmount.Value = string.Empty;
         NewType.Value = 0;
